@@ -4,6 +4,7 @@ using Xunit;
 
 namespace LanroRen.Tests
 {
+    [Collection("WinForms")]
     public class MainFormTests
     {
         [Fact]
@@ -15,6 +16,27 @@ namespace LanroRen.Tests
                 string[] menus = form.MainMenuStrip.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
                 Assert.Equal(new[] { "File", "Edit", "Modify", "Layout", "Tools", "Network", "Help" }, menus);
             }
+        }
+
+        [Fact]
+        public void LogPaneShowsEntriesAsTheyCome()
+        {
+            using (hkMainForm form = new hkMainForm())
+            {
+                form.Show();
+                hkDataStore.Log.AddWarning("Test entry");
+                ListBox pane = (ListBox)form.Controls.Find("m_logPane", true)[0];
+                Assert.Contains("Warning: Test entry", pane.Items.Cast<string>());
+            }
+        }
+
+        [Fact]
+        public void ExitMessageClosesTheMainWindow()
+        {
+            hkMainForm form = new hkMainForm();
+            form.Show();
+            hkMessagePump.Send(null, "Exit");
+            Assert.True(form.IsDisposed);
         }
     }
 }

@@ -1,0 +1,142 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace LanroRen.Tests
+{
+    /// <summary>
+    /// The settings files of a test, in a folder of their own that is removed afterwards.
+    /// </summary>
+    public abstract class SettingsFiles : IDisposable
+    {
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid());
+        protected string UserFile { get { return Path.Combine(m_dir, "user.xml"); } }
+        protected string MachineFile { get { return Path.Combine(m_dir, "machine.xml"); } }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(m_dir))
+                Directory.Delete(m_dir, true);
+        }
+    }
+
+    public class SettingsTests : SettingsFiles
+    {
+
+        [Theory]
+        [InlineData(1f / 3f)]
+        [InlineData(42)]
+        [InlineData(true)]
+        [InlineData("a;b <c>")]
+        [InlineData(new object[] { new string[] { "Behavior Characters", " x " } })]
+        public void ValueReadsBackWithItsTypeBeforeAndAfterReload(object value)
+        {
+            new hkDataStoreConfig(UserFile, MachineFile).SetValue("Test.Value", value);
+            hkDataStoreConfig reloaded = new hkDataStoreConfig(UserFile, MachineFile);
+            Assert.Equal(value.GetType(), reloaded.GetValue("Test.Value").GetType());
+            Assert.Equal(value, reloaded["Test.Value"]);
+        }
+
+        [Fact]
+        public void DefaultComesFromItsAttributeUntilAValueIsStored()
+        {
+            hkDataStoreConfig config = new hkDataStoreConfig(UserFile, MachineFile);
+            config.SetAttributes("Test.Count", new Attribute[] { new hkDefaultAttrib(10) });
+            Assert.Equal(10, (int)config.GetValue("Test.Count"));
+            Assert.False(config.ValueExists("Test.Unknown"));
+            Assert.True(config.GetValueAsBool("Test.Unknown", true));
+            Assert.False(File.Exists(UserFile));
+            config.SetValue("Test.Count", 3);
+            Assert.Equal(3, config.GetValue("Test.Count"));
+        }
+
+        [Fact]
+        public void StorageCallbackShapesTheStoredValue()
+        {
+            hkDataStoreConfig config = new hkDataStoreConfig(UserFile, MachineFile);
+            config.SetAttributes("Camera.FromX", new Attribute[] { new hkCustomStorageCallbackAttrib((c, k, v) => (float)Math.Round((float)v, 1)) });
+            config.SetValue("Camera.FromX", 1.26f);
+            Assert.Equal(1.3f, config.GetValue("Camera.FromX"));
+        }
+
+        [Fact]
+        public void MachineKeyIsStoredApartFromUserKeys()
+        {
+            hkDataStoreConfig config = new hkDataStoreConfig(UserFile, MachineFile);
+            config.SetAttributes("Test.Machine", new Attribute[] { new hkMachineAttrib() });
+            config.SetValue("Test.Machine", "on the machine");
+            config.SetValue("Test.User", "for the user");
+            Assert.Contains("Test.Machine", File.ReadAllText(MachineFile));
+            Assert.DoesNotContain("Test.User", File.ReadAllText(MachineFile));
+            Assert.DoesNotContain("Test.Machine", File.ReadAllText(UserFile));
+
+            hkDataStoreConfig reloaded = new hkDataStoreConfig(UserFile, MachineFile);
+            reloaded.SetAttributes("Test.Machine", new Attribute[] { new hkMachineAttrib() });
+            Assert.Equal("on the machine", reloaded.GetValue("Test.Machine"));
+        }
+
+        [Fact]
+        public void MessageReachesEveryReceiverWithItsArguments()
+        {
+            object sender = new object();
+            object[] first = null, second = null;
+            hkMessagePump.AddReceiver((s, m, p1, p2, p3) => { if (m == "Test.Both") first = new[] { s, p1, p2, p3 }; return null; });
+            hkMessagePump.AddReceiver((s, m, p1, p2, p3) => { if (m == "Test.Both") second = new[] { s, p1, p2, p3 }; return null; });
+            hkMessagePump.Send(sender, "Test.Both", true, "two");
+            Assert.Equal(new[] { sender, true, "two", null }, first);
+            Assert.Equal(first, second);
+        }
+    }
+
+    /// <summary>
+    /// Forms are made in one collection: Mono's WinForms breaks when threads make them at once.
+    /// </summary>
+    [Collection("WinForms")]
+    public class OptionsDialogTests : SettingsFiles
+    {
+        [Theory]
+        [InlineData("2.5", "m_okButton", 2.5f, false)]
+        [InlineData("2.5", "m_cancelButton", 1.0f, false)]
+        [InlineData("10.5", "m_okButton", 1.0f, true)]
+        [InlineData("abc", "m_okButton", 1.0f, true)]
+        public void OptionsDialogStoresOnlyAcceptedValuesOnOk(string text, string button, float stored, bool refused)
+        {
+            hkDataStoreConfig saved = hkDataStore.Config;
+            hkDataStore.Config = new hkDataStoreConfig(UserFile, MachineFile);
+            hkDataStore.Config.SetAttributes("Test.Size", new Attribute[] { new hkExposeToUserAttrib(), new hkDefaultAttrib(1.0f), new hkFloatRangeAttrib(0.1f, 10f) });
+            int edits = 0;
+            hkMessagePump.AddReceiver((s, m, p1, p2, p3) => { if (m == "ConfigEdited" && s is hkOptionsForm) edits++; return null; });
+            bool stayedOpen = false;
+            try
+            {
+                using (Timer timer = new Timer())
+                {
+                    timer.Interval = 50;
+                    timer.Tick += delegate
+                    {
+                        Form form = Application.OpenForms.OfType<hkOptionsForm>().FirstOrDefault();
+                        if (form == null)
+                            return;
+                        timer.Stop();
+                        form.Controls.Find("Test.Size", true)[0].Text = text;
+                        ((Button)form.Controls.Find(button, true)[0]).PerformClick();
+                        stayedOpen = form.DialogResult == DialogResult.None;
+                        if (stayedOpen)
+                            ((Button)form.Controls.Find("m_cancelButton", true)[0]).PerformClick();
+                    };
+                    timer.Start();
+                    new hkDisplayOptionsFormCommand().Execute();
+                }
+                Assert.Equal(refused, stayedOpen);
+                Assert.Equal(stored, new hkDataStoreConfig(UserFile, MachineFile).GetValue("Test.Size") ?? 1.0f);
+                Assert.Equal(button == "m_okButton" && !refused ? 1 : 0, edits);
+            }
+            finally
+            {
+                hkDataStore.Config = saved;
+            }
+        }
+    }
+}
