@@ -3,7 +3,7 @@ using System.Windows.Forms;
 
 using Havok.Graphics;
 using Havok;
-using Havok.hbtVdbClient;
+using Camera = Havok.hbtVdbClient.Camera;
 
 namespace LanroRen
 {
