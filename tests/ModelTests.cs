@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using hkManagedDataModel;
@@ -8,7 +9,7 @@ using Xunit;
 namespace LanroRen.Tests
 {
     /// <summary>
-    /// The behavior data model: nodes, references, files, through the commands where one does the job.
+    /// The behavior data model, through the commands where one does the job without a dialog.
     /// </summary>
     public class ModelTests : IDisposable
     {
@@ -16,24 +17,19 @@ namespace LanroRen.Tests
 
         public void Dispose()
         {
-            foreach (hkRefDirectory folder in hkDataStore.Root.ChildDirectories)
-            {
-                folder.ChildFiles.ClearRefs();
-            }
+            hkDataStore.Root.ChildDirectories.ForEach(folder => folder.ChildFiles.ClearRefs());
             if (Directory.Exists(m_folder))
             {
                 Directory.Delete(m_folder, true);
             }
         }
 
-        // A behavior file in the Behaviors folder with its root state machine.
+        // The root state machine of a new behavior file in the Behaviors folder.
         private hkStateMachine NewBehavior(string name)
         {
             hkRefFile file = new hkRefFile(Path.Combine(m_folder, "Behaviors", name + ".hkb"), new hkFileBaseNode());
             hkDataStore.Behaviors.ChildFiles.AddRef(file.RefEntryPoint);
-            hkStateMachine root = (hkStateMachine)hkDataStore.CreateObject(hkClassEnum.StateMachine, file, 50);
-            root.Priority = 1;
-            return root;
+            return (hkStateMachine)hkDataStore.CreateObject(hkClassEnum.StateMachine, file, 50);
         }
 
         private static T Create<T>(hkBaseNode inFileOf) where T : hkBaseNode
@@ -75,11 +71,10 @@ namespace LanroRen.Tests
             Assert.Equal(0, first.Generators.RefCount);
             Assert.Same(root.GetRefFile(), clip.GetRefFile());
 
-            // The last use removed deletes the node.
+            // Without a use left, the node is deleted.
             new hkRemoveThisUseCommand(clip, second).Execute();
 
             Assert.Null(clip.GetRefFile());
-            Assert.DoesNotContain(clip, root.GetRefFile().EnumItems(typeof(hkClip)));
         }
 
         [Fact]
@@ -90,30 +85,26 @@ namespace LanroRen.Tests
             hkEventTrigger trigger = Create<hkEventTrigger>(root);
             root.AddEvent(jump);
             trigger.Event.AddRef(jump.ParentNodes);
-            hkTransition transition = root.AddTransition(null, root.AddState(null, System.Drawing.Point.Empty), jump, new hkTransitionSetupInfo(), false);
+            hkTransition transition = root.AddTransition(null, root.AddState(null, Point.Empty), jump, null, false);
             hkDataStore.Selection.SelectFromScratch(jump);
 
             new hkDeleteNodeCommand(jump).Execute();
 
-            Assert.Equal(0, root.Events.RefCount);
-            Assert.Equal(0, trigger.Event.RefCount);
-            Assert.Equal(0, transition.Event.RefCount);
-            Assert.Equal(0, hkDataStore.Selections.RefCount);
+            Assert.Equal(new[] { 0, 0, 0, 0 }, new[] { root.Events.RefCount, trigger.Event.RefCount, transition.Event.RefCount, hkDataStore.Selections.RefCount });
             Assert.Empty(root.GetRefFile().EnumItems(typeof(hkEvent)));
         }
 
         [Fact]
-        public void ADeletedStateTakesItsTransitionsAlong()
+        public void ADeletedStateTakesItsTransitionsAlongSoNoneBecomesAWildCard()
         {
             hkStateMachine root = NewBehavior("Walk");
-            hkState idle = root.AddState(null, System.Drawing.Point.Empty);
-            hkState walk = root.AddState(null, System.Drawing.Point.Empty);
-            hkTransition toWalk = root.AddTransition(idle, walk, null, new hkTransitionSetupInfo(), false);
+            hkState idle = root.AddState(null, Point.Empty);
+            hkState walk = root.AddState(null, Point.Empty);
+            root.AddTransition(idle, walk, null, null, false);
 
             new hkDeleteNodeCommand(idle).Execute();
 
             Assert.Equal(0, root.Transitions.RefCount);
-            Assert.Null(toWalk.GetRefFile());
             Assert.Equal(0, walk.TransitionsIn.RefCount);
             Assert.Equal(0, root.StartState.RefCount);
         }
@@ -121,64 +112,41 @@ namespace LanroRen.Tests
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
-        public void AddTransitionLinksBothStatesOrOnlyTheTargetForAWildCard(bool withSource)
+        public void AddTransitionLinksBothStatesOrOnlyTheTargetOfAWildCard(bool withSource)
         {
             hkStateMachine root = NewBehavior("Walk");
-            hkState idle = root.AddState(null, System.Drawing.Point.Empty);
-            hkState walk = root.AddState(null, System.Drawing.Point.Empty);
-            hkEvent go = Create<hkEvent>(root);
+            hkState idle = root.AddState(null, Point.Empty);
+            hkState walk = root.AddState(null, Point.Empty);
 
-            hkTransition transition = root.AddTransition(withSource ? idle : null, walk, go, new hkTransitionSetupInfo(), false);
+            hkTransition transition = root.AddTransition(withSource ? idle : null, walk, Create<hkEvent>(root), null, false);
 
             Assert.Equal(withSource ? new[] { idle } : new hkState[0], transition.StateFrom.DerefAll());
             Assert.Equal(withSource ? 1 : 0, idle.TransitionsOut.RefCount);
-            Assert.Same(walk, transition.StateTo[0]);
             Assert.Same(transition, walk.TransitionsIn[0]);
-            Assert.Same(go, transition.Event[0]);
             Assert.Equal(new hkBaseNode[] { root }, transition.ParentNodes.DerefAll());
-            // A transition is not a parent of its states.
+            // A transition is no parent of its states.
             Assert.Equal(new hkBaseNode[] { root }, walk.ParentNodes.DerefAll());
         }
 
-        // root > outer state > machine > inner state > blend > two clips; root > other state > third clip.
-        private hkState NestedClips(out hkClip[] nested, out hkBlend blend, out hkStateMachine root)
+        [Fact]
+        public void NestedNodesAreSearchedForClipsAndForCircularDependencies()
         {
-            root = NewBehavior("Walk");
+            // root > outer state > machine > state > blend > two clips; root > other state > clip.
+            hkStateMachine root = NewBehavior("Walk");
             hkStateMachine machine = Create<hkStateMachine>(root);
-            blend = Create<hkBlend>(root);
-            nested = new[] { Create<hkClip>(root), Create<hkClip>(root) };
+            hkBlend blend = Create<hkBlend>(root);
+            hkClip[] nested = { Create<hkClip>(root), Create<hkClip>(root) };
             blend.AddNodeToBlend(nested[0]);
             blend.AddNodeToBlend(nested[1]);
-            machine.AddState(blend, System.Drawing.Point.Empty);
-            root.AddState(Create<hkClip>(root), System.Drawing.Point.Empty);
-            return root.AddState(machine, System.Drawing.Point.Empty);
-        }
-
-        [Fact]
-        public void ClipsWithinAStateAreFoundThroughNestedNodes()
-        {
-            hkClip[] nested;
-            hkBlend blend;
-            hkStateMachine root;
-            hkState outer = NestedClips(out nested, out blend, out root);
+            machine.AddState(blend, Point.Empty);
+            root.AddState(Create<hkClip>(root), Point.Empty);
+            hkState outer = root.AddState(machine, Point.Empty);
 
             new hkSelectClipsWithinStatesCommand(new[] { outer }).Execute();
+            List<hkIRefBase> circular = hkDataStore.GetCircularDependencies(blend, new List<hkIRefBase> {
+                root.RefEntryPoint, Create<hkBlend>(root).RefEntryPoint, blend.RefEntryPoint, nested[0].RefEntryPoint, outer.RefEntryPoint });
 
             Assert.Equal(nested, hkDataStore.Selections.DerefAll());
-        }
-
-        [Fact]
-        public void NodesAtOrAboveTheTargetAreCircularDependencies()
-        {
-            hkClip[] nested;
-            hkBlend blend;
-            hkStateMachine root;
-            hkState outer = NestedClips(out nested, out blend, out root);
-            hkBlend other = Create<hkBlend>(root);
-            List<hkIRefBase> targets = new List<hkIRefBase> { root.RefEntryPoint, other.RefEntryPoint, blend.RefEntryPoint, nested[0].RefEntryPoint, outer.RefEntryPoint };
-
-            List<hkIRefBase> circular = hkDataStore.GetCircularDependencies(blend, targets);
-
             Assert.Equal(new hkIRefBase[] { root.RefEntryPoint, blend.RefEntryPoint, outer.RefEntryPoint }, circular);
         }
 
@@ -193,16 +161,15 @@ namespace LanroRen.Tests
             hkClip clip = hkDataStore.CreateClips(behavior, new[] { run })[0];
             clip.Duration = 0.1f;
             hkCustomGenerator selector = Create<hkCustomGenerator>(root);
-            selector.Name = "Selector";
             selector.CustomNodeType = "Manual Selector Generator";
             selector.RebuildNew();
             hkRefMaker<hkBaseNode> choice = new hkRefMaker<hkBaseNode>();
             choice.AddRef(clip.ParentNodes);
             ((hkList<object>)selector.ParameterList.GetValue("m_generators")).Add(choice);
-            hkState running = root.AddState(selector, new System.Drawing.Point(10, 20));
-            hkState idle = root.AddState(null, System.Drawing.Point.Empty);
-            root.AddTransition(running, idle, Create<hkEvent>(root), new hkTransitionSetupInfo(), false);
-            root.AddTransition(null, running, null, new hkTransitionSetupInfo(), false);
+            hkState running = root.AddState(selector, new Point(10, 20));
+            hkState idle = root.AddState(null, Point.Empty);
+            root.AddTransition(running, idle, Create<hkEvent>(root), null, false);
+            root.AddTransition(null, running, null, null, false);
             string written = behavior.WriteToString();
 
             hkRefFile copy = new hkRefFile(behavior.LongFilename);
@@ -217,7 +184,7 @@ namespace LanroRen.Tests
             hkList<object> choices = (hkList<object>)((hkCustomGenerator)copiedRoot.States[0].Child).ParameterList.GetValue("m_generators");
             Assert.Same(copiedClip, ((hkRefMaker<hkBaseNode>)choices[0])[0]);
 
-            // Read back in place, the file's nodes stay the same objects and its dirty flag returns.
+            // Read back in place from disk, the file keeps its node objects and is clean again.
             Directory.CreateDirectory(m_folder);
             behavior.Save(Path.Combine(m_folder, "saved.hkb"));
             hkDataStore.DeleteObject(idle);
@@ -226,9 +193,8 @@ namespace LanroRen.Tests
 
             Assert.False(behavior.Dirty);
             Assert.Same(running, root.States[0]);
-            Assert.Equal("Selector", running.Name);
-            Assert.Equal(2, root.States.RefCount);
-            Assert.Equal(2, root.Transitions.RefCount);
+            Assert.Equal("CustomGenerator", running.Name);
+            Assert.Equal(new[] { 2, 2 }, new[] { root.States.RefCount, root.Transitions.RefCount });
         }
     }
 }

@@ -146,6 +146,11 @@ namespace LanroRen
             else if (list != null)
             {
                 list.m_refs.Remove(this);
+                // A node's ParentNodes is not written; the list of the parent that lost the use is.
+                if (m_owner is hkBaseNode && ((hkBaseNode)m_owner).ParentNodes == this)
+                {
+                    list.Changed();
+                }
             }
             else if (entry != null && add)
             {
