@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using CustomControls;
 using LanroRen;
+using Properties = VisualDebuggerClient.Properties;
 
 namespace LanroRen
 {
