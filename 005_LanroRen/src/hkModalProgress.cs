@@ -12,6 +12,9 @@ namespace LanroRen
     {
         private ProgressBar m_progressBar;
 
+        /// <summary>
+        /// The constructor: an empty bar; the caller sets the title and shows the window.
+        /// </summary>
         public hkModalProgress()
         {
             m_progressBar = new ProgressBar();

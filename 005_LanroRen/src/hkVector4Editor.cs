@@ -17,6 +17,9 @@ namespace LanroRen
         private float[] m_vector = new float[4];
         private hkSpinnerControl[] m_spinners = new hkSpinnerControl[4];
 
+        /// <summary>
+        /// The constructor: a label and a spinner per component, the vector at 0.
+        /// </summary>
         public hkVector4Editor()
         {
             for (int i = 0; i < 4; i++)
