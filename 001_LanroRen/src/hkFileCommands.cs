@@ -76,6 +76,47 @@ namespace LanroRen
     }
 
     /*-------------------------------------------------------
+    * Paste special from an item in the history.
+    *-----------------------------------------------------*/
+#if !HK_PLATFORM_ANDROID
+    [hkToolTip("Paste the nodes themselves of the item with the given name from the copy history, as new uses.\r\n"+
+               "This option is disabled if nothing is in the copy history buffer or if a behavior is not in the selection trace.")]
+    [hkNonUndoableCommand]
+#endif
+    public class hkPasteSpecialFromHistoryCommand : hkCommand
+    {
+        private int m_index;
+        private string m_name;
+
+        public hkPasteSpecialFromHistoryCommand(string commandName, int index)
+        {
+            m_name = commandName;
+            m_index = index;
+        }
+
+        public bool Enabled
+        {
+            get
+            {
+                return hkCutCopyPaste.CanPaste();
+            }
+        }
+
+        public string Name
+        {
+            get
+            {
+                return m_name;
+            }
+        }
+
+        public void Execute()
+        {
+            hkCutCopyPaste.PasteSpecialFromHistory(m_index);
+        }
+    }
+
+    /*-------------------------------------------------------
     * Remove This Use
     *-----------------------------------------------------*/
 #if !HK_PLATFORM_ANDROID
