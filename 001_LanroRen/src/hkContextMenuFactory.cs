@@ -452,7 +452,7 @@ namespace LanroRen
                             commands.Add(new hkSaveCopyAsCommand(refFile));
                             // File deletion is wrapped in hkNonUndoableCommand, the same wrapper
                             // used for the character delete below.
-                            commands.Add(new hkNonUndoableCommand(new hkDeleteFilesCommand(refFile)));
+                            commands.Add(new hkNonUndoableCommand(new hkDeleteFromProjectAndServerCommand(refFile)));
                         }
                         else if (node is hkTerrainHKX)
                         {
