@@ -19,12 +19,12 @@ namespace LanroRen
         }
 
         /// <summary>
-        /// Opens the guide's page on the object: a node's class, or another object's type; the
+        /// Opens the guide's page on the object's type (a node's class, a dialog's form); the
         /// guide's first page for null.
         /// </summary>
         public static void DisplayUserGuideForObject(object forHelp, string language)
         {
-            string topic = forHelp == null ? "index" : forHelp is hkBaseNode ? ((hkBaseNode)forHelp).ClassType.ToString() : forHelp.GetType().Name;
+            string topic = forHelp == null ? "index" : forHelp.GetType().Name;
             string page = Path.Combine(Path.Combine(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "UserGuide"), language), topic + ".html");
             if (File.Exists(page))
             {

@@ -1,0 +1,180 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using hkManagedDataModel;
+using Xunit;
+
+namespace LanroRen.Tests
+{
+    /// <summary>
+    /// The commands of the menus, each through its command as a click runs it.
+    /// </summary>
+    [Collection("WinForms")]
+    public class CommandsTests : IDisposable
+    {
+        private readonly hkStateMachine m_root;
+        private readonly hkRefFile m_file;
+
+        public CommandsTests()
+        {
+            m_file = new hkRefFile(Path.Combine(Path.GetTempPath(), "Walk.hkb"), new hkFileBaseNode());
+            hkDataStore.Behaviors.ChildFiles.AddRef(m_file.RefEntryPoint);
+            m_root = Create<hkStateMachine>();
+        }
+
+        public void Dispose()
+        {
+            hkDataStore.Root.ChildDirectories.ForEach(folder => folder.ChildFiles.ClearRefs());
+        }
+
+        private T Create<T>() where T : hkBaseNode
+        {
+            return (T)hkDataStore.CreateObject(typeof(T), m_file, 50);
+        }
+
+        // Runs the command while a timer hands the message box it opens to answer, which returns
+        // the box's text.
+        private static string AnswerMessageBox(Action command, string button)
+        {
+            string text = null;
+            using (Timer timer = new Timer())
+            {
+                timer.Interval = 50;
+                timer.Tick += delegate
+                {
+                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().Name == "MessageBoxForm");
+                    if (box == null)
+                        return;
+                    timer.Stop();
+                    text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                    box.Controls.OfType<Button>().First(b => b.Text.Contains(button)).PerformClick();
+                };
+                timer.Start();
+                command();
+            }
+            return text;
+        }
+
+        [Fact]
+        public void WrapInsideBlendPutsTheBlendInTheNodesPlace()
+        {
+            hkClip clip = Create<hkClip>();
+            hkState state = m_root.AddState(clip, Point.Empty);
+
+            new hkWrapInsideNodeCommand(clip, state, hkClassEnum.hkbBlender).Execute();
+
+            hkBlend blend = (hkBlend)state.Child;
+            Assert.Same(clip, blend.Generators[0]);
+            Assert.Equal(new hkBaseNode[] { blend }, hkDataStore.Selections.DerefAll());
+        }
+
+        [Fact]
+        public void WrapInsideSelectorAddsTheNodeToItsGenerators()
+        {
+            hkClip clip = Create<hkClip>();
+            hkState state = m_root.AddState(clip, Point.Empty);
+
+            new hkWrapInsideNodeCommand(clip, state, "Manual Selector Generator", "m_generators", " Selector").Execute();
+
+            hkCustomGenerator selector = (hkCustomGenerator)state.Child;
+            Assert.Equal("Clip Selector", selector.Name);
+            hkList<object> generators = (hkList<object>)selector.ParameterList.GetValue("m_generators");
+            Assert.Same(clip, ((hkRefMaker<hkBaseNode>)generators[0])[0]);
+            Assert.Same(selector, clip.ParentNodes[0]);
+        }
+
+        [Fact]
+        public void RemoveFromChainPutsTheChildInPlaceAndDeletesTheUnusedGenerator()
+        {
+            hkClip clip = Create<hkClip>();
+            hkModifierGenerator generator = Create<hkModifierGenerator>();
+            generator.ChildNode.AddRef(clip.ParentNodes);
+            hkState state = m_root.AddState(generator, Point.Empty);
+
+            new hkRemoveFromChainCommand(generator, state).Execute();
+
+            Assert.Same(clip, state.Child);
+            Assert.Null(generator.GetRefFile());
+            Assert.Equal(1, clip.ParentNodes.RefCount);
+        }
+
+        [Fact]
+        public void SelectClipsWithinStatesRootOnlySelectsOnlyRootClips()
+        {
+            hkClip rootClip = Create<hkClip>();
+            hkBlend blend = Create<hkBlend>();
+            blend.AddNodeToBlend(Create<hkClip>());
+            hkState[] states = { m_root.AddState(rootClip, Point.Empty), m_root.AddState(blend, Point.Empty) };
+
+            new hkSelectClipsWithinStatesRootOnlyCommand(states).Execute();
+
+            Assert.Equal(new hkBaseNode[] { rootClip }, hkDataStore.Selections.DerefAll());
+        }
+
+        [Fact]
+        public void RaiseEventIsDisabledWithoutSimulationAndSaysSo()
+        {
+            hkEvent jump = Create<hkEvent>();
+            jump.Name = "Jump";
+            hkRaiseEventCommand command = new hkRaiseEventCommand(jump);
+
+            command.Execute();
+
+            Assert.False(command.Enabled);
+            Assert.Contains("Event \"Jump\" was not raised", hkDataStore.Log.Entries.Last());
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void OpenContainingFolderNeedsTheFilesFolderOnDisk(bool onDisk)
+        {
+            string folder = onDisk ? Path.GetTempPath() : Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            hkRefFile file = new hkRefFile(Path.Combine(folder, "Walk.hkx"), new hkAnimation());
+
+            Assert.Equal(onDisk, new hkOpenContainingFolderCommand(file.ChildItems[0]).Enabled);
+        }
+
+        [Fact]
+        public void UserGuideNamesThePageItWasAskedFor()
+        {
+            hkState state = m_root.AddState(null, Point.Empty);
+
+            new hkDisplayUserGuideCommand(state, "English").Execute();
+
+            string page = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserGuide", "English", "hkState.html");
+            Assert.Equal("Warning: No user guide is installed: " + page + " was asked for.", hkDataStore.Log.Entries.Last());
+        }
+
+        [Fact]
+        public void AssignNodeToStateDeletesTheReplacedChildOnceUnused()
+        {
+            hkClip oldClip = Create<hkClip>();
+            hkClip newClip = Create<hkClip>();
+            hkState state = m_root.AddState(oldClip, Point.Empty);
+
+            AnswerMessageBox(() => new hkAssignNodeToStateCommand(state, newClip).Execute(), "Yes");
+
+            Assert.Same(newClip, state.Child);
+            Assert.Null(oldClip.GetRefFile());
+        }
+
+        [Fact]
+        public void KeyboardShortcutListShowsTheMenusShortcuts()
+        {
+            using (hkMainForm form = new hkMainForm())
+            {
+                form.Show();
+                ToolStripMenuItem file = (ToolStripMenuItem)form.MainMenuStrip.Items[0];
+                file.DropDownItems.Add(new ToolStripMenuItem("Save All") { ShortcutKeys = Keys.Control | Keys.S });
+
+                string text = AnswerMessageBox(() => new hkDisplayKeyboardShortcutListCommand().Execute(), "OK");
+
+                Assert.Equal("File > Save All: Ctrl+S", text);
+            }
+        }
+    }
+}
