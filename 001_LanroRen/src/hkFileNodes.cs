@@ -52,6 +52,17 @@ namespace LanroRen
 
         public hkCharacterCLI CharacterCLI { get; private set; }
 
+        /// <summary>
+        /// Makes a behavior file (see hkDataStore.CreateBehaviorFile) and has the character play it.
+        /// </summary>
+        public void AddNewBehaviorToCharacter(bool select)
+        {
+            hkRefFile file = hkDataStore.CreateBehaviorFile(select);
+            m_behaviorFile.ClearAndAddRef(file.RefEntryPoint);
+            m_stateMachine.ClearAndAddRef(((hkStateMachine)file.EnumItems(typeof(hkStateMachine))[0]).RefEntryPoint);
+            hkDataStore.DataChanged(this, "BehaviorFile");
+        }
+
         public bool IsActive()
         {
             return m_active;

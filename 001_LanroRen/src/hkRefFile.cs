@@ -69,6 +69,17 @@ namespace LanroRen
 
         public bool Dirty { get; set; }
 
+        /// <summary>
+        /// Names the root item after the file.
+        /// </summary>
+        public void UseFilenameForNamespace()
+        {
+            foreach (hkFileBaseNode root in m_items.OfType<hkFileBaseNode>())
+            {
+                root.Name = ShortFilename;
+            }
+        }
+
         public hkRefEntryPoint RefEntryPoint
         {
             get { return m_entryPoint; }

@@ -1,0 +1,320 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace LanroRen.Tests
+{
+    /// <summary>
+    /// Projects and their files, in a temp folder with temp settings; dialogs are driven from a timer.
+    /// </summary>
+    [Collection("WinForms")]
+    public class ProjectTests : IDisposable
+    {
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "ProjectTests" + Guid.NewGuid().ToString("N"));
+        private readonly hkDataStoreConfig m_savedConfig = hkDataStore.Config;
+
+        public ProjectTests()
+        {
+            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(m_dir, "user.xml"), Path.Combine(m_dir, "machine.xml"));
+        }
+
+        public void Dispose()
+        {
+            hkDataStore.CloseProject();
+            hkDataStore.Config = m_savedConfig;
+            foreach (string file in Directory.GetFiles(m_dir, "*", SearchOption.AllDirectories))
+                File.SetAttributes(file, FileAttributes.Normal);
+            Directory.Delete(m_dir, true);
+        }
+
+        // A saved, loaded project named P.
+        private string NewProject()
+        {
+            hkDataStore.NewProjectPath = Path.Combine(m_dir, "P", "P.hkp");
+            hkDataStore.LoadProject("", true);
+            hkDataStore.SaveProject(null);
+            return hkDataStore.NewProjectPath;
+        }
+
+        private string InProject(string folder, string file)
+        {
+            return Path.Combine(m_dir, "P", folder, file);
+        }
+
+        private static List<string> Names(hkManagedDataModel.hkRefDirectory folder)
+        {
+            return folder.ChildFiles.SafeDerefAllToList().Select(file => file.ItemName).ToList();
+        }
+
+        // Runs act on the first open form that matches, once the code run next shows it.
+        private static Timer Drive(Func<Form, bool> which, Action<Form> act)
+        {
+            Timer timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(which);
+                if (form == null)
+                    return;
+                timer.Stop();
+                act(form);
+            };
+            timer.Start();
+            return timer;
+        }
+
+        private static void Click(Form form, string nameOrText)
+        {
+            form.Controls.Find(nameOrText, true).Concat(form.Controls.Cast<Control>()).OfType<Button>().First(b => b.Name == nameOrText || b.Text == nameOrText).PerformClick();
+        }
+
+        private static bool IsMessageBox(Form form)
+        {
+            return form.GetType().Name == "MessageBoxForm";
+        }
+
+        [Fact]
+        public void NewProjectIsMadeWhereTheDialogSays()
+        {
+            using (Drive(f => f is hkNewProjectForm, f =>
+            {
+                f.Controls.Find("m_nameBox", true)[0].Text = "Game";
+                f.Controls.Find("m_folderBox", true)[0].Text = m_dir;
+                Click(f, "m_okButton");
+            }))
+                new hkNewProjectCommand().Execute();
+
+            string path = Path.Combine(m_dir, "Game", "Game.hkp");
+            Assert.True(hkDataStore.ProjectLoaded);
+            Assert.Contains("Behaviors", File.ReadAllText(path));
+            Assert.All(hkDataStore.Root.ChildDirectories, folder => Assert.True(Directory.Exists(Path.Combine(m_dir, "Game", folder.Name))));
+            Assert.Equal(path, hkDataStore.GetRecentProjects()[0]);
+            Assert.Equal(Path.Combine(m_dir, "Game", "Scripts"), hkDataStore.AssetLocationInfo.ScriptsFolderAbs);
+        }
+
+        [Fact]
+        public void OpenedProjectHasItsFilesAndTheirReferences()
+        {
+            string path = NewProject();
+            hkDataStore.CreateCharacter(true);
+            hkDataStore.CurrentCharacter.AddNewBehaviorToCharacter(false);
+            hkDataStore.SaveProject(null);
+            hkDataStore.CloseProject();
+
+            new hkOpenProjectCommand(path).Execute();
+
+            hkCharacter character = hkDataStore.CurrentCharacter;
+            Assert.Equal("Behavior.hkb", character.BehaviorFile[0].ItemName);
+            Assert.Same(character.BehaviorFile[0].EnumItems(typeof(hkStateMachine))[0], character.StateMachine[0]);
+            Assert.False(hkSaveChangesForm.AreAnyFilesDirty());
+        }
+
+        [Fact]
+        public void RecentProjectOpensAndTheListClears()
+        {
+            string path = NewProject();
+            hkDataStore.CloseProject();
+            hkOpenRecentProjectCommand open = new hkOpenRecentProjectCommand(path);
+            open.Execute();
+            Assert.True(open.OperationSuccessful && hkDataStore.ProjectLoaded);
+
+            hkClearRecentProjectsCommand clear = new hkClearRecentProjectsCommand();
+            Assert.True(clear.Enabled);
+            clear.Execute();
+            Assert.Empty(hkDataStore.GetRecentProjects());
+            Assert.False(clear.Enabled);
+        }
+
+        [Fact]
+        public void MissingRecentProjectIsDroppedFromTheList()
+        {
+            string path = NewProject();
+            string missing = Path.Combine(m_dir, "Gone", "Gone.hkp");
+            hkDataStore.SetRecentProjects(new List<string> { missing, path });
+            hkOpenRecentProjectCommand open = new hkOpenRecentProjectCommand(missing);
+
+            using (Drive(IsMessageBox, f => Click(f, "OK")))
+                open.Execute();
+
+            Assert.False(open.OperationSuccessful);
+            Assert.Equal(new[] { path }, hkDataStore.GetRecentProjects());
+            Assert.Equal(path, hkDataStore.AssetLocationInfo.ProjectPath);
+        }
+
+        [Fact]
+        public void SaveAllWritesEveryChangedFile()
+        {
+            NewProject();
+            hkDataStore.CreateCharacter(true);
+            hkDataStore.CreateBehaviorFile(false);
+            Assert.True(hkSaveChangesForm.AreAnyFilesDirty());
+
+            hkSaveChangesForm.QuickSaveAllModified();
+
+            Assert.True(File.Exists(InProject("Characters", "Character.hkc")) && File.Exists(InProject("Behaviors", "Behavior.hkb")));
+            Assert.False(hkSaveChangesForm.AreAnyFilesDirty());
+        }
+
+        [Theory]
+        [InlineData("m_okButton", true)]
+        [InlineData("m_cancelButton", false)]
+        public void CloseAsksToSaveAndStopsWhenCancelled(string button, bool closed)
+        {
+            NewProject();
+            hkDataStore.CreateCharacter(true);
+
+            using (Drive(f => f is hkSaveChangesForm, f => Click(f, button)))
+                new hkCloseProjectCommand(true).Execute();
+
+            Assert.Equal(closed, !hkDataStore.ProjectLoaded);
+            Assert.Equal(closed, File.Exists(InProject("Characters", "Character.hkc")));
+        }
+
+        [Fact]
+        public void NewBehaviorIsPlayedByTheCharacter()
+        {
+            NewProject();
+            hkDataStore.CreateCharacter(true);
+            hkCharacter character = hkDataStore.CurrentCharacter;
+
+            new hkAddNewBehaviorToCharacterCommand(character).Execute();
+
+            hkRefFile file = character.BehaviorFile[0];
+            Assert.Equal(new[] { "Behavior.hkb" }, Names(hkDataStore.Behaviors));
+            Assert.Equal(1, character.StateMachine[0].Priority);
+            Assert.Same(file, character.StateMachine[0].GetRefFile());
+            Assert.True(file.Dirty && character.GetRefFile().Dirty);
+        }
+
+        [Fact]
+        public void NewCharacterGetsAFreeNameAndBecomesCurrent()
+        {
+            NewProject();
+            hkDataStore.CreateCharacter(true);
+            hkDataStore.CreateCharacter(true);
+
+            Assert.Equal(new[] { "Character.hkc", "Character1.hkc" }, Names(hkDataStore.Characters));
+            Assert.Same(hkDataStore.Characters.ChildFiles[1].ChildItems[0], hkDataStore.CurrentCharacter);
+        }
+
+        // A saved behavior with one state, named State.
+        private hkStateMachine SavedBehavior()
+        {
+            hkStateMachine root = (hkStateMachine)hkDataStore.CreateBehaviorFile(false).EnumItems(typeof(hkStateMachine))[0];
+            new hkAddEmptyStateCommand(root).Execute();
+            hkDataStore.SaveProject(null);
+            return root;
+        }
+
+        [Fact]
+        public void FileChangedOnDiskIsReadAgain()
+        {
+            NewProject();
+            hkStateMachine root = SavedBehavior();
+            string path = root.GetRefFile().LongFilename;
+            File.WriteAllText(path, File.ReadAllText(path).Replace("Name=\"State\"", "Name=\"Edited\""));
+
+            new hkRefreshNodeCommand(root.GetRefFile().ChildItems[0]).Execute();
+
+            Assert.Equal("Edited", root.States[0].Name);
+        }
+
+        [Theory]
+        [InlineData("Yes", "State")]
+        [InlineData("No", "Changed")]
+        public void RefreshAsksBeforeChangesAreLost(string answer, string name)
+        {
+            NewProject();
+            hkStateMachine root = SavedBehavior();
+            root.States[0].Name = "Changed";
+
+            using (Drive(IsMessageBox, f => Click(f, answer)))
+                new hkRefreshNodesCommand(new hkBaseNode[] { root.GetRefFile().ChildItems[0] }).Execute();
+
+            Assert.Equal(name, root.States[0].Name);
+        }
+
+        [Fact]
+        public void FolderRefreshTakesInNewFilesAndDropsGoneOnes()
+        {
+            NewProject();
+            string path = SavedBehavior().GetRefFile().LongFilename;
+            File.Copy(path, InProject("Behaviors", "Copy.hkb"));
+            File.Delete(path);
+
+            hkDataStore.RefreshAllBehaviors();
+
+            Assert.Equal(new[] { "Copy.hkb" }, Names(hkDataStore.Behaviors));
+        }
+
+        [Fact]
+        public void RenamedFileMovesOnDisk()
+        {
+            NewProject();
+            hkRefFile file = SavedBehavior().GetRefFile();
+
+            Assert.True(hkDataStore.RenameFile(file, "Run", ".hkb", false, false));
+
+            Assert.Equal(InProject("Behaviors", "Run.hkb"), file.LongFilename);
+            Assert.True(File.Exists(file.LongFilename) && !File.Exists(InProject("Behaviors", "Behavior.hkb")));
+            Assert.Equal("Run", file.ChildItems[0].Name);
+        }
+
+        [Theory]
+        [InlineData("m_okButton", true)]
+        [InlineData("m_cancelButton", false)]
+        public void ReadOnlyFileIsSavedOnlyWhenMadeWritable(string button, bool saved)
+        {
+            NewProject();
+            hkRefFile file = SavedBehavior().GetRefFile();
+            file.ChildItems[0].Name = "Changed";
+            File.SetAttributes(file.LongFilename, FileAttributes.ReadOnly);
+
+            using (Drive(f => f is hkChangeRWForm, f => Click(f, button)))
+                hkSaveChangesForm.QuickSaveAllModified();
+
+            Assert.Equal(saved, !file.Dirty);
+            Assert.Equal(saved, File.ReadAllText(file.LongFilename).Contains("Changed"));
+            Assert.Equal(saved, (File.GetAttributes(file.LongFilename) & FileAttributes.ReadOnly) == 0);
+        }
+
+        [Fact]
+        public void DeletedFileLeavesDiskProjectAndCharacter()
+        {
+            NewProject();
+            hkDataStore.CreateCharacter(true);
+            hkCharacter character = hkDataStore.CurrentCharacter;
+            character.AddNewBehaviorToCharacter(false);
+            hkDataStore.SaveProject(null);
+
+            Assert.True(hkDataStore.DeleteFile(character.BehaviorFile[0]));
+
+            Assert.False(File.Exists(InProject("Behaviors", "Behavior.hkb")));
+            Assert.Empty(Names(hkDataStore.Behaviors));
+            Assert.Equal(0, character.BehaviorFile.RefCount + character.StateMachine.RefCount);
+            Assert.True(character.GetRefFile().Dirty);
+        }
+
+        [Fact]
+        public void ForceExportOverwritesAReadOnlyTargetThatExportLeaves()
+        {
+            NewProject();
+            hkStateMachine root = SavedBehavior();
+            string target = InProject("Exports", "Behavior.hkb.xml");
+            new hkExportAllCommand().Execute();
+            Assert.Contains("Name=\"State\"", File.ReadAllText(target));
+            Assert.Equal(new[] { "Behavior.hkb.xml" }, Names(hkDataStore.Exports));
+
+            File.SetAttributes(target, FileAttributes.ReadOnly);
+            root.States[0].Name = "Moved";
+            hkDataStore.SaveProject(null);
+            new hkExportAllCommand().Execute();
+            Assert.DoesNotContain("Moved", File.ReadAllText(target));
+
+            new hkForceExportAllCommand().Execute();
+            Assert.Contains("Name=\"Moved\"", File.ReadAllText(target));
+        }
+    }
+}
