@@ -143,7 +143,7 @@ namespace LanroRen
         }
 
         /// <summary>
-        /// Closes the project, unsaved changes and all.
+        /// Closes the project, unsaved changes and undo steps and all.
         /// </summary>
         public static void CloseProject()
         {
@@ -155,6 +155,7 @@ namespace LanroRen
                 folder.ChildFiles.ClearRefs();
             }
             s_diskTimes.Clear();
+            hkUndoSystem.Flush();
             s_projectFile = null;
             hkMessagePump.Send(null, "ProjectChange");
         }
@@ -468,7 +469,7 @@ namespace LanroRen
         /// </summary>
         public class QueueLoadingTasks : IDisposable
         {
-            public QueueLoadingTasks(bool runWhenDone)
+            public QueueLoadingTasks(bool queue)
             {
             }
 
