@@ -35,9 +35,9 @@ namespace LanroRen
             m_folderBox.Name = "m_folderBox";
             m_folderBox.Dock = DockStyle.Fill;
             m_folderBox.Text = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
-            table.Controls.Add(new Label { Text = "Name:", AutoSize = true }, 0, 0);
+            table.Controls.Add(new Label { Text = "Name:", AutoSize = true, Anchor = AnchorStyles.Left }, 0, 0);
             table.Controls.Add(m_nameBox, 1, 0);
-            table.Controls.Add(new Label { Text = "Folder:", AutoSize = true }, 0, 1);
+            table.Controls.Add(new Label { Text = "Folder:", AutoSize = true, Anchor = AnchorStyles.Left }, 0, 1);
             table.Controls.Add(m_folderBox, 1, 1);
 
             Button okButton = new Button();
