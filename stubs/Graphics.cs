@@ -177,9 +177,9 @@ namespace Havok.Graphics
             return m;
         }
 
-        float[] ToArray() { return new float[] { m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33 }; }
+        internal float[] ToArray() { return new float[] { m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33 }; }
 
-        void FromArray(float[] e)
+        internal void FromArray(float[] e)
         {
             m00 = e[0]; m01 = e[1]; m02 = e[2]; m03 = e[3];
             m10 = e[4]; m11 = e[5]; m12 = e[6]; m13 = e[7];
