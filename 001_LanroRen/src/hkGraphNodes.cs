@@ -345,6 +345,11 @@ namespace LanroRen
         /// </summary>
         public float Duration { get; set; }
 
+        /// <summary>
+        /// The animation bundle the clip's animation is loaded with.
+        /// </summary>
+        public string AnimationBundle { get; set; }
+
         public void AssignAnimation(hkAnimation animation)
         {
             m_animation.ClearAndAddRef(animation.ParentNodes);

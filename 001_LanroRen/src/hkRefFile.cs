@@ -396,6 +396,20 @@ namespace LanroRen
             }
         }
 
+        /// <summary>
+        /// Makes target refer to what source refers to, list by list.
+        /// </summary>
+        internal static void CopyReferences(hkBaseNode source, hkBaseNode target)
+        {
+            foreach (FieldInfo field in ListFields(source.GetType()).Where(field => typeof(hkRefList).IsAssignableFrom(field.FieldType)))
+            {
+                foreach (hkIRefBase reference in ((hkRefList)field.GetValue(source)).m_refs.ToArray())
+                {
+                    ((hkRefList)field.GetValue(target)).AddRef(reference);
+                }
+            }
+        }
+
         private static IEnumerable<PropertyInfo> PersistedProperties(Type type)
         {
             return type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(property =>
