@@ -114,6 +114,53 @@ namespace LanroRen.Tests
             Assert.Equal(new[] { "State", "Idle" }, stateMachine.States.DerefAll().Select(s => s.Name));
         }
 
+        [Fact]
+        public void TransitionsGoFromAStateToTheChosenStatesWithTheirEventsAndTriggers()
+        {
+            hkStateMachine stateMachine = NewBehavior();
+            hkClip clip = (hkClip)hkDataStore.CreateObject(typeof(hkClip), stateMachine.GetRefFile(), 50);
+            clip.Duration = 2;
+            hkState walk = stateMachine.AddState(clip, System.Drawing.Point.Empty);
+            hkState run = stateMachine.AddState(null, System.Drawing.Point.Empty);
+            hkState jump = stateMachine.AddState(null, System.Drawing.Point.Empty);
+            run.Name = "Run";
+            jump.Name = "Jump";
+
+            Drive(() => new hkCreateTransitionFromStateCommand(walk, stateMachine, false, 0).Execute(),
+                form => ChooseAndOk(form, "Jump", "Run"),
+                // Jump comes first in the list: Cancel skips it.
+                form => Click(form, "m_cancelButton"),
+                form => ChooseAndOk(form, "(New Event)"),
+                form =>
+                {
+                    Find<CheckBox>(form, "m_addTrigger").Checked = true;
+                    Find<NumericUpDown>(form, "m_fraction0").Value = 0.25m;
+                    Click(form, "m_okButton");
+                });
+
+            hkTransition transition = stateMachine.Transitions.DerefAll().Single();
+            Assert.Same(walk, transition.StateFrom[0]);
+            Assert.Same(run, transition.StateTo[0]);
+            hkEventTrigger trigger = clip.ClipEventTriggers[0];
+            Assert.Same(transition.Event[0], trigger.Event[0]);
+            Assert.Equal(0.5f, trigger.Time);
+        }
+
+        [Fact]
+        public void AbortInTheEventDialogStopsTheWholeCommand()
+        {
+            hkStateMachine stateMachine = NewBehavior();
+            hkState walk = stateMachine.AddState(null, System.Drawing.Point.Empty);
+            stateMachine.AddState(null, System.Drawing.Point.Empty);
+
+            // A second event dialog, for State1, would fail the test.
+            Drive(() => new hkCreateTransitionFromStateCommand(walk, stateMachine, false, 0).Execute(),
+                form => ChooseAndOk(form, "State ", "State1"),
+                form => Click(form, "m_abortButton"));
+
+            Assert.Equal(0, stateMachine.Transitions.RefCount);
+        }
+
         [Theory]
         [InlineData("AddClip")]
         [InlineData("Rename")]
