@@ -58,6 +58,39 @@ namespace LanroRen.Tests
             return text;
         }
 
+        // Runs the command while a timer chooses, in each dialog it opens in turn, the list entry
+        // starting with the text, and clicks OK.
+        private static void Choose(Action command, params string[] texts)
+        {
+            int next = 0;
+            Form last = null;
+            using (Timer timer = new Timer())
+            {
+                timer.Interval = 50;
+                timer.Tick += delegate
+                {
+                    Form form = Application.OpenForms.OfType<hkDialogForm>().LastOrDefault();
+                    if (form == null || form == last)
+                        return;
+                    last = form;
+                    ListBox list = (ListBox)form.Controls.Find("m_list", true)[0];
+                    list.SelectedIndex = Enumerable.Range(0, list.Items.Count).First(i => list.GetItemText(list.Items[i]).StartsWith(texts[next]));
+                    next++;
+                    ((Button)form.Controls.Find("m_okButton", true)[0]).PerformClick();
+                };
+                timer.Start();
+                command();
+            }
+            Assert.Equal(texts.Length, next);
+        }
+
+        private static hkAnimation AddAnimation(string name)
+        {
+            hkRefFile file = new hkRefFile(Path.Combine("Animations", name + ".hkx"), new hkAnimation());
+            hkDataStore.Animations.ChildFiles.AddRef(file.RefEntryPoint);
+            return (hkAnimation)file.ChildItems[0];
+        }
+
         [Fact]
         public void WrapInsideBlendPutsTheBlendInTheNodesPlace()
         {
@@ -213,6 +246,92 @@ namespace LanroRen.Tests
                 hkDataStore.Config = saved;
                 Directory.Delete(dir, true);
             }
+        }
+
+        [Fact]
+        public void AutoRenameWithChildrenNamesTheClipAfterItsAnimationAndTheStateAfterTheClip()
+        {
+            hkClip clip = Create<hkClip>();
+            clip.AssignAnimation(AddAnimation("Run"));
+            hkState state = m_root.AddState(clip, Point.Empty);
+
+            AnswerMessageBox(() => new hkAutoRenameNodeCommand(state).Execute(), "Yes");
+
+            Assert.Equal(new[] { "Run", "Run" }, new[] { clip.Name, state.Name });
+        }
+
+        [Fact]
+        public void MakeUniqueGivesTheParentACopyOfTheSharedNode()
+        {
+            hkClip clip = Create<hkClip>();
+            clip.AssignAnimation(AddAnimation("Run"));
+            hkBlend[] blends = { Create<hkBlend>(), Create<hkBlend>() };
+            Array.ForEach(blends, blend => blend.AddNodeToBlend(clip));
+
+            new hkMakeUniqueCommand(clip, blends[1]).Execute();
+
+            hkClip copy = (hkClip)blends[1].Generators[0];
+            Assert.NotSame(clip, copy);
+            Assert.Equal(new[] { "Clip1", "Run" }, new[] { copy.Name, copy.Animation[0].Name });
+            Assert.Equal(1, clip.ParentNodes.RefCount);
+        }
+
+        [Fact]
+        public void AddClipsToBlendAddsTheGivenClips()
+        {
+            hkBlend blend = Create<hkBlend>();
+            hkClip[] clips = { Create<hkClip>(), Create<hkClip>() };
+
+            new hkAddClipsToBlendCommand(blend, clips).Execute();
+
+            Assert.Equal(clips, blend.Generators.DerefAll());
+        }
+
+        [Fact]
+        public void AddClipToStateMakesAClipOfTheChosenAnimation()
+        {
+            AddAnimation("Walk");
+            AddAnimation("Run");
+            hkState state = m_root.AddState(null, Point.Empty);
+
+            Choose(() => new hkAddClipToStateCommand(state).Execute(), "Run");
+
+            Assert.Equal("Run", ((hkClip)state.Child).Animation[0].Name);
+        }
+
+        [Fact]
+        public void AddStateWithBehaviorReferenceReferencesTheChosenBehavior()
+        {
+            hkRefFile other = new hkRefFile(Path.Combine(Path.GetTempPath(), "Jump.hkb"), new hkFileBaseNode());
+            hkDataStore.Behaviors.ChildFiles.AddRef(other.RefEntryPoint);
+
+            Choose(() => new hkAddStateWithBehaviorFileReferenceCommand(m_root).Execute(), "Jump.hkb");
+
+            hkBehaviorFileReference reference = (hkBehaviorFileReference)m_root.States[0].Child;
+            Assert.Same(other, reference.BehaviorFile[0]);
+        }
+
+        [Fact]
+        public void AddStateWithModifierGeneratorJoinsTheChosenGeneratorAndModifier()
+        {
+            hkClip clip = Create<hkClip>();
+
+            Choose(() => new hkAddStateWithModifierGeneratorCommand(m_root).Execute(), "Clip", "(New");
+
+            hkModifierGenerator generator = (hkModifierGenerator)m_root.States[0].Child;
+            Assert.Same(clip, generator.ChildNode[0]);
+            Assert.IsType<hkCustomModifier>(generator.ChildModifier[0]);
+        }
+
+        [Fact]
+        public void AssignChildToModifierGeneratorTakesTheChosenGenerator()
+        {
+            hkModifierGenerator generator = Create<hkModifierGenerator>();
+            hkBlend blend = Create<hkBlend>();
+
+            Choose(() => new hkAssignChildToModifierGeneratorCommand(generator).Execute(), "Blend");
+
+            Assert.Same(blend, generator.ChildNode[0]);
         }
     }
 }
