@@ -5,8 +5,9 @@ namespace LanroRen
 {
     /// <summary>
     /// The main window of the tool: a menu bar with one menu per hkToolStripMenuFactory.hkMenuType,
-    /// and a log pane at the bottom showing hkDataStore.Log. It receives the message pump's
-    /// messages; Exit closes it, and with it the program.
+    /// filled by the factory each time it opens, and a log pane at the bottom showing
+    /// hkDataStore.Log. It receives the message pump's messages; Exit closes it, and with it the
+    /// program.
     /// </summary>
     public class hkMainForm : Form
     {
@@ -21,10 +22,14 @@ namespace LanroRen
 
             m_menuStrip = new MenuStrip();
             m_menuStrip.Name = "m_menuStrip";
-            foreach (string type in new string[] { "File", "Edit", "Modify", "Layout", "Tools", "Network", "Help" })
+            foreach (hkToolStripMenuFactory.hkMenuType type in Enum.GetValues(typeof(hkToolStripMenuFactory.hkMenuType)))
             {
-                ToolStripMenuItem menu = new ToolStripMenuItem(type);
-                menu.Name = type;
+                ToolStripMenuItem menu = new ToolStripMenuItem(type.ToString());
+                menu.Name = type.ToString();
+                menu.Tag = type;
+                // A placeholder item until the menu is first opened, so that it opens.
+                menu.DropDownItems.Add(string.Empty);
+                menu.DropDownOpening += OnMenuOpening;
                 m_menuStrip.Items.Add(menu);
             }
             MainMenuStrip = m_menuStrip;
@@ -49,6 +54,16 @@ namespace LanroRen
                 hkMessagePump.RemoveReceiver(OnMessagePumpMessage);
             }
             base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Fills a menu with the commands the factory gives for it now; a click runs one through
+        /// hkMenuFactoryUtils.OnMenuItemClicked.
+        /// </summary>
+        private void OnMenuOpening(object sender, EventArgs e)
+        {
+            ToolStripMenuItem menu = (ToolStripMenuItem)sender;
+            hkToolStripMenuFactory.PopulateDropdownItemsFromType(menu, (hkToolStripMenuFactory.hkMenuType)menu.Tag);
         }
 
         /// <summary>

@@ -28,6 +28,7 @@ namespace LanroRen
         private readonly hkRefEntryPoint m_entryPoint;
         private readonly List<PendingRef> m_pendingRefs = new List<PendingRef>();
         private int m_nextId;
+        private readonly hkSourceControlData m_sourceControlData = new hkSourceControlData();
 
         public hkRefFile(string longFilename)
         {
@@ -68,6 +69,14 @@ namespace LanroRen
         }
 
         public bool Dirty { get; set; }
+
+        /// <summary>
+        /// What the source-control system knows of the file.
+        /// </summary>
+        public hkSourceControlData SourceControlData
+        {
+            get { return m_sourceControlData; }
+        }
 
         /// <summary>
         /// Names the root item after the file.
