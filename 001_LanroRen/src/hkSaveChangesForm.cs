@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -9,51 +8,20 @@ namespace LanroRen
     /// The save prompt: lists the project's changed files, all checked. OK saves the checked ones;
     /// Cancel saves none and tells the caller to stop.
     /// </summary>
-    public class hkSaveChangesForm : Form
+    public class hkSaveChangesForm : hkDialogForm
     {
         private CheckedListBox m_fileList;
 
-        public hkSaveChangesForm(List<hkRefFile> files)
+        public hkSaveChangesForm(List<hkRefFile> files) : base("Save Changes")
         {
-            Text = "Save Changes";
-            Size = new Size(520, 320);
-            StartPosition = FormStartPosition.CenterParent;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
-
-            Label label = new Label();
-            label.Text = "Save changes to these files?";
-            label.Dock = DockStyle.Top;
-            m_fileList = new CheckedListBox();
-            m_fileList.Name = "m_fileList";
-            m_fileList.Dock = DockStyle.Fill;
+            AddLabel("m_label", "Save changes to these files?");
+            m_fileList = AddControl("m_fileList", new CheckedListBox());
             m_fileList.CheckOnClick = true;
             foreach (hkRefFile file in files)
             {
                 m_fileList.Items.Add(file.LongFilename, true);
             }
-
-            Button okButton = new Button();
-            okButton.Name = "m_okButton";
-            okButton.Text = "OK";
-            okButton.DialogResult = DialogResult.OK;
-            Button cancelButton = new Button();
-            cancelButton.Name = "m_cancelButton";
-            cancelButton.Text = "Cancel";
-            cancelButton.DialogResult = DialogResult.Cancel;
-            FlowLayoutPanel buttons = new FlowLayoutPanel();
-            buttons.Dock = DockStyle.Bottom;
-            buttons.FlowDirection = FlowDirection.RightToLeft;
-            buttons.Height = 34;
-            buttons.Controls.Add(cancelButton);
-            buttons.Controls.Add(okButton);
-
-            Controls.Add(m_fileList);
-            Controls.Add(label);
-            Controls.Add(buttons);
-            AcceptButton = okButton;
-            CancelButton = cancelButton;
+            AddOkCancel();
         }
 
         public static bool AreAnyFilesDirty()
