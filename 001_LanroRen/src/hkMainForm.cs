@@ -1,18 +1,27 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace LanroRen
 {
     /// <summary>
     /// The main window of the tool: a menu bar with one menu per hkToolStripMenuFactory.hkMenuType,
-    /// filled by the factory each time it opens, and a log pane at the bottom showing
-    /// hkDataStore.Log. It receives the message pump's messages; Exit closes it, and with it the
-    /// program.
+    /// filled by the factory each time it opens, a tool strip (Save All, Undo, Redo), the project
+    /// tree beside the graph view, and a log pane at the bottom showing hkDataStore.Log. It
+    /// receives the message pump's messages: Exit closes it, and with it the program;
+    /// ShowScratchPad and ShowFindForm open the properties and find windows, FindAllItems and
+    /// FindNextItem search in the find window; the selection and the messages of changes bring
+    /// the tree, the graph and the properties up to date.
     /// </summary>
     public class hkMainForm : Form
     {
         private MenuStrip m_menuStrip;
         private ListBox m_logPane;
+        private ToolStrip m_toolStrip;
+        private hkAssetTreeView m_treeView;
+        private hkGraphView m_graphView;
+        private hkPropertiesForm m_propertiesForm;
+        private hkFindForm m_findForm;
 
         public hkMainForm()
         {
@@ -42,6 +51,42 @@ namespace LanroRen
             m_logPane.IntegralHeight = false;
             m_logPane.Items.AddRange(hkDataStore.Log.Entries);
             Controls.Add(m_logPane);
+
+            // The tool strip's art is missing: blank images stand in for it.
+            m_toolStrip = new ToolStrip();
+            m_toolStrip.Name = "m_toolStrip";
+            m_toolStrip.Items.Add(new hkCommandToolStripButton(new hkSaveAllCommand(), new Bitmap(16, 16), "Save All", null));
+            hkCommandToolStripSplitButton undo = new hkCommandToolStripSplitButton(new hkUndoNTimesCommand("Undo", 1), new Bitmap(16, 16), "Undo", null);
+            undo.DropDownItems.Add(string.Empty);
+            undo.DropDownOpening += delegate
+            {
+                undo.DropDownItems.Clear();
+                undo.DropDownItems.AddRange(hkMenuFactoryUtils.BuildMenuItemsFromObjects(hkMenuFactoryUtils.BuildUndoCommands()));
+            };
+            m_toolStrip.Items.Add(undo);
+            hkCommandDynamicToolStripSplitButton redo = new hkCommandDynamicToolStripSplitButton(new Bitmap(16, 16), "Redo", hkMenuFactoryUtils.BuildRedoCommands);
+            redo.Name = "Redo";
+            redo.Text = "Redo";
+            redo.DropDownItems.Add(string.Empty);
+            m_toolStrip.Items.Add(redo);
+            Controls.Add(m_toolStrip);
+
+            SplitContainer split = new SplitContainer();
+            split.Dock = DockStyle.Fill;
+            split.SplitterDistance = 260;
+            m_treeView = new hkAssetTreeView();
+            m_treeView.Dock = DockStyle.Fill;
+            split.Panel1.Controls.Add(m_treeView);
+            m_graphView = new hkGraphView();
+            m_graphView.Dock = DockStyle.Fill;
+            split.Panel2.Controls.Add(m_graphView);
+            Controls.Add(split);
+            // Docked in reverse order: the log, the menus, the tool strip, then the rest filled.
+            m_toolStrip.BringToFront();
+            split.BringToFront();
+            m_treeView.Rebuild();
+            m_graphView.ShowSelection();
+
             hkDataStore.Log.EntryAdded += OnLogEntryAdded;
             hkMessagePump.AddReceiver(OnMessagePumpMessage);
         }
@@ -81,11 +126,64 @@ namespace LanroRen
 
         private object OnMessagePumpMessage(object sender, string message, object parm1, object parm2, object parm3)
         {
-            if (message == "Exit")
+            switch (message)
             {
-                Close();
+                case "Exit":
+                    Close();
+                    break;
+                case "ShowScratchPad":
+                    m_propertiesForm = ShowToolWindow(m_propertiesForm);
+                    m_propertiesForm.ShowSelection();
+                    break;
+                case "ShowFindForm":
+                    m_findForm = ShowToolWindow(m_findForm);
+                    break;
+                case "FindAllItems":
+                    m_findForm.FindAll();
+                    break;
+                case "FindNextItem":
+                    m_findForm.FindNext();
+                    break;
+                case "SelectionChange":
+                    m_treeView.ShowSelection();
+                    m_graphView.ShowSelection();
+                    if (m_propertiesForm != null && !m_propertiesForm.IsDisposed)
+                    {
+                        m_propertiesForm.ShowSelection();
+                    }
+                    break;
+                case "ProjectChange":
+                case "ObjectsAdded":
+                case "ObjectsDeleted":
+                case "DataChanged":
+                case "SimplePropertyChangedOnNode":
+                case "SimplePropertyChangedOnNodeCollection":
+                case "RebuildAssetViewer":
+                case "RebuildAssetsTab":
+                case "RefreshSourceControl":
+                case "CurrentCharacterChange":
+                case "RefreshCharacterEditor":
+                case "RefreshTerrain":
+                    m_treeView.Rebuild();
+                    m_graphView.ShowSelection();
+                    break;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Shows the tool window, made anew (owned by this window) when there is none open.
+        /// </summary>
+        private T ShowToolWindow<T>(T form) where T : Form, new()
+        {
+            if (form == null || form.IsDisposed)
+            {
+                form = new T();
+                form.Owner = this;
+            }
+            form.Show();
+            form.Activate();
+            return form;
         }
 
         public MenuStrip MenuStrip

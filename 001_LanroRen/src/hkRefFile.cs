@@ -430,7 +430,7 @@ namespace LanroRen
             }
         }
 
-        private static IEnumerable<PropertyInfo> PersistedProperties(Type type)
+        internal static IEnumerable<PropertyInfo> PersistedProperties(Type type)
         {
             return type.GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(property =>
                 property.CanRead && property.GetSetMethod() != null && property.GetIndexParameters().Length == 0 &&

@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace LanroRen.Tests
+{
+    /// <summary>
+    /// The main window's jobs: tree and graph menus, drag and drop, tool strip, properties and find.
+    /// </summary>
+    [Collection("WinForms")]
+    public class WindowTests : IDisposable
+    {
+        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "WindowTests" + Guid.NewGuid().ToString("N"));
+        private readonly hkDataStoreConfig m_savedConfig = hkDataStore.Config;
+        private readonly hkRefFile m_file;
+        private readonly hkStateMachine m_root;
+        private readonly hkMainForm m_form;
+
+        public WindowTests()
+        {
+            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(m_dir, "user.xml"), Path.Combine(m_dir, "machine.xml"));
+            Directory.CreateDirectory(Path.Combine(m_dir, "P", "Animations"));
+            File.WriteAllText(Path.Combine(m_dir, "P", "Animations", "Run.hkx"), "");
+            File.WriteAllText(Path.Combine(m_dir, "P", "Animations", "Walk.hkx"), "");
+            hkDataStore.NewProjectPath = Path.Combine(m_dir, "P", "P.hkp");
+            hkDataStore.LoadProject("", true);
+            m_file = hkDataStore.CreateBehaviorFile(false);
+            m_root = (hkStateMachine)m_file.EnumItems(typeof(hkStateMachine))[0];
+            hkUndoSystem.Flush();
+            m_form = new hkMainForm();
+            m_form.Show();
+        }
+
+        public void Dispose()
+        {
+            m_form.Dispose();
+            hkDataStore.CloseProject();
+            hkDataStore.Config = m_savedConfig;
+            Directory.Delete(m_dir, true);
+        }
+
+        private T Find<T>(string name) where T : Control
+        {
+            return (T)m_form.Controls.Find(name, true)[0];
+        }
+
+        // Calls a control's protected event method, as WinForms does for a mouse or drag event.
+        private static void Raise(Control control, string method, EventArgs e)
+        {
+            control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
+        }
+
+        private static void Click(ToolStripItemCollection items, params string[] path)
+        {
+            ToolStripMenuItem item = items.OfType<ToolStripMenuItem>().First(i => i.Text == path[0]);
+            if (path.Length > 1)
+                Click(item.DropDownItems, path.Skip(1).ToArray());
+            else
+                item.PerformClick();
+        }
+
+        private static IEnumerable<TreeNode> TreeNodes(TreeNodeCollection nodes)
+        {
+            return nodes.Cast<TreeNode>().SelectMany(node => new[] { node }.Concat(TreeNodes(node.Nodes)));
+        }
+
+        [Fact]
+        public void TreeContextMenuBuildsAndRunsACommand()
+        {
+            hkAssetTreeView tree = Find<hkAssetTreeView>("treeViewAssets");
+            TreeNode states = TreeNodes(tree.Nodes).Single(node => node.Text == "States");
+
+            Raise(tree, "OnNodeMouseClick", new TreeNodeMouseClickEventArgs(states, MouseButtons.Right, 1, 5, 5));
+            Click(tree.ShownMenu.Items, "Empty State");
+
+            Assert.Equal(1, m_root.States.RefCount);
+            Assert.Equal("Add Empty State", hkUndoSystem.UndoStack.Peek().Comment);
+            Assert.Same(m_root.States[0], tree.SelectedNode.Tag);
+        }
+
+        [Fact]
+        public void GraphBackgroundMenuAddsANodeWhereItWasClicked()
+        {
+            hkDataStore.Selection.SelectFromScratch(m_file.ChildItems[0]);
+            hkGraphView graph = Find<hkGraphView>("m_graphView");
+            Raise(graph, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 200, 150, 0));
+
+            using (Timer timer = new Timer())
+            {
+                timer.Interval = 50;
+                timer.Tick += delegate
+                {
+                    hkDialogForm dialog = Application.OpenForms.OfType<hkDialogForm>().FirstOrDefault();
+                    if (dialog == null)
+                        return;
+                    timer.Stop();
+                    ((ListBox)dialog.Controls.Find("m_list", true)[0]).SelectedIndex = 0;
+                    ((Button)dialog.Controls.Find("m_okButton", true)[0]).PerformClick();
+                };
+                timer.Start();
+                Click(graph.ShownMenu.Items, "Add Blend...");
+            }
+
+            hkBlend blend = (hkBlend)m_file.EnumItems(typeof(hkBlend))[0];
+            Assert.Equal(new PointF(200, 150), new PointF(blend.X, blend.Y));
+            Assert.Equal("Run", blend.Generators[0].Name);
+        }
+
+        [Fact]
+        public void DropOfAnAnimationOnABlendAddsAClip()
+        {
+            hkBlend blend = (hkBlend)hkDataStore.CreateObject(typeof(hkBlend), m_file, 50);
+            blend.X = 40;
+            blend.Y = 60;
+            hkDataStore.Selection.SelectFromScratch(blend);
+            hkAnimation walk = hkDataStore.Animations.ChildFiles.DerefAll().Select(file => (hkAnimation)file.ChildItems[0]).Single(a => a.Name == "Walk");
+            hkGraphView graph = Find<hkGraphView>("m_graphView");
+            Point at = graph.PointToScreen(new Point(50, 70));
+            DragEventArgs e = new DragEventArgs(new DataObject(new hkDragAndDropCommandBroker(new hkAddAnimationToReceiverCommand(walk))), 0, at.X, at.Y, DragDropEffects.Copy, DragDropEffects.None);
+
+            Raise(graph, "OnDragOver", e);
+            Assert.Equal(DragDropEffects.Copy, e.Effect);
+            Raise(graph, "OnDragDrop", e);
+
+            Assert.Same(walk, ((hkClip)blend.Generators[0]).Animation[0]);
+        }
+
+        [Fact]
+        public void UndoAndRedoFromTheToolStrip()
+        {
+            hkUndoSystem.BeginGroup("Add State");
+            m_root.AddState(null, Point.Empty);
+            hkUndoSystem.EndGroup("Add State");
+            ToolStrip strip = Find<ToolStrip>("m_toolStrip");
+
+            ((ToolStripSplitButton)strip.Items["Undo"]).PerformButtonClick();
+            Assert.Equal(0, m_root.States.RefCount);
+            ((ToolStripSplitButton)strip.Items["Redo"]).PerformButtonClick();
+            Assert.Equal(1, m_root.States.RefCount);
+        }
+
+        [Theory]
+        [InlineData(1)]
+        [InlineData(2)]
+        public void PropertyEditThroughThePropertiesWindowLandsAndUndoes(int count)
+        {
+            hkState[] states = Enumerable.Range(0, count).Select(i => m_root.AddState(null, Point.Empty)).ToArray();
+            hkDataStore.Selection.SelectFromScratch(states.ToList<hkBaseNode>(), null);
+            hkMessagePump.Send(null, "ShowScratchPad");
+            PropertyGrid grid = (PropertyGrid)m_form.OwnedForms.OfType<hkPropertiesForm>().Single().Controls["m_grid"];
+
+            TypeDescriptor.GetProperties(grid.SelectedObject)["X"].SetValue(grid.SelectedObject, 75f);
+            Assert.All(states, state => Assert.Equal(75f, state.X));
+            Assert.Equal("Set X", hkUndoSystem.UndoStack.Peek().Comment);
+
+            hkDataStore.DoUndo(1);
+            Assert.All(states, state => Assert.Equal(0f, state.X));
+            Assert.Equal(0f, TypeDescriptor.GetProperties(grid.SelectedObject)["X"].GetValue(grid.SelectedObject));
+        }
+
+        [Fact]
+        public void FindNextSelectsTheNextMatchAndAnEmptySearchFindsNothing()
+        {
+            hkState[] states = new[] { "Stride Left", "Idle", "stride right" }.Select(name =>
+            {
+                hkState state = m_root.AddState(null, Point.Empty);
+                state.Name = name;
+                return state;
+            }).ToArray();
+            new hkFindCommand().Execute();
+            hkFindForm find = m_form.OwnedForms.OfType<hkFindForm>().Single();
+            Button next = (Button)find.Controls["m_findNextButton"];
+
+            find.Controls["m_text"].Text = "STRIDE";
+            next.PerformClick();
+            Assert.Same(states[0], hkDataStore.Selections[0]);
+            next.PerformClick();
+            Assert.Same(states[2], hkDataStore.Selections[0]);
+            next.PerformClick();
+            Assert.Same(states[0], hkDataStore.Selections[0]);
+
+            find.Controls["m_text"].Text = "";
+            next.PerformClick();
+            Assert.Same(states[0], hkDataStore.Selections[0]);
+            Assert.Equal("Nothing found for \"\"", hkDataStore.Log.Entries.Last());
+        }
+    }
+}
