@@ -230,7 +230,6 @@ namespace Havok.Graphics
         {
             HandednessModeRight,
             HandednessModeLeft,
-            eLeftHanded = HandednessModeLeft
         }
 
         hkgVector3CLR m_from, m_to, m_up;
@@ -261,6 +260,8 @@ namespace Havok.Graphics
         public hkgVector3CLR getFrom() { return m_from; }
         public hkgVector3CLR getTo() { return m_to; }
         public hkgVector3CLR getUp() { return m_up; }
+        public void getFrom(ref hkgVector3CLR v) { v = m_from; }
+        public void getTo(ref hkgVector3CLR v) { v = m_to; }
         public void setFrom(hkgVector3CLR v) { m_from = v; }
         public void setTo(hkgVector3CLR v) { m_to = v; }
         public void setUp(hkgVector3CLR v) { m_up = v; }

@@ -238,9 +238,17 @@ namespace LanroRen
             RefreshFolder(s_behaviors);
         }
 
+        public delegate void ScriptsChangedHandler();
+
+        /// <summary>
+        /// Raised when the scripts folder has been read again.
+        /// </summary>
+        public static event ScriptsChangedHandler ScriptsChanged = delegate { };
+
         public static void RefreshAllScripts()
         {
             RefreshFolder(s_scripts);
+            ScriptsChanged();
         }
 
         public static void RefreshAllCharacterAssets(hkRefDirectory folder)

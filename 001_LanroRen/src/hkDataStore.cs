@@ -19,7 +19,7 @@ namespace LanroRen
             get { return m_config ?? (Config = new hkDataStoreConfig()); }
             internal set
             {
-                // Keys read by the menus and commands without registering them.
+                // Keys read by the menus, commands and debugger options without registering them.
                 value.SetAttributes("General.UserGuideLanguage", new Attribute[] {
                     new hkExposeToUserAttrib("User Guide Language"),
                     new hkDescriptionAttrib("The language of the user guide opened from a context menu."),
@@ -28,6 +28,10 @@ namespace LanroRen
                 value.SetAttributes("VersionControl.EnableVersionControl", new Attribute[] {
                     new hkExposeToUserAttrib("Enable Version Control"),
                     new hkDescriptionAttrib("Adds the source control commands to the context menus of files and folders."),
+                    new hkDefaultAttrib(false) });
+                value.SetAttributes("General.ReverseZoomDirection", new Attribute[] {
+                    new hkExposeToUserAttrib("Reverse Zoom Direction"),
+                    new hkDescriptionAttrib("Reverses the direction in which the mouse wheel zooms the viewport camera."),
                     new hkDefaultAttrib(false) });
                 m_config = value;
             }
@@ -39,6 +43,18 @@ namespace LanroRen
         public static hkLog Log
         {
             get { return System.Threading.LazyInitializer.EnsureInitialized(ref m_log); }
+        }
+
+        /// <summary>
+        /// Sets up and ends the engine's per-thread state for a thread that uses the data store
+        /// besides the main one. Only the engine has such state: here there is nothing to do.
+        /// </summary>
+        public static void InitThreadForBaseSystem(string threadName)
+        {
+        }
+
+        public static void QuitThreadForBaseSystem()
+        {
         }
 
         /// <summary>

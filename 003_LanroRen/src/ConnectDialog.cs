@@ -111,7 +111,7 @@ namespace LanroRen
         {
             // This acts only for remote sessions that are connected and not recording a movie.
             // serverExited is true only when the vdb client itself is remote.
-            if( m_vdbFrontEnd.GetConnectionType() == hkVdbConnectionHandler.ConnectionType.REMOTE ||
+            if( m_vdbFrontEnd.GetConnectionType() == hkVdbConnectionHandler.ConnectionType.REMOTE_CONNECTION ||
                 m_vdbClient.connectionType == Havok.hbtVdbClient.ConnectionType.REMOTE )
             {
                 if( connectionState == ConnectionState.CONNECTED && !m_vdbClient.isRecordingMovie )
@@ -130,7 +130,7 @@ namespace LanroRen
 
         private void OnVdbConnect(Havok.hbtVdbClient sender)
         {
-            if( m_vdbFrontEnd.GetConnectionType() == hkVdbConnectionHandler.ConnectionType.REMOTE )
+            if( m_vdbFrontEnd.GetConnectionType() == hkVdbConnectionHandler.ConnectionType.REMOTE_CONNECTION )
             {
                 if( connectionState == ConnectionState.DISCONNECTED )
                 {
@@ -206,7 +206,7 @@ namespace LanroRen
         public void OnCharacterModified(ulong characterId)
         {
             // Ids are recorded only in remote mode, and duplicates are kept.
-            if (m_vdbFrontEnd.GetConnectionType() == hkVdbConnectionHandler.ConnectionType.REMOTE)
+            if (m_vdbFrontEnd.GetConnectionType() == hkVdbConnectionHandler.ConnectionType.REMOTE_CONNECTION)
             {
                 ModifiedCharacters.Add( characterId );
             }
@@ -388,7 +388,7 @@ namespace LanroRen
         {
             PopulateComboFromHistory();
 
-            if( m_vdbFrontEnd.GetConnectionType() == hkVdbConnectionHandler.ConnectionType.REMOTE )
+            if( m_vdbFrontEnd.GetConnectionType() == hkVdbConnectionHandler.ConnectionType.REMOTE_CONNECTION )
             {
                 hookUpCallbacks();
                 // PAUSED counts as connected, as in vdbClientRemotelyConnected. The grid is filled
@@ -636,7 +636,7 @@ namespace LanroRen
 
         private bool vdbClientRemotelyConnected()
         {
-            if (m_vdbFrontEnd.GetConnectionType() == hkVdbConnectionHandler.ConnectionType.REMOTE && 
+            if (m_vdbFrontEnd.GetConnectionType() == hkVdbConnectionHandler.ConnectionType.REMOTE_CONNECTION && 
                 m_vdbClient.connectionStatus == Havok.hbtVdbClient.ConnectionStatus.PAUSED)
             {
                 return true;

@@ -229,7 +229,7 @@ namespace LanroRen
             viewVectorToSide.normalize();
 
             // Compensate for handedness
-            if(getHandednessMode() == hkgCameraCLR.HandednessMode.eLeftHanded)
+            if(getHandednessMode() == hkgCameraCLR.HandednessMode.HandednessModeLeft)
             {
                 // Negating yaw keeps a drag in the same screen direction turning the view the same
                 // way in both handedness modes.

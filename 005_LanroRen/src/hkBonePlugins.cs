@@ -68,4 +68,34 @@ namespace LanroRen
             : base(typeof(hkSelectBonesHelper).GetProperty("DisplayBoneNames"))
         { }
     }
+
+    /// <summary>
+    /// Same pattern as the root bone option, bound to DisplayBoneReferenceFrames.
+    /// </summary>
+    public class hkVdbDisplayBoneReferenceFramesPlugin : hkVdbBonePluginBase
+    {
+        public static string StaticTitle
+        {
+            get { return "Show Bone Reference Frames"; }
+        }
+
+        public static string StaticName
+        {
+            get { return "Managed Show Bone Reference Frames"; }
+        }
+
+        public override string Title
+        {
+            get { return StaticTitle; }
+        }
+
+        public override string Name
+        {
+            get { return StaticName; }
+        }
+
+        public hkVdbDisplayBoneReferenceFramesPlugin()
+            : base(typeof(hkSelectBonesHelper).GetProperty("DisplayBoneReferenceFrames"))
+        { }
+    }
 }

@@ -104,12 +104,11 @@ namespace LanroRen
         }
 
         /// <summary>
-        /// Uses the current CharacterID rather than the argument. The setter calls this before
-        /// storing the new ID, so the baseline comes from the previously tracked character.
+        /// The baseline is the tracked bone of the given character.
         /// </summary>
         protected override void ResetTrackingOffset(ulong relativeCharacterId)
         {
-            hkgMatrix4CLR boneTransformWorld = m_behaviorClient.getBoneTransformWorld(CharacterID, BoneIndex);
+            hkgMatrix4CLR boneTransformWorld = m_behaviorClient.getBoneTransformWorld(relativeCharacterId, BoneIndex);
             m_lastTargetPosition = boneTransformWorld.getTranslation();
         }
     }

@@ -33,22 +33,22 @@ namespace LanroRen
                 }
 
                 //Either find the three vector camera varaibles
-                if (  client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.CAMERA_X_FROM )) != -1
-                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_TO)) != -1
-                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_UP)) != -1)
+                if (  client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.HBT_INPUT_VECTOR_CAMERA_FROM )) != -1
+                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_VECTOR_CAMERA_TO)) != -1
+                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_VECTOR_CAMERA_UP)) != -1)
                 {
                     return true;
                 }
                 //OR the xyz floats
-                else if (client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.CAMERA_X_FROM_X )) != -1
-                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.CAMERA_X_FROM_Y )) != -1
-                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.CAMERA_X_FROM_Z )) != -1
-                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.CAMERA_X_TO_X )) != -1
-                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.CAMERA_X_TO_Y )) != -1
-                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.CAMERA_X_TO_Z )) != -1
-                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.CAMERA_X_UP_X )) != -1
-                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.CAMERA_X_UP_Y )) != -1
-                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.CAMERA_X_UP_Z )) != -1)
+                else if (client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.HBT_INPUT_FLOAT_CAMERA_FROM_X )) != -1
+                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.HBT_INPUT_FLOAT_CAMERA_FROM_Y )) != -1
+                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.HBT_INPUT_FLOAT_CAMERA_FROM_Z )) != -1
+                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.HBT_INPUT_FLOAT_CAMERA_TO_X )) != -1
+                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.HBT_INPUT_FLOAT_CAMERA_TO_Y )) != -1
+                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.HBT_INPUT_FLOAT_CAMERA_TO_Z )) != -1
+                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.HBT_INPUT_FLOAT_CAMERA_UP_X )) != -1
+                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.HBT_INPUT_FLOAT_CAMERA_UP_Y )) != -1
+                    && client.getVariableIdFromName(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString( CameraVariables.HBT_INPUT_FLOAT_CAMERA_UP_Z )) != -1)
                 {
                     return true;
                 }
@@ -83,19 +83,19 @@ namespace LanroRen
             getUp( ref up );
 
             //Then override this focal point from the input properties
-            client.getVariableValue( m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_FROM), ref from);
-            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_TO), ref to);
-            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_UP), ref up);
+            client.getVariableValue( m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_VECTOR_CAMERA_FROM), ref from);
+            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_VECTOR_CAMERA_TO), ref to);
+            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_VECTOR_CAMERA_UP), ref up);
 
-            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_FROM_X), ref from.X);
-            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_FROM_Y), ref from.Y);
-            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_FROM_Z), ref from.Z);
-            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_TO_X), ref to.X);
-            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_TO_Y), ref to.Y);
-            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_TO_Z), ref to.Z);
-            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_UP_X), ref up.X);
-            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_UP_Y), ref up.Y);
-            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.CAMERA_X_UP_Z), ref up.Z);
+            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_FLOAT_CAMERA_FROM_X), ref from.X);
+            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_FLOAT_CAMERA_FROM_Y), ref from.Y);
+            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_FLOAT_CAMERA_FROM_Z), ref from.Z);
+            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_FLOAT_CAMERA_TO_X), ref to.X);
+            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_FLOAT_CAMERA_TO_Y), ref to.Y);
+            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_FLOAT_CAMERA_TO_Z), ref to.Z);
+            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_FLOAT_CAMERA_UP_X), ref up.X);
+            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_FLOAT_CAMERA_UP_Y), ref up.Y);
+            client.getVariableValue(m_vdbFrontEnd.SelectedCharacterId, GetCameraVariableString(CameraVariables.HBT_INPUT_FLOAT_CAMERA_UP_Z), ref up.Z);
 
             setFrom(from);
             setTo(to);

@@ -300,15 +300,15 @@ namespace LanroRen
             //Align the grid so that the character is not oriented in 3 dimensions
             if (System.Math.Abs(upAxis[0]) == 1)  
             {
-                m_vdbFrontEnd.Grid.Orientation = hkGrid.GridOrientation.ORIENTATION_ZY;
+                m_vdbFrontEnd.Grid.Orientation = hkGrid.GridOrientation.YZ;
             }
             else if (System.Math.Abs(upAxis[1]) == 1)
             {
-                m_vdbFrontEnd.Grid.Orientation = hkGrid.GridOrientation.ORIENTATION_ZX;
+                m_vdbFrontEnd.Grid.Orientation = hkGrid.GridOrientation.XZ;
             }
             else if (System.Math.Abs(upAxis[2]) == 1)
             {
-                m_vdbFrontEnd.Grid.Orientation = hkGrid.GridOrientation.ORIENTATION_XY; 
+                m_vdbFrontEnd.Grid.Orientation = hkGrid.GridOrientation.XY; 
             }
             
         }

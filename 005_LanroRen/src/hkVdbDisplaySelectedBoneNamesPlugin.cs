@@ -1,6 +1,5 @@
 using Havok;
 using CustomControls;
-using HavokScript.Debugger;
 using Utilities;
 
 namespace LanroRen

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Havok;
-using HavokScript.Debugger;
 using Utilities;
-using HavokManaged;
 using CustomControls;
 
 namespace LanroRen

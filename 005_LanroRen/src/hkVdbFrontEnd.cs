@@ -6,10 +6,8 @@ using System.Windows.Forms;
 using System.IO;
 using System.Drawing;
 using VdbLib;
-using LanroRen.ObjectDefinitions.Deformers;
 using CustomControls;
 using Color = System.Drawing.Color;
-using Havok.Internal;
 using Havok.Graphics;
 using Havok;
 
@@ -242,7 +240,7 @@ namespace LanroRen
 			//
 			// Setup the debug display world
 			//
-			m_grid = new hkGrid(hkGrid.GridOrientation.HK_HORIZONTAL_XZ_PLANE,1.0f,10, 5);
+			m_grid = new hkGrid(hkGrid.GridOrientation.XZ,1.0f,10, 5);
 
 
 			//
@@ -627,7 +625,7 @@ namespace LanroRen
 		{
 			// Camera variables go out only for a behavior connection, and not while the script
 			// handler is paused, so a paused script does not receive changed inputs.
-			if ((m_viewport.Camera != null) && (m_connectionHandler.ActiveConnectionType == hkVdbConnectionHandler.ConnectionType.BEHAVIOR) && ( false == m_scriptHandler.IsPaused() ))
+			if ((m_viewport.Camera != null) && (m_connectionHandler.ActiveConnectionType == hkVdbConnectionHandler.ConnectionType.LOCAL_CONNECTION) && ( false == m_scriptHandler.IsPaused() ))
 			{
 				hkgVector3CLR pos = m_viewport.Camera.getFrom();
 				hkgVector3CLR targ = m_viewport.Camera.getTo();
@@ -648,45 +646,45 @@ namespace LanroRen
 					List<hkgVector3CLR> vecVarValues = new List<hkgVector3CLR>();
 
 					// Pair off the scalars
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_DISTANCE_TO_TARGET),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_FLOAT_CAMERA_DISTANCE),
 						distance,
 						varNames, varValues);
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_POSITION_X),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_FLOAT_CAMERA_FROM_X),
 						pos.X,
 						varNames, varValues);
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_POSITION_Y),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_FLOAT_CAMERA_FROM_Y),
 						pos.Y,
 						varNames, varValues);
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_POSITION_Z),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_FLOAT_CAMERA_FROM_Z),
 						pos.Z,
 						varNames, varValues);
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_TARGET_X),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_FLOAT_CAMERA_TO_X),
 						targ.X,
 						varNames, varValues);
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_TARGET_Y),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_FLOAT_CAMERA_TO_Y),
 						targ.Y,
 						varNames, varValues);
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_TARGET_Z),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_FLOAT_CAMERA_TO_Z),
 						targ.Z,
 						varNames, varValues);
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_UP_AXIS_X),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_FLOAT_CAMERA_UP_X),
 						upVec.X,
 						varNames, varValues);
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_UP_AXIS_Y),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_FLOAT_CAMERA_UP_Y),
 						upVec.Y,
 						varNames, varValues);
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_UP_AXIS_Z),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_FLOAT_CAMERA_UP_Z),
 						upVec.Z,
 						varNames, varValues);
 
 					// Pair off the vectors
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_POSITION),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_VECTOR_CAMERA_FROM),
 						pos,
 						vecVarNames, vecVarValues);
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_TARGET),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_VECTOR_CAMERA_TO),
 						targ,
 						vecVarNames, vecVarValues);
-					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.CAMERA_UP_AXIS),
+					AddCameraVariableToArray(hkViewportCamera.GetCameraVariableString(hkViewportCamera.CameraVariables.HBT_OUTPUT_VECTOR_CAMERA_UP),
 						upVec,
 						vecVarNames, vecVarValues);
 

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 using Havok;
-using HavokScript.Debugger;
 using Utilities;
 
 namespace LanroRen

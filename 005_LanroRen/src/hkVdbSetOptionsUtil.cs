@@ -199,11 +199,11 @@ namespace LanroRen
             frontEnd.Grid.NumCellsPerSide = (int)hkDataStore.Config.GetValue("Viewport.GridSubdivisionsPerSide");
 
             // A unit vector from an axis letter has exactly one component of magnitude 1, so only
-            // one branch runs. X up gives XY, Y up gives XZ, Z up gives YZ. If no component
+            // one branch runs. X up gives YZ, Y up gives XZ, Z up gives XY. If no component
             // matches, the grid keeps its previous orientation.
             if (Math.Abs(upAxis[0]) == 1.0f)
             {
-                frontEnd.Grid.Orientation = hkGrid.GridOrientation.XY;
+                frontEnd.Grid.Orientation = hkGrid.GridOrientation.YZ;
             }
             else if (Math.Abs(upAxis[1]) == 1.0f)
             {
@@ -211,7 +211,7 @@ namespace LanroRen
             }
             else if (Math.Abs(upAxis[2]) == 1.0f)
             {
-                frontEnd.Grid.Orientation = hkGrid.GridOrientation.YZ;
+                frontEnd.Grid.Orientation = hkGrid.GridOrientation.XY;
             }
 
             frontEnd.DisplayAxis = (bool)hkDataStore.Config.GetValue("Viewport.DisplayAxisTripod");
@@ -351,6 +351,15 @@ namespace LanroRen
             if( null==viewport || viewport.IsViewportNull ) return;
 
             Havok.Graphics.hkgDisplayContextCLR displayContext = viewport.DisplayContext;
+            string cameraClassName = hkDataStore.Config.GetValue("Camera.TypeName") as string;
+            string cameraOptions   = hkDataStore.Config.GetValue("Camera.Options") as string;
+            // The camera type is switched only when a non-empty type name is stored and the
+            // options string is not null. An empty options string is still accepted. The
+            // switch comes first, so the settings below go to the camera switched to.
+            if( !string.IsNullOrEmpty( cameraClassName ) && null != cameraOptions)
+            {
+                frontEnd.SetCameraWithOptions(cameraClassName, cameraOptions);
+            }
             hkViewportCamera cam = viewport.Camera;
             
             string handednessModeString = (string)hkDataStore.Config.GetValue("Viewport.CoordinateSystem");
@@ -401,15 +410,6 @@ namespace LanroRen
             else
             {
                 to = cam.getTo();
-            }
-
-            string cameraClassName = hkDataStore.Config.GetValue("Camera.TypeName") as string;
-            string cameraOptions   = hkDataStore.Config.GetValue("Camera.Options") as string;
-            // The camera type is switched only when a non-empty type name is stored and the
-            // options string is not null. An empty options string is still accepted.
-            if( !string.IsNullOrEmpty( cameraClassName ) && null != cameraOptions)
-            {
-                frontEnd.SetCameraWithOptions(cameraClassName, cameraOptions);
             }
 
 
