@@ -28,6 +28,7 @@ namespace LanroRen
         private readonly hkRefEntryPoint m_entryPoint;
         private readonly List<PendingRef> m_pendingRefs = new List<PendingRef>();
         private int m_nextId;
+        private readonly hkSourceControlData m_sourceControlData = new hkSourceControlData();
 
         public hkRefFile(string longFilename)
         {
@@ -68,6 +69,14 @@ namespace LanroRen
         }
 
         public bool Dirty { get; set; }
+
+        /// <summary>
+        /// What the source-control system knows of the file.
+        /// </summary>
+        public hkSourceControlData SourceControlData
+        {
+            get { return m_sourceControlData; }
+        }
 
         /// <summary>
         /// Names the root item after the file.
@@ -404,6 +413,20 @@ namespace LanroRen
             foreach (PropertyInfo property in PersistedProperties(source.GetType()))
             {
                 property.SetValue(target, property.GetValue(source, null), null);
+            }
+        }
+
+        /// <summary>
+        /// Makes target refer to what source refers to, list by list.
+        /// </summary>
+        internal static void CopyReferences(hkBaseNode source, hkBaseNode target)
+        {
+            foreach (FieldInfo field in ListFields(source.GetType()).Where(field => typeof(hkRefList).IsAssignableFrom(field.FieldType)))
+            {
+                foreach (hkIRefBase reference in ((hkRefList)field.GetValue(source)).m_refs.ToArray())
+                {
+                    ((hkRefList)field.GetValue(target)).AddRef(reference);
+                }
             }
         }
 
