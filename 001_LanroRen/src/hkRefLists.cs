@@ -14,8 +14,8 @@ namespace LanroRen
 
     /// <summary>
     /// How far hkRefDirectory.EnumerateFiles looks: All is the directory and every directory below it.
-    /// ACTIVE_DIRECTORY_AND_SOURCE_CONTROL adds the files only source control knows of; there is no
-    /// source control here, so it looks as far as All.
+    /// ACTIVE_DIRECTORY_AND_SOURCE_CONTROL adds the files only source control knows of; no file is on
+    /// a server here, so it looks as far as All.
     /// </summary>
     public enum hkRefEnumerateDirection
     {
