@@ -39,6 +39,7 @@ namespace LanroRen
             m_text.Dock = DockStyle.Top;
             Controls.Add(m_text);
             AcceptButton = findNext;
+            ActiveControl = m_text;
         }
 
         private List<hkBaseNode> Find()

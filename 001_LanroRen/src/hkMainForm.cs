@@ -22,6 +22,8 @@ namespace LanroRen
         private hkGraphView m_graphView;
         private hkPropertiesForm m_propertiesForm;
         private hkFindForm m_findForm;
+        // The undo step on top when the views were last built (null for none).
+        private hkUndoSystem.UndoStep m_lastUndoStep;
 
         public hkMainForm()
         {
@@ -73,7 +75,7 @@ namespace LanroRen
 
             SplitContainer split = new SplitContainer();
             split.Dock = DockStyle.Fill;
-            split.SplitterDistance = 260;
+            split.FixedPanel = FixedPanel.Panel1;
             m_treeView = new hkAssetTreeView();
             m_treeView.Dock = DockStyle.Fill;
             split.Panel1.Controls.Add(m_treeView);
@@ -84,11 +86,13 @@ namespace LanroRen
             // Docked in reverse order: the log, the menus, the tool strip, then the rest filled.
             m_toolStrip.BringToFront();
             split.BringToFront();
+            split.SplitterDistance = 260;
             m_treeView.Rebuild();
             m_graphView.ShowSelection();
 
             hkDataStore.Log.EntryAdded += OnLogEntryAdded;
             hkMessagePump.AddReceiver(OnMessagePumpMessage);
+            Application.Idle += OnIdle;
         }
 
         protected override void Dispose(bool disposing)
@@ -97,6 +101,7 @@ namespace LanroRen
             {
                 hkDataStore.Log.EntryAdded -= OnLogEntryAdded;
                 hkMessagePump.RemoveReceiver(OnMessagePumpMessage);
+                Application.Idle -= OnIdle;
             }
             base.Dispose(disposing);
         }
@@ -133,7 +138,6 @@ namespace LanroRen
                     break;
                 case "ShowScratchPad":
                     m_propertiesForm = ShowToolWindow(m_propertiesForm);
-                    m_propertiesForm.ShowSelection();
                     break;
                 case "ShowFindForm":
                     m_findForm = ShowToolWindow(m_findForm);
@@ -147,10 +151,7 @@ namespace LanroRen
                 case "SelectionChange":
                     m_treeView.ShowSelection();
                     m_graphView.ShowSelection();
-                    if (m_propertiesForm != null && !m_propertiesForm.IsDisposed)
-                    {
-                        m_propertiesForm.ShowSelection();
-                    }
+                    ShowPropertiesOfSelection();
                     break;
                 case "ProjectChange":
                 case "ObjectsAdded":
@@ -169,6 +170,30 @@ namespace LanroRen
                     break;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Most commands change the model in an undo group without a message: once another undo
+        /// step is on top, the views are built again.
+        /// </summary>
+        private void OnIdle(object sender, EventArgs e)
+        {
+            hkUndoSystem.UndoStep step = hkUndoSystem.UndoStack.Count == 0 ? null : hkUndoSystem.UndoStack.Peek();
+            if (step != m_lastUndoStep)
+            {
+                m_lastUndoStep = step;
+                m_treeView.Rebuild();
+                m_graphView.ShowSelection();
+                ShowPropertiesOfSelection();
+            }
+        }
+
+        private void ShowPropertiesOfSelection()
+        {
+            if (m_propertiesForm != null && !m_propertiesForm.IsDisposed)
+            {
+                m_propertiesForm.ShowSelection();
+            }
         }
 
         /// <summary>
