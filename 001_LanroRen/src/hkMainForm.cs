@@ -10,8 +10,9 @@ namespace LanroRen
     /// tree beside the graph view, and a log pane at the bottom showing hkDataStore.Log. It
     /// receives the message pump's messages: Exit closes it, and with it the program;
     /// ShowScratchPad and ShowFindForm open the properties and find windows, FindAllItems and
-    /// FindNextItem search in the find window; the selection and the messages of changes bring
-    /// the tree, the graph and the properties up to date.
+    /// FindNextItem search in the find window; ShowConnectDialog shows the remote debugger and its
+    /// connect dialog (hkDebuggerHost); the selection and the messages of changes bring the tree,
+    /// the graph and the properties up to date.
     /// </summary>
     public class hkMainForm : Form
     {
@@ -22,6 +23,7 @@ namespace LanroRen
         private hkGraphView m_graphView;
         private hkPropertiesForm m_propertiesForm;
         private hkFindForm m_findForm;
+        private hkDebuggerHost m_debugger = new hkDebuggerHost();
         // The undo step on top when the views were last built (null for none).
         private hkUndoSystem.UndoStep m_lastUndoStep;
 
@@ -148,6 +150,14 @@ namespace LanroRen
                 case "FindNextItem":
                     m_findForm.FindNext();
                     break;
+                case "ShowConnectDialog":
+                    m_debugger.ShowConnectDialog();
+                    break;
+                case "CurrentCharacterChange":
+                    m_debugger.CurrentCharacterChanged();
+                    m_treeView.Rebuild();
+                    m_graphView.ShowSelection();
+                    break;
                 case "SelectionChange":
                     m_treeView.ShowSelection();
                     m_graphView.ShowSelection();
@@ -162,7 +172,6 @@ namespace LanroRen
                 case "RebuildAssetViewer":
                 case "RebuildAssetsTab":
                 case "RefreshSourceControl":
-                case "CurrentCharacterChange":
                 case "RefreshCharacterEditor":
                 case "RefreshTerrain":
                     m_treeView.Rebuild();
