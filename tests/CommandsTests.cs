@@ -37,7 +37,7 @@ namespace LanroRen.Tests
 
         // Runs the command while a timer hands the message box it opens to answer, which returns
         // the box's text.
-        private static string AnswerMessageBox(Action command, string button)
+        internal static string AnswerMessageBox(Action command, string button)
         {
             string text = null;
             using (Timer timer = new Timer())

@@ -1,4 +1,3 @@
-using System;
 using System.Windows.Forms;
 
 namespace LanroRen
@@ -14,13 +13,14 @@ namespace LanroRen
         private ConnectDialog m_connectDialog;
 
         /// <summary>
-        /// Shows the debugger window and the connect dialog, made the first time.
+        /// Shows the debugger window and the connect dialog, made the first time (the debugger
+        /// window owned by the owner, so it closes with it and its front end ends its threads).
         /// </summary>
-        public void ShowConnectDialog()
+        public void ShowConnectDialog(Form owner)
         {
             if (m_connectDialog == null)
             {
-                Create();
+                Create(owner);
             }
             m_debuggerForm.Show();
             m_connectDialog.Show();
@@ -41,11 +41,11 @@ namespace LanroRen
 
         /// <summary>
         /// Makes the debugger in the order its code needs: the front end's simulation handler hooks
-        /// the WPF application, its options are read from the settings registered first, and the
-        /// viewport options need the window's handle. The dialog's ShowCharacter makes the shown
-        /// character the tool's current one; the front end's camera follows it too.
+        /// the WPF application, its options are read from the settings registered first, and they
+        /// are applied once the window is shown (its handle made). The dialog's ShowCharacter
+        /// makes the shown character the tool's current one; the front end's camera follows it.
         /// </summary>
-        private void Create()
+        private void Create(Form owner)
         {
             if (System.Windows.Application.Current == null)
             {
@@ -58,8 +58,9 @@ namespace LanroRen
             Form debuggerForm = new Form();
             debuggerForm.Text = "Remote Debugger";
             debuggerForm.Size = new System.Drawing.Size(800, 600);
+            debuggerForm.Owner = owner;
             debuggerForm.Controls.Add(frontEnd);
-            debuggerForm.CreateControl();
+            debuggerForm.Show();
             hkVdbSetOptionsUtil.SetVdbFrontEndOptions(frontEnd, null);
             hkVdbSetOptionsUtil.SetViewportOptions(frontEnd, frontEnd.Viewport, true);
 

@@ -151,7 +151,7 @@ namespace LanroRen
                     m_findForm.FindNext();
                     break;
                 case "ShowConnectDialog":
-                    m_debugger.ShowConnectDialog();
+                    m_debugger.ShowConnectDialog(this);
                     break;
                 case "CurrentCharacterChange":
                     m_debugger.CurrentCharacterChanged();
