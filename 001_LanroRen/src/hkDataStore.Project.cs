@@ -89,6 +89,7 @@ namespace LanroRen
                 RefreshFolder(folder);
             }
             CurrentCharacter = AllCharacters().FirstOrDefault();
+            UpdateFromSourceControl(AllFiles());
             List<string> recentProjects = GetRecentProjects();
             recentProjects.Remove(path);
             recentProjects.Insert(0, path);

@@ -29,6 +29,10 @@ namespace LanroRen
                     new hkExposeToUserAttrib("Enable Version Control"),
                     new hkDescriptionAttrib("Adds the source control commands to the context menus of files and folders."),
                     new hkDefaultAttrib(false) });
+                value.SetAttributes("VersionControl.DepotFolder", new Attribute[] {
+                    new hkExposeToUserAttrib("Depot Folder"),
+                    new hkDescriptionAttrib("The folder of the source-control depot, which holds the files' submitted revisions and which files are checked out or added."),
+                    new hkDefaultAttrib("") });
                 m_config = value;
             }
         }

@@ -55,12 +55,11 @@ namespace LanroRen
         }
 
         /// <summary>
-        /// Submits the files with the description: the source-control system's part, joined there;
-        /// until then nothing is sent to a server.
+        /// Submits the files with the description through the source-control system.
         /// </summary>
         private bool SubmitFiles(string description, List<hkRefFile> files)
         {
-            return true;
+            return hkSourceControlSystem.GetSourceControlSystem().Submit(files, description);
         }
     }
 }
