@@ -151,7 +151,7 @@ namespace LanroRen.Tests
             hkDataStore.CreateBehaviorFile(false);
             Assert.True(hkSaveChangesForm.AreAnyFilesDirty());
 
-            hkSaveChangesForm.QuickSaveAllModified();
+            new hkSaveAllCommand().Execute();
 
             Assert.True(File.Exists(InProject("Characters", "Character.hkc")) && File.Exists(InProject("Behaviors", "Behavior.hkb")));
             Assert.False(hkSaveChangesForm.AreAnyFilesDirty());
@@ -192,8 +192,8 @@ namespace LanroRen.Tests
         public void NewCharacterGetsAFreeNameAndBecomesCurrent()
         {
             NewProject();
-            hkDataStore.CreateCharacter(true);
-            hkDataStore.CreateCharacter(true);
+            new hkNewCharacterCommand().Execute();
+            new hkNewCharacterCommand().Execute();
 
             Assert.Equal(new[] { "Character.hkc", "Character1.hkc" }, Names(hkDataStore.Characters));
             Assert.Same(hkDataStore.Characters.ChildFiles[1].ChildItems[0], hkDataStore.CurrentCharacter);
@@ -244,7 +244,7 @@ namespace LanroRen.Tests
             File.Copy(path, InProject("Behaviors", "Copy.hkb"));
             File.Delete(path);
 
-            hkDataStore.RefreshAllBehaviors();
+            new hkRefreshFolderCommand("Behaviors").Execute();
 
             Assert.Equal(new[] { "Copy.hkb" }, Names(hkDataStore.Behaviors));
         }
@@ -255,8 +255,10 @@ namespace LanroRen.Tests
             NewProject();
             hkRefFile file = SavedBehavior().GetRefFile();
 
-            Assert.True(hkDataStore.RenameFile(file, "Run", ".hkb", false, false));
+            hkRenameFileCommand rename = new hkRenameFileCommand(file, InProject("Behaviors", "Run.hkb"));
+            rename.Execute();
 
+            Assert.True(rename.OperationSuccessful);
             Assert.Equal(InProject("Behaviors", "Run.hkb"), file.LongFilename);
             Assert.True(File.Exists(file.LongFilename) && !File.Exists(InProject("Behaviors", "Behavior.hkb")));
             Assert.Equal("Run", file.ChildItems[0].Name);
@@ -289,7 +291,9 @@ namespace LanroRen.Tests
             character.AddNewBehaviorToCharacter(false);
             hkDataStore.SaveProject(null);
 
-            Assert.True(hkDataStore.DeleteFile(character.BehaviorFile[0]));
+            hkCommand delete = new hkDeleteFromProjectAndServerCommand(character.BehaviorFile[0]);
+            Assert.True(delete.Enabled);
+            delete.Execute();
 
             Assert.False(File.Exists(InProject("Behaviors", "Behavior.hkb")));
             Assert.Empty(Names(hkDataStore.Behaviors));

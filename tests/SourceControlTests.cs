@@ -222,8 +222,8 @@ namespace LanroRen.Tests
         // Enabled of Get Latest, Revert If Unchanged, Refresh Status, Check Out, Check In, Add,
         // Revert, Undo Add and Delete, for the file in each state.
         [Theory]
-        [InlineData("local", "FFTFFTFFF")]
-        [InlineData("added", "FFTFTTFTF")]
+        [InlineData("local", "FFTFFTFFT")]
+        [InlineData("added", "FFTFTTFTT")]
         [InlineData("submitted", "TFTTFFFFT")]
         [InlineData("checked out", "TTTFTFTFT")]
         public void CommandsAreEnabledAsTheFileStateAllows(string state, string enabled)

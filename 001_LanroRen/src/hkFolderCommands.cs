@@ -198,12 +198,8 @@ namespace LanroRen
         {
             get
             {
-                foreach (hkRefFile f in this.m_refFiles)
-                {
-                    if (f.SourceControlData.IsOnServer)
-                        return true;
-                }
-                return false;
+                // Execute deletes files that are not in the depot from the project too.
+                return this.m_refFiles.Count > 0;
             }
         }
         
