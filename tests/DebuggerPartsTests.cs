@@ -1,13 +1,12 @@
 using System;
 using System.IO;
 using CustomControls;
-using Havok.Graphics;
 using Xunit;
 
 namespace LanroRen.Tests
 {
     /// <summary>
-    /// The debugger's pieces that run without the game client: zip movies, the spinner, axis names.
+    /// The debugger's pieces that run without the game client: zip movies and the spinner.
     /// </summary>
     public class DebuggerPartsTests : IDisposable
     {
@@ -60,28 +59,6 @@ namespace LanroRen.Tests
                 spinner.Value = (decimal)set;
                 Assert.Equal((decimal)expected, spinner.Value);
             }
-        }
-
-        [Theory]
-        [InlineData("X", 1, 0, 0)]
-        [InlineData("-X", -1, 0, 0)]
-        [InlineData("Y", 0, 1, 0)]
-        [InlineData("-Y", 0, -1, 0)]
-        [InlineData("Z", 0, 0, 1)]
-        [InlineData("-Z", 0, 0, -1)]
-        public void AxisNameAndUnitVectorMapBothWays(string axis, float x, float y, float z)
-        {
-            hkgVector3CLR v = hkStringToMathTypeUtils.GetUnitVector3FromAxisLetter(axis);
-            Assert.Equal(new[] { x, y, z }, new[] { v.X, v.Y, v.Z });
-            Assert.Equal(axis, hkStringToMathTypeUtils.GetAxisLetterFromUnitVector3(v));
-        }
-
-        [Fact]
-        public void VectorOffAnAxisIsNamedByItsLargestComponent()
-        {
-            hkgVector3CLR v = new hkgVector3CLR();
-            v.set(0.2f, -0.9f, 0.3f);
-            Assert.Equal("-Y", hkStringToMathTypeUtils.GetAxisLetterFromUnitVector3(v));
         }
     }
 }
