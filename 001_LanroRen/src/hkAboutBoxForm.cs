@@ -1,4 +1,3 @@
-using System.Reflection;
 using System.Windows.Forms;
 
 namespace LanroRen
@@ -11,10 +10,8 @@ namespace LanroRen
         public hkAboutBoxForm()
             : base("About")
         {
-            Assembly assembly = typeof(hkAboutBoxForm).Assembly;
-            AssemblyProductAttribute product = (AssemblyProductAttribute)assembly.GetCustomAttribute(typeof(AssemblyProductAttribute));
-            AddLabel("m_productLabel", product != null ? product.Product : assembly.GetName().Name);
-            AddLabel("m_versionLabel", "Version " + assembly.GetName().Version);
+            AddLabel("m_productLabel", hkVersionInfo.GetProductName());
+            AddLabel("m_versionLabel", "Version " + typeof(hkAboutBoxForm).Assembly.GetName().Version);
             AcceptButton = CancelButton = AddButton("m_okButton", "OK", DialogResult.OK);
         }
     }
