@@ -13,7 +13,7 @@ namespace LanroRen
     /// the changed values and sends ConfigEdited, unless a value is not a number or outside its
     /// range; Cancel stores nothing.
     /// </summary>
-    public class hkOptionsForm : Form
+    public class hkOptionsForm : hkDialogForm
     {
         private hkDataStoreConfig m_config;
         private Dictionary<string, Control> m_editors = new Dictionary<string, Control>();
@@ -23,17 +23,13 @@ namespace LanroRen
         /// The constructor. The page of the given key's category is shown first, if there is one.
         /// </summary>
         public hkOptionsForm(hkDataStoreConfig config, string key)
+            : base("Options")
         {
             m_config = config;
-            Text = "Options";
             Size = new Size(560, 480);
-            StartPosition = FormStartPosition.CenterParent;
-            MinimizeBox = false;
-            MaximizeBox = false;
-            ShowInTaskbar = false;
 
-            TabControl tabs = new TabControl();
-            tabs.Dock = DockStyle.Fill;
+            TabControl tabs = AddControl("m_tabs", new TabControl());
+            tabs.Size = new Size(520, 360);
             foreach (string exposedKey in config.Keys.Where(k => config.GetAttribute<hkExposeToUserAttrib>(k) != null).OrderBy(k => k))
             {
                 string category = exposedKey.Split('.')[0];
@@ -57,31 +53,9 @@ namespace LanroRen
                 tabs.SelectedTab = tabs.TabPages[key.Split('.')[0]];
             }
 
-            m_errorLabel = new Label();
-            m_errorLabel.Name = "m_errorLabel";
-            m_errorLabel.Dock = DockStyle.Bottom;
+            m_errorLabel = AddLabel("m_errorLabel", string.Empty);
             m_errorLabel.ForeColor = Color.Red;
-
-            Button okButton = new Button();
-            okButton.Name = "m_okButton";
-            okButton.Text = "OK";
-            okButton.Click += OnOkClicked;
-            Button cancelButton = new Button();
-            cancelButton.Name = "m_cancelButton";
-            cancelButton.Text = "Cancel";
-            cancelButton.DialogResult = DialogResult.Cancel;
-            FlowLayoutPanel buttons = new FlowLayoutPanel();
-            buttons.Dock = DockStyle.Bottom;
-            buttons.FlowDirection = FlowDirection.RightToLeft;
-            buttons.Height = 34;
-            buttons.Controls.Add(cancelButton);
-            buttons.Controls.Add(okButton);
-
-            Controls.Add(tabs);
-            Controls.Add(m_errorLabel);
-            Controls.Add(buttons);
-            AcceptButton = okButton;
-            CancelButton = cancelButton;
+            AddOkCancel();
         }
 
         /// <summary>
@@ -150,7 +124,7 @@ namespace LanroRen
         /// Reads every editor; stores the changed values and closes, or names the first value
         /// refused and stays open.
         /// </summary>
-        private void OnOkClicked(object sender, EventArgs e)
+        protected override bool Accept()
         {
             Dictionary<string, object> changed = new Dictionary<string, object>();
             foreach (KeyValuePair<string, Control> pair in m_editors)
@@ -167,7 +141,7 @@ namespace LanroRen
                     if (newValue == null)
                     {
                         pair.Value.Focus();
-                        return;
+                        return false;
                     }
                 }
                 if (!Equals(newValue, oldValue))
@@ -181,7 +155,7 @@ namespace LanroRen
                 m_config.SetValue(pair.Key, pair.Value);
             }
             hkMessagePump.Send(this, "ConfigEdited");
-            DialogResult = DialogResult.OK;
+            return true;
         }
 
         /// <summary>
