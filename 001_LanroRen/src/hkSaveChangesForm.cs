@@ -60,8 +60,3 @@ namespace LanroRen
         }
     }
 }
-
-namespace CommonDialogs
-{
-    // The commands' dialogs are in LanroRen; some command files import this namespace too.
-}
