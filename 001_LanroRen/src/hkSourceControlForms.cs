@@ -43,7 +43,8 @@ namespace LanroRen
         }
 
         /// <summary>
-        /// Shows the files, all checked; true when the user confirms and the checked files are submitted.
+        /// Shows the files, all checked; true when the user confirms and the source-control system
+        /// submits the checked files with the description.
         /// </summary>
         public bool DoDialog(List<hkRefFile> files)
         {
@@ -51,15 +52,8 @@ namespace LanroRen
             {
                 m_fileList.Items.Add(file, true);
             }
-            return ShowDialog() == DialogResult.OK && SubmitFiles(m_descriptionBox.Text, m_fileList.CheckedItems.Cast<hkRefFile>().ToList());
-        }
-
-        /// <summary>
-        /// Submits the files with the description through the source-control system.
-        /// </summary>
-        private bool SubmitFiles(string description, List<hkRefFile> files)
-        {
-            return hkSourceControlSystem.GetSourceControlSystem().Submit(files, description);
+            return ShowDialog() == DialogResult.OK &&
+                hkSourceControlSystem.GetSourceControlSystem().Submit(m_fileList.CheckedItems.Cast<hkRefFile>().ToList(), m_descriptionBox.Text);
         }
     }
 }
