@@ -357,9 +357,7 @@ namespace LanroRen
         /// </summary>
         public static void OuputValidityToLogAndNotifyServer()
         {
-            List<hkRefFile> files = new List<hkRefFile>();
-            Root.EnumerateFiles(files);
-            foreach (hkIValidCLI node in files.SelectMany(file => file.Items).OfType<hkIValidCLI>())
+            foreach (hkIValidCLI node in AllFiles().SelectMany(file => file.Items).OfType<hkIValidCLI>())
             {
                 string invalid = node.ComputeInvalidCLIString();
                 if (invalid != null)
@@ -399,9 +397,7 @@ namespace LanroRen
         /// </summary>
         internal static hkRefFile FindFile(string path)
         {
-            List<hkRefFile> files = new List<hkRefFile>();
-            Root.EnumerateFiles(files);
-            return files.FirstOrDefault(file => file.LongFilename == path || SamePath(file.LongFilename, path));
+            return AllFiles().FirstOrDefault(file => file.LongFilename == path || SamePath(file.LongFilename, path));
         }
 
         private static bool SamePath(string a, string b)
@@ -414,9 +410,7 @@ namespace LanroRen
         /// </summary>
         internal static void ResolvePendingReferences()
         {
-            List<hkRefFile> files = new List<hkRefFile>();
-            Root.EnumerateFiles(files);
-            files.ForEach(file => file.ResolvePendingReferences());
+            AllFiles().ForEach(file => file.ResolvePendingReferences());
         }
     }
 }

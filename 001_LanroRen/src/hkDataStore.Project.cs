@@ -495,7 +495,10 @@ namespace LanroRen
             return AllFiles().Where(file => file.Dirty).ToList();
         }
 
-        private static List<hkRefFile> AllFiles()
+        /// <summary>
+        /// The project's files, folder by folder.
+        /// </summary>
+        internal static List<hkRefFile> AllFiles()
         {
             List<hkRefFile> files = new List<hkRefFile>();
             Root.EnumerateFiles(files);

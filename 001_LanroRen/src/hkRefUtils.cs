@@ -43,9 +43,7 @@ namespace LanroRen
         /// </summary>
         public static void BeginAutoDeleting()
         {
-            List<hkRefFile> files = new List<hkRefFile>();
-            hkDataStore.Root.EnumerateFiles(files);
-            s_nodesInUse = files.SelectMany(file => file.Items).Where(node => node.ParentNodes.RefCount > 0).ToList();
+            s_nodesInUse = hkDataStore.AllFiles().SelectMany(file => file.Items).Where(node => node.ParentNodes.RefCount > 0).ToList();
         }
 
         /// <summary>
