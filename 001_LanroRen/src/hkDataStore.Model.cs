@@ -190,14 +190,11 @@ namespace LanroRen
             {
                 return;
             }
-            if (parent != null)
+            hkRefList list = hkRefUtils.FindUse(parent, node);
+            if (list != null)
             {
-                hkRefList list = parent.m_ownedLists.FirstOrDefault(owned => owned != parent.ParentNodes && owned.ContainsRef(node.ParentNodes));
-                if (list != null)
-                {
-                    list.RemoveRef(node.ParentNodes);
-                    DataChanged(parent, null);
-                }
+                list.RemoveRef(node.ParentNodes);
+                DataChanged(parent, null);
             }
             if (node.ParentNodes.RefCount == 0)
             {
