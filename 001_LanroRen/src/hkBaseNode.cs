@@ -213,13 +213,7 @@ namespace LanroRen
             {
                 list.ClearRefs();
             }
-            foreach (hkRefList referrer in m_entryPoint.m_referrers.ToArray())
-            {
-                while (referrer.ContainsRef(m_entryPoint))
-                {
-                    referrer.RemoveRef(m_entryPoint);
-                }
-            }
+            m_entryPoint.RemoveReferrers();
         }
     }
 

@@ -588,13 +588,7 @@ namespace LanroRen
             {
                 DeleteObject(node);
             }
-            foreach (hkRefList referrer in file.RefEntryPoint.m_referrers.ToArray())
-            {
-                while (referrer.ContainsRef(file.RefEntryPoint))
-                {
-                    referrer.RemoveRef(file.RefEntryPoint);
-                }
-            }
+            file.RefEntryPoint.RemoveReferrers();
             s_diskTimes.Remove(file);
         }
     }

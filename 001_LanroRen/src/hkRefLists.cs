@@ -42,6 +42,20 @@ namespace LanroRen
         {
             get { return m_owner; }
         }
+
+        /// <summary>
+        /// Removes every reference made to this entry point.
+        /// </summary>
+        internal void RemoveReferrers()
+        {
+            foreach (hkRefList referrer in m_referrers.ToArray())
+            {
+                while (referrer.ContainsRef(this))
+                {
+                    referrer.RemoveRef(this);
+                }
+            }
+        }
     }
 
     /// <summary>
