@@ -37,7 +37,7 @@ namespace LanroRen
 
         public static void BeginGroup(string text)
         {
-            if (s_depth++ == 0)
+            if (s_depth++ == 0 && s_disabled == 0)
             {
                 s_before = TakeSnapshot();
             }
@@ -55,7 +55,7 @@ namespace LanroRen
         /// </summary>
         public static void EndGroup(string text, bool withoutRebuild)
         {
-            if (s_depth == 0 || --s_depth > 0)
+            if (s_depth == 0 || --s_depth > 0 || s_disabled > 0)
             {
                 return;
             }
@@ -72,7 +72,7 @@ namespace LanroRen
                 }
             }
             s_before = null;
-            if (changed.Count > 0 && s_disabled == 0)
+            if (changed.Count > 0)
             {
                 s_undoStack.Push(new UndoStep(text, changed));
                 s_redoStack.Clear();
