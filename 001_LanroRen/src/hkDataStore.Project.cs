@@ -451,7 +451,8 @@ namespace LanroRen
             {
                 string target = Path.Combine(FolderPath(s_exports), file.ItemName + ".xml");
                 bool newer = File.Exists(target) && File.Exists(file.LongFilename) && !file.Dirty && File.GetLastWriteTimeUtc(target) > File.GetLastWriteTimeUtc(file.LongFilename);
-                if ((newer && !overwriteNewer) || (IsReadOnly(target) && !overwriteReadOnly))
+                bool readOnly = IsReadOnly(target);
+                if ((newer && !overwriteNewer) || (readOnly && !overwriteReadOnly))
                 {
                     if (!silent)
                     {
@@ -459,7 +460,7 @@ namespace LanroRen
                     }
                     continue;
                 }
-                if (IsReadOnly(target))
+                if (readOnly)
                 {
                     ChangeToReadWrite(target);
                 }
