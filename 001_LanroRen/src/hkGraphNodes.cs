@@ -300,11 +300,6 @@ namespace LanroRen
             m_layers = new hkRefMakerList<hkBaseNode>(this);
         }
 
-        public hkRefMakerList<hkBaseNode> Layers
-        {
-            get { return m_layers; }
-        }
-
         public void AddNodeToLayer(hkBaseNode node)
         {
             m_layers.AddRef(node.ParentNodes);
