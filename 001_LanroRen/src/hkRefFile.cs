@@ -42,7 +42,7 @@ namespace LanroRen
         public hkRefFile(string longFilename, hkFileBaseNode root) : this(longFilename)
         {
             root.Priority = 1;
-            root.Name = Path.GetFileNameWithoutExtension(longFilename);
+            root.Name = ShortFilename;
             AddItem(root);
             Dirty = false;
         }
