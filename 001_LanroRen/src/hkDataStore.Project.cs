@@ -451,7 +451,8 @@ namespace LanroRen
             {
                 string target = Path.Combine(FolderPath(s_exports), file.ItemName + ".xml");
                 bool newer = File.Exists(target) && File.Exists(file.LongFilename) && !file.Dirty && File.GetLastWriteTimeUtc(target) > File.GetLastWriteTimeUtc(file.LongFilename);
-                if ((newer && !overwriteNewer) || (IsReadOnly(target) && !overwriteReadOnly))
+                bool readOnly = IsReadOnly(target);
+                if ((newer && !overwriteNewer) || (readOnly && !overwriteReadOnly))
                 {
                     if (!silent)
                     {
@@ -459,7 +460,7 @@ namespace LanroRen
                     }
                     continue;
                 }
-                if (IsReadOnly(target))
+                if (readOnly)
                 {
                     ChangeToReadWrite(target);
                 }
@@ -495,7 +496,10 @@ namespace LanroRen
             return AllFiles().Where(file => file.Dirty).ToList();
         }
 
-        private static List<hkRefFile> AllFiles()
+        /// <summary>
+        /// The project's files, folder by folder.
+        /// </summary>
+        internal static List<hkRefFile> AllFiles()
         {
             List<hkRefFile> files = new List<hkRefFile>();
             Root.EnumerateFiles(files);
@@ -585,13 +589,7 @@ namespace LanroRen
             {
                 DeleteObject(node);
             }
-            foreach (hkRefList referrer in file.RefEntryPoint.m_referrers.ToArray())
-            {
-                while (referrer.ContainsRef(file.RefEntryPoint))
-                {
-                    referrer.RemoveRef(file.RefEntryPoint);
-                }
-            }
+            file.RefEntryPoint.RemoveReferrers();
             s_diskTimes.Remove(file);
         }
     }
