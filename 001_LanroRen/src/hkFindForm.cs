@@ -44,9 +44,7 @@ namespace LanroRen
 
         private List<hkBaseNode> Find()
         {
-            List<hkRefFile> files = new List<hkRefFile>();
-            hkDataStore.Root.EnumerateFiles(files);
-            List<hkBaseNode> found = files.SelectMany(file => file.Items).Where(node => m_text.Text.Length > 0 && node.Name != null &&
+            List<hkBaseNode> found = hkDataStore.AllFiles().SelectMany(file => file.Items).Where(node => m_text.Text.Length > 0 && node.Name != null &&
                 node.Name.IndexOf(m_text.Text, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
             if (found.Count == 0)
             {
