@@ -33,14 +33,7 @@ namespace LanroRen
         /// </summary>
         public static string GetAxisLetterFromUnitVector3(hkgVector3CLR vector)
         {
-            int index = 0;
-            for (int i = 1; i < 3; i++)
-            {
-                if (Math.Abs(vector[i]) > Math.Abs(vector[index]))
-                {
-                    index = i;
-                }
-            }
+            int index = vector.getMajorAxis();
             return ((vector[index] < 0) ? "-" : "") + k_axisLetters[index];
         }
     }
