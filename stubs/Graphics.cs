@@ -559,7 +559,6 @@ namespace Havok.Graphics
         /// </summary>
         internal readonly List<Emitted> m_frame = new List<Emitted>();
         internal hkgViewportCLR m_viewport;
-        internal hkgMaterialCLR m_material;
         readonly hkgWindowCLR m_owner;
         EnabledState m_state = Lighting | DepthRead;
         CullFaceMode m_cullFaceMode;
@@ -603,8 +602,9 @@ namespace Havok.Graphics
         public void endGroup(bool flag) { }
         public void setCurrentColor4(hkgVector4CLR color) { m_color = color; }
 
-        // Normals only shade what would be drawn.
+        // Normals and materials only shade what would be drawn.
         public void setCurrentNormal(hkgVector3CLR normal) { }
+        public void setCurrentMaterial(hkgMaterialCLR material, object textures) { }
 
         /// <summary>
         /// Sends a vertex in the current group and colour.
@@ -613,8 +613,6 @@ namespace Havok.Graphics
         {
             m_frame.Add(new Emitted { Group = m_group, Position = position, Color = m_color });
         }
-
-        public void setCurrentMaterial(hkgMaterialCLR material, object textures) { m_material = material; }
 
         void SetState(EnabledState bit, bool on)
         {
@@ -870,17 +868,18 @@ namespace Havok.Graphics
             HKG_LIGHT_TYPE_DIRECTIONAL
         }
 
-        internal LightType m_type;
-        internal hkgVector3CLR m_position, m_direction, m_diffuse, m_specular;
+        internal hkgVector3CLR m_direction;
         internal bool m_enabled;
 
         public void Dispose() { }
 
-        public void setType(LightType type) { m_type = type; }
-        public void setPosition(hkgVector3CLR v) { m_position = v; }
+        // The type, position and colours only light what would be drawn.
+        public void setType(LightType type) { }
+        public void setPosition(hkgVector3CLR v) { }
+        public void setDiffuse(hkgVector3CLR v) { }
+        public void setSpecular(hkgVector3CLR v) { }
+
         public void setDirection(hkgVector3CLR v) { m_direction = v; }
-        public void setDiffuse(hkgVector3CLR v) { m_diffuse = v; }
-        public void setSpecular(hkgVector3CLR v) { m_specular = v; }
         public void setDesiredEnabledState(bool enabled) { m_enabled = enabled; }
     }
 
@@ -903,7 +902,6 @@ namespace Havok.Graphics
             public hkgMatrix4CLR Transform;
             public ObjectStatus Flags = ObjectStatus.HKG_DISPLAY_CAST_SHADOWS;
             public hkgVector3CLR Min, Max;
-            public bool Transparent;
             public IntPtr Pointer, UserPointer;
         }
 
@@ -965,10 +963,8 @@ namespace Havok.Graphics
         public hkgMatrix4CLR getTransform() { return m_state.Transform; }
         public void setTransform(hkgMatrix4CLR transform) { m_state.Transform = transform; }
 
-        /// <summary>
-        /// The object is transparent when a geometry has a see-through material.
-        /// </summary>
-        public void computeTransparency() { m_state.Transparent = m_state.Geometry.Exists(g => g.m_hasAlpha); }
+        // Transparency only orders drawing.
+        public void computeTransparency() { }
 
         /// <summary>
         /// Gives every material of the object this colour.
@@ -1016,7 +1012,6 @@ namespace Havok.Graphics
     public class hkgGeometryCLR : IDisposable
     {
         internal readonly List<hkgMaterialFaceSetCLR> m_sets = new List<hkgMaterialFaceSetCLR>();
-        internal bool m_hasAlpha;
 
         public void Dispose() { }
 
@@ -1024,10 +1019,8 @@ namespace Havok.Graphics
         public int getNumMaterialFaceSets() { return m_sets.Count; }
         public hkgMaterialFaceSetCLR getMaterialFaceSet(int i) { return m_sets[i]; }
 
-        /// <summary>
-        /// Notes whether a material is see-through.
-        /// </summary>
-        public void recomputeAlphaSets() { m_hasAlpha = m_sets.Exists(s => s.m_material != null && s.m_material.m_diffuse.W < 1); }
+        // Transparency only orders drawing.
+        public void recomputeAlphaSets() { }
     }
 
     public class hkgMaterialFaceSetCLR : IDisposable
@@ -1233,7 +1226,6 @@ namespace Havok.Graphics
             material.setDiffuseColor(color);
             geometry.m_sets[0].setMaterial(material);
             geometry.m_sets[0].m_faceSet.SetTriangles(corners);
-            geometry.recomputeAlphaSets();
             return geometry;
         }
     }
@@ -1258,18 +1250,17 @@ namespace Havok.Graphics
     }
 
     /// <summary>
-    /// Keeps the effect file and the inputs set by name.
+    /// Keeps the inputs set by name; the effect file only changes what a frame would show.
     /// </summary>
     public class hkgPostEffectCLR : IDisposable
     {
-        internal string m_file;
         internal readonly Dictionary<string, object> m_inputs = new Dictionary<string, object>();
 
         public hkgPostEffectCLR(hkgDisplayContextCLR context) { }
 
         public void Dispose() { }
 
-        public void realizeFromFile(string file) { m_file = file; }
+        public void realizeFromFile(string file) { }
         public void setFloatInputByName(string name, float value) { m_inputs[name] = value; }
         public void setFloatInputByName(string name, hkgVector3CLR value) { m_inputs[name] = value; }
     }
