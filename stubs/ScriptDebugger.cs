@@ -1,7 +1,7 @@
 // A plain stand-in for the script debugger (Kore.Debugger, its client and transport layer, and the
 // AvalonDock pane that holds its control), which can't be had here. It is WPF: it compiles against
 // the WPF reference assemblies and doesn't run under Mono. No script engine runs behind it: the
-// session keeps the connection info it is given and plain state, and raises nothing on its own;
+// session keeps plain state and raises nothing on its own;
 // the control keeps the documents shown and lists the scripts under the project's mapped folders.
 using System;
 using System.Collections.Generic;
@@ -152,11 +152,6 @@ namespace Kore.Debugger
         public static readonly Session Instance = new Session();
 
         internal DebuggerControl m_control;
-        /// <summary>
-        /// Where the connection goes.
-        /// </summary>
-        internal ConnectionInfo m_connectionInfo;
-        bool m_paused;
 
         public Client.DebugConnectionAbs DebugConnection { get; private set; }
         public Project CurrentProject { get; private set; }
@@ -172,12 +167,11 @@ namespace Kore.Debugger
         }
 
         /// <summary>
-        /// Keeps the info and opens a connection to it; nothing answers behind it.
+        /// Opens a connection; nothing answers behind it.
         /// </summary>
         public void Connect(ConnectionInfo info, bool flag, bool needsThread)
         {
             Disconnect();
-            m_connectionInfo = info;
             DebugConnection = new Client.DebugConnection();
         }
 
@@ -188,8 +182,6 @@ namespace Kore.Debugger
                 DebugConnection.Connected = false;
                 DebugConnection = null;
             }
-            m_connectionInfo = null;
-            m_paused = false;
         }
 
         /// <summary>
@@ -197,12 +189,11 @@ namespace Kore.Debugger
         /// </summary>
         public bool IsPaused()
         {
-            return m_paused;
+            return false;
         }
 
         public void Continue()
         {
-            m_paused = false;
         }
 
         /// <summary>
@@ -213,7 +204,8 @@ namespace Kore.Debugger
         }
 
         /// <summary>
-        /// Shows the file in the debugger control at the line, opening it if it isn't yet.
+        /// Shows the file in the debugger control, opening it if it isn't yet. The control has no
+        /// editor, so there is no line to go to.
         /// </summary>
         public void ShowScriptDocumentLocal(string fileName, int lineNumber, bool a, bool b, bool c)
         {
@@ -227,7 +219,6 @@ namespace Kore.Debugger
                 view = new CodeDocumentModelView(m_control, fileName);
                 m_control.Documents.Add(view);
             }
-            view.LineNumber = lineNumber;
         }
     }
 
@@ -252,7 +243,6 @@ namespace Kore.Debugger
         }
 
         public string FileName { get; private set; }
-        public int LineNumber { get; set; }
 
         public void Close()
         {
