@@ -2,18 +2,13 @@ namespace VisualDebuggerClient.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
-    // Written in the form of a generated resource class, one property per bitmap of Resources.resx.
+    // Written in the form of a generated resource class, one property per bitmap of Resources.resx,
+    // without the culture override and constructor, which nothing uses.
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal class Resources {
         
         private static global::System.Resources.ResourceManager resourceMan;
-        
-        private static global::System.Globalization.CultureInfo resourceCulture;
-        
-        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
-        internal Resources() {
-        }
         
         /// <summary>
         ///   Returns the cached ResourceManager instance used by this class.
@@ -30,25 +25,11 @@ namespace VisualDebuggerClient.Properties {
         }
         
         /// <summary>
-        ///   Overrides the current thread's CurrentUICulture property for all
-        ///   resource lookups using this strongly typed resource class.
-        /// </summary>
-        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
-        internal static global::System.Globalization.CultureInfo Culture {
-            get {
-                return resourceCulture;
-            }
-            set {
-                resourceCulture = value;
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized resource of type System.Drawing.Bitmap.
         /// </summary>
         internal static System.Drawing.Bitmap End {
             get {
-                object obj = ResourceManager.GetObject("End", resourceCulture);
+                object obj = ResourceManager.GetObject("End");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -58,7 +39,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Highlight {
             get {
-                object obj = ResourceManager.GetObject("Highlight", resourceCulture);
+                object obj = ResourceManager.GetObject("Highlight");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -68,7 +49,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap LoadSharp {
             get {
-                object obj = ResourceManager.GetObject("LoadSharp", resourceCulture);
+                object obj = ResourceManager.GetObject("LoadSharp");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -78,7 +59,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Next {
             get {
-                object obj = ResourceManager.GetObject("Next", resourceCulture);
+                object obj = ResourceManager.GetObject("Next");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -88,7 +69,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Options {
             get {
-                object obj = ResourceManager.GetObject("Options", resourceCulture);
+                object obj = ResourceManager.GetObject("Options");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -98,7 +79,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Pause {
             get {
-                object obj = ResourceManager.GetObject("Pause", resourceCulture);
+                object obj = ResourceManager.GetObject("Pause");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -108,7 +89,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Play {
             get {
-                object obj = ResourceManager.GetObject("Play", resourceCulture);
+                object obj = ResourceManager.GetObject("Play");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -118,7 +99,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Previous {
             get {
-                object obj = ResourceManager.GetObject("Previous", resourceCulture);
+                object obj = ResourceManager.GetObject("Previous");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -128,7 +109,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Record {
             get {
-                object obj = ResourceManager.GetObject("Record", resourceCulture);
+                object obj = ResourceManager.GetObject("Record");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -138,7 +119,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Resume {
             get {
-                object obj = ResourceManager.GetObject("Resume", resourceCulture);
+                object obj = ResourceManager.GetObject("Resume");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -148,7 +129,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Save {
             get {
-                object obj = ResourceManager.GetObject("Save", resourceCulture);
+                object obj = ResourceManager.GetObject("Save");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -158,7 +139,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Simulate {
             get {
-                object obj = ResourceManager.GetObject("Simulate", resourceCulture);
+                object obj = ResourceManager.GetObject("Simulate");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -168,7 +149,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap SimulateFromRoot {
             get {
-                object obj = ResourceManager.GetObject("SimulateFromRoot", resourceCulture);
+                object obj = ResourceManager.GetObject("SimulateFromRoot");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -178,7 +159,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Start {
             get {
-                object obj = ResourceManager.GetObject("Start", resourceCulture);
+                object obj = ResourceManager.GetObject("Start");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -188,7 +169,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap Stop {
             get {
-                object obj = ResourceManager.GetObject("Stop", resourceCulture);
+                object obj = ResourceManager.GetObject("Stop");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
@@ -198,7 +179,7 @@ namespace VisualDebuggerClient.Properties {
         /// </summary>
         internal static System.Drawing.Bitmap UnloadRecording {
             get {
-                object obj = ResourceManager.GetObject("UnloadRecording", resourceCulture);
+                object obj = ResourceManager.GetObject("UnloadRecording");
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
