@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -12,22 +11,11 @@ namespace LanroRen.Tests
     /// The main window's menus, as the factory fills them when they open.
     /// </summary>
     [Collection("WinForms")]
-    public class CommandsMenuTests : IDisposable
+    public class CommandsMenuTests : DataStoreSettings
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "CommandsMenuTests" + Guid.NewGuid().ToString("N"));
-        private readonly hkDataStoreConfig m_savedConfig = hkDataStore.Config;
-
         public CommandsMenuTests()
         {
-            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(m_dir, "user.xml"), Path.Combine(m_dir, "machine.xml"));
             hkUndoSystem.Flush();
-        }
-
-        public void Dispose()
-        {
-            hkDataStore.CloseProject();
-            hkDataStore.Config = m_savedConfig;
-            Directory.Delete(m_dir, true);
         }
 
         // The items of an open menu by path ("State/Add New/Clip..."), with whether each is enabled.

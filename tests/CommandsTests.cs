@@ -211,44 +211,6 @@ namespace LanroRen.Tests
         }
 
         [Fact]
-        public void ConfigureProjectOpensTheOptionsOnceAProjectIsLoaded()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), "CommandsTests" + Guid.NewGuid().ToString("N"));
-            hkDataStoreConfig saved = hkDataStore.Config;
-            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(dir, "user.xml"), Path.Combine(dir, "machine.xml"));
-            try
-            {
-                hkConfigureProjectCommand command = new hkConfigureProjectCommand();
-                bool enabledBefore = command.Enabled;
-                hkDataStore.NewProjectPath = Path.Combine(dir, "P.hkp");
-                hkDataStore.LoadProject("", true);
-                bool opened = false;
-                using (Timer timer = new Timer { Interval = 50 })
-                {
-                    timer.Tick += delegate
-                    {
-                        Form options = Application.OpenForms.OfType<hkOptionsForm>().FirstOrDefault();
-                        if (options == null)
-                            return;
-                        timer.Stop();
-                        opened = true;
-                        options.Close();
-                    };
-                    timer.Start();
-                    command.Execute();
-                }
-                Assert.False(enabledBefore);
-                Assert.True(command.Enabled && opened);
-            }
-            finally
-            {
-                hkDataStore.CloseProject();
-                hkDataStore.Config = saved;
-                Directory.Delete(dir, true);
-            }
-        }
-
-        [Fact]
         public void AutoRenameWithChildrenNamesTheClipAfterItsAnimationAndTheStateAfterTheClip()
         {
             hkClip clip = Create<hkClip>();

@@ -14,11 +14,9 @@ namespace LanroRen.Tests
     /// wired to the front end's connection handler as the main window wires them.
     /// </summary>
     [Collection("WinForms")]
-    public class ConnectTests : IDisposable
+    public class ConnectTests : DataStoreSettings
     {
         private const string k_history = "ConnectDialog.ConnectionHistory";
-        private readonly hkDataStoreConfig m_savedConfig = hkDataStore.Config;
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "connect-" + Guid.NewGuid());
         private TestFrontEnd m_frontEnd;
         private ConnectDialog m_dialog;
 
@@ -38,19 +36,14 @@ namespace LanroRen.Tests
 
         public ConnectTests()
         {
-            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(m_dir, "user.xml"), Path.Combine(m_dir, "machine.xml"));
             hkDataStore.Config.SetAttributes(k_history, new Attribute[] { new hkMachineAttrib() });
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             m_dialog.Dispose();
             m_frontEnd.Dispose();
-            hkDataStore.Characters.ChildFiles.ClearRefs();
-            hkDataStore.CurrentCharacter = null;
-            hkDataStore.Config = m_savedConfig;
-            if (Directory.Exists(m_dir))
-                Directory.Delete(m_dir, true);
+            base.Dispose();
         }
 
         private void Open()

@@ -11,25 +11,8 @@ namespace LanroRen.Tests
     /// Projects and their files, in a temp folder with temp settings; dialogs are driven from a timer.
     /// </summary>
     [Collection("WinForms")]
-    public class ProjectTests : IDisposable
+    public class ProjectTests : DataStoreSettings
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "ProjectTests" + Guid.NewGuid().ToString("N"));
-        private readonly hkDataStoreConfig m_savedConfig = hkDataStore.Config;
-
-        public ProjectTests()
-        {
-            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(m_dir, "user.xml"), Path.Combine(m_dir, "machine.xml"));
-        }
-
-        public void Dispose()
-        {
-            hkDataStore.CloseProject();
-            hkDataStore.Config = m_savedConfig;
-            foreach (string file in Directory.GetFiles(m_dir, "*", SearchOption.AllDirectories))
-                File.SetAttributes(file, FileAttributes.Normal);
-            Directory.Delete(m_dir, true);
-        }
-
         // A saved, loaded project named P.
         private string NewProject()
         {
@@ -92,6 +75,25 @@ namespace LanroRen.Tests
             Assert.All(hkDataStore.Root.ChildDirectories, folder => Assert.True(Directory.Exists(Path.Combine(m_dir, "Game", folder.Name))));
             Assert.Equal(path, hkDataStore.GetRecentProjects()[0]);
             Assert.Equal(Path.Combine(m_dir, "Game", "Scripts"), hkDataStore.AssetLocationInfo.ScriptsFolderAbs);
+        }
+
+        [Fact]
+        public void ConfigureProjectOpensTheOptionsOnceAProjectIsLoaded()
+        {
+            hkConfigureProjectCommand command = new hkConfigureProjectCommand();
+            bool enabledBefore = command.Enabled;
+            hkDataStore.NewProjectPath = Path.Combine(m_dir, "P.hkp");
+            hkDataStore.LoadProject("", true);
+            bool opened = false;
+            using (Drive(f => f is hkOptionsForm, f =>
+            {
+                opened = true;
+                f.Close();
+            }))
+                command.Execute();
+
+            Assert.False(enabledBefore);
+            Assert.True(command.Enabled && opened);
         }
 
         [Fact]

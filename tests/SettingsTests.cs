@@ -6,22 +6,6 @@ using Xunit;
 
 namespace LanroRen.Tests
 {
-    /// <summary>
-    /// The settings files of a test, in a folder of their own that is removed afterwards.
-    /// </summary>
-    public abstract class SettingsFiles : IDisposable
-    {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid());
-        protected string UserFile { get { return Path.Combine(m_dir, "user.xml"); } }
-        protected string MachineFile { get { return Path.Combine(m_dir, "machine.xml"); } }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(m_dir))
-                Directory.Delete(m_dir, true);
-        }
-    }
-
     public class SettingsTests : SettingsFiles
     {
 
@@ -94,7 +78,7 @@ namespace LanroRen.Tests
     /// Forms are made in one collection: Mono's WinForms breaks when threads make them at once.
     /// </summary>
     [Collection("WinForms")]
-    public class OptionsDialogTests : SettingsFiles
+    public class OptionsDialogTests : DataStoreSettings
     {
         [Theory]
         [InlineData("2.5", "m_okButton", 2.5f, false)]
@@ -103,40 +87,31 @@ namespace LanroRen.Tests
         [InlineData("abc", "m_okButton", 1.0f, true)]
         public void OptionsDialogStoresOnlyAcceptedValuesOnOk(string text, string button, float stored, bool refused)
         {
-            hkDataStoreConfig saved = hkDataStore.Config;
-            hkDataStore.Config = new hkDataStoreConfig(UserFile, MachineFile);
             hkDataStore.Config.SetAttributes("Test.Size", new Attribute[] { new hkExposeToUserAttrib(), new hkDefaultAttrib(1.0f), new hkFloatRangeAttrib(0.1f, 10f) });
             int edits = 0;
             hkMessagePump.AddReceiver((s, m, p1, p2, p3) => { if (m == "ConfigEdited" && s is hkOptionsForm) edits++; return null; });
             bool stayedOpen = false;
-            try
+            using (Timer timer = new Timer())
             {
-                using (Timer timer = new Timer())
+                timer.Interval = 50;
+                timer.Tick += delegate
                 {
-                    timer.Interval = 50;
-                    timer.Tick += delegate
-                    {
-                        Form form = Application.OpenForms.OfType<hkOptionsForm>().FirstOrDefault();
-                        if (form == null)
-                            return;
-                        timer.Stop();
-                        form.Controls.Find("Test.Size", true)[0].Text = text;
-                        ((Button)form.Controls.Find(button, true)[0]).PerformClick();
-                        stayedOpen = form.DialogResult == DialogResult.None;
-                        if (stayedOpen)
-                            ((Button)form.Controls.Find("m_cancelButton", true)[0]).PerformClick();
-                    };
-                    timer.Start();
-                    new hkDisplayOptionsFormCommand().Execute();
-                }
-                Assert.Equal(refused, stayedOpen);
-                Assert.Equal(stored, new hkDataStoreConfig(UserFile, MachineFile).GetValue("Test.Size") ?? 1.0f);
-                Assert.Equal(button == "m_okButton" && !refused ? 1 : 0, edits);
+                    Form form = Application.OpenForms.OfType<hkOptionsForm>().FirstOrDefault();
+                    if (form == null)
+                        return;
+                    timer.Stop();
+                    form.Controls.Find("Test.Size", true)[0].Text = text;
+                    ((Button)form.Controls.Find(button, true)[0]).PerformClick();
+                    stayedOpen = form.DialogResult == DialogResult.None;
+                    if (stayedOpen)
+                        ((Button)form.Controls.Find("m_cancelButton", true)[0]).PerformClick();
+                };
+                timer.Start();
+                new hkDisplayOptionsFormCommand().Execute();
             }
-            finally
-            {
-                hkDataStore.Config = saved;
-            }
+            Assert.Equal(refused, stayedOpen);
+            Assert.Equal(stored, new hkDataStoreConfig(UserFile, MachineFile).GetValue("Test.Size") ?? 1.0f);
+            Assert.Equal(button == "m_okButton" && !refused ? 1 : 0, edits);
         }
     }
 }

@@ -13,17 +13,13 @@ namespace LanroRen.Tests
     /// beside it set in temp settings; dialogs are driven from a timer.
     /// </summary>
     [Collection("WinForms")]
-    public class SourceControlTests : IDisposable
+    public class SourceControlTests : DataStoreSettings
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "SourceControlTests" + Guid.NewGuid().ToString("N"));
-        private readonly hkDataStoreConfig m_savedConfig = hkDataStore.Config;
         private readonly hkStateMachine m_root;
         private readonly hkRefFile m_file;
 
         public SourceControlTests()
         {
-            Directory.CreateDirectory(m_dir);
-            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(m_dir, "user.xml"), Path.Combine(m_dir, "machine.xml"));
             hkDataStore.Config.SetValue("VersionControl.EnableVersionControl", true);
             hkDataStore.Config.SetValue("VersionControl.DepotFolder", DepotFolder);
             hkDataStore.NewProjectPath = Path.Combine(m_dir, "P", "P.hkp");
@@ -32,15 +28,6 @@ namespace LanroRen.Tests
             new hkAddEmptyStateCommand(m_root).Execute();
             hkDataStore.SaveProject(null);
             m_file = m_root.GetRefFile();
-        }
-
-        public void Dispose()
-        {
-            hkDataStore.CloseProject();
-            hkDataStore.Config = m_savedConfig;
-            foreach (string file in Directory.GetFiles(m_dir, "*", SearchOption.AllDirectories))
-                File.SetAttributes(file, FileAttributes.Normal);
-            Directory.Delete(m_dir, true);
         }
 
         private string DepotFolder

@@ -14,17 +14,14 @@ namespace LanroRen.Tests
     /// The main window's jobs: tree and graph menus, drag and drop, tool strip, properties and find.
     /// </summary>
     [Collection("WinForms")]
-    public class WindowTests : IDisposable
+    public class WindowTests : DataStoreSettings
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "WindowTests" + Guid.NewGuid().ToString("N"));
-        private readonly hkDataStoreConfig m_savedConfig = hkDataStore.Config;
         private readonly hkRefFile m_file;
         private readonly hkStateMachine m_root;
         private readonly hkMainForm m_form;
 
         public WindowTests()
         {
-            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(m_dir, "user.xml"), Path.Combine(m_dir, "machine.xml"));
             Directory.CreateDirectory(Path.Combine(m_dir, "P", "Animations"));
             File.WriteAllText(Path.Combine(m_dir, "P", "Animations", "Run.hkx"), "");
             File.WriteAllText(Path.Combine(m_dir, "P", "Animations", "Walk.hkx"), "");
@@ -37,12 +34,10 @@ namespace LanroRen.Tests
             m_form.Show();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             m_form.Dispose();
-            hkDataStore.CloseProject();
-            hkDataStore.Config = m_savedConfig;
-            Directory.Delete(m_dir, true);
+            base.Dispose();
         }
 
         private T Find<T>(string name) where T : Control
