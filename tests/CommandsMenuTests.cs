@@ -66,7 +66,7 @@ namespace LanroRen.Tests
                 // A click runs the command in an undo group named after it.
                 ToolStripMenuItem edit = (ToolStripMenuItem)form.MainMenuStrip.Items["Edit"];
                 edit.ShowDropDown();
-                edit.DropDownItems.OfType<ToolStripMenuItem>().First(item => item.Text == "Delete").PerformClick();
+                UiTest.ClickMenu(edit.DropDownItems, "Delete");
                 Assert.Null(state.GetRefFile());
                 Assert.Equal("Delete", hkUndoSystem.UndoStack.Peek().Comment);
             }

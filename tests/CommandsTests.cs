@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using hkManagedDataModel;
 using Xunit;
@@ -33,55 +32,6 @@ namespace LanroRen.Tests
         private T Create<T>() where T : hkBaseNode
         {
             return (T)hkDataStore.CreateObject(typeof(T), m_file, 50);
-        }
-
-        // Runs the command while a timer hands the message box it opens to answer, which returns
-        // the box's text.
-        internal static string AnswerMessageBox(Action command, string button)
-        {
-            string text = null;
-            using (Timer timer = new Timer())
-            {
-                timer.Interval = 50;
-                timer.Tick += delegate
-                {
-                    Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().Name == "MessageBoxForm");
-                    if (box == null)
-                        return;
-                    timer.Stop();
-                    text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-                    box.Controls.OfType<Button>().First(b => b.Text.Contains(button)).PerformClick();
-                };
-                timer.Start();
-                command();
-            }
-            return text;
-        }
-
-        // Runs the command while a timer chooses, in each dialog it opens in turn, the list entry
-        // starting with the text, and clicks OK.
-        private static void Choose(Action command, params string[] texts)
-        {
-            int next = 0;
-            Form last = null;
-            using (Timer timer = new Timer())
-            {
-                timer.Interval = 50;
-                timer.Tick += delegate
-                {
-                    Form form = Application.OpenForms.OfType<hkDialogForm>().LastOrDefault();
-                    if (form == null || form == last)
-                        return;
-                    last = form;
-                    ListBox list = (ListBox)form.Controls.Find("m_list", true)[0];
-                    list.SelectedIndex = Enumerable.Range(0, list.Items.Count).First(i => list.GetItemText(list.Items[i]).StartsWith(texts[next]));
-                    next++;
-                    ((Button)form.Controls.Find("m_okButton", true)[0]).PerformClick();
-                };
-                timer.Start();
-                command();
-            }
-            Assert.Equal(texts.Length, next);
         }
 
         private static hkAnimation AddAnimation(string name)
@@ -189,7 +139,7 @@ namespace LanroRen.Tests
             hkClip newClip = Create<hkClip>();
             hkState state = m_root.AddState(oldClip, Point.Empty);
 
-            AnswerMessageBox(() => new hkAssignNodeToStateCommand(state, newClip).Execute(), "Yes");
+            UiTest.AnswerMessageBox(() => new hkAssignNodeToStateCommand(state, newClip).Execute(), "Yes");
 
             Assert.Same(newClip, state.Child);
             Assert.Null(oldClip.GetRefFile());
@@ -204,7 +154,7 @@ namespace LanroRen.Tests
                 ToolStripMenuItem file = (ToolStripMenuItem)form.MainMenuStrip.Items[0];
                 file.DropDownItems.Add(new ToolStripMenuItem("Save All") { ShortcutKeys = Keys.Control | Keys.S });
 
-                string text = AnswerMessageBox(() => new hkDisplayKeyboardShortcutListCommand().Execute(), "OK");
+                string text = UiTest.AnswerMessageBox(() => new hkDisplayKeyboardShortcutListCommand().Execute(), "OK");
 
                 Assert.Equal("File > Save All: Ctrl+S", text);
             }
@@ -217,7 +167,7 @@ namespace LanroRen.Tests
             clip.AssignAnimation(AddAnimation("Run"));
             hkState state = m_root.AddState(clip, Point.Empty);
 
-            AnswerMessageBox(() => new hkAutoRenameNodeCommand(state).Execute(), "Yes");
+            UiTest.AnswerMessageBox(() => new hkAutoRenameNodeCommand(state).Execute(), "Yes");
 
             Assert.Equal(new[] { "Run", "Run" }, new[] { clip.Name, state.Name });
         }
@@ -256,7 +206,7 @@ namespace LanroRen.Tests
             AddAnimation("Run");
             hkState state = m_root.AddState(null, Point.Empty);
 
-            Choose(() => new hkAddClipToStateCommand(state).Execute(), "Run");
+            UiTest.Drive<hkDialogForm>(() => new hkAddClipToStateCommand(state).Execute(), form => UiTest.ChooseAndOk(form, "Run"));
 
             Assert.Equal("Run", ((hkClip)state.Child).Animation[0].Name);
         }
@@ -267,7 +217,7 @@ namespace LanroRen.Tests
             hkRefFile other = new hkRefFile(Path.Combine(Path.GetTempPath(), "Jump.hkb"), new hkFileBaseNode());
             hkDataStore.Behaviors.ChildFiles.AddRef(other.RefEntryPoint);
 
-            Choose(() => new hkAddStateWithBehaviorFileReferenceCommand(m_root).Execute(), "Jump.hkb");
+            UiTest.Drive<hkDialogForm>(() => new hkAddStateWithBehaviorFileReferenceCommand(m_root).Execute(), form => UiTest.ChooseAndOk(form, "Jump.hkb"));
 
             hkBehaviorFileReference reference = (hkBehaviorFileReference)m_root.States[0].Child;
             Assert.Same(other, reference.BehaviorFile[0]);
@@ -278,7 +228,8 @@ namespace LanroRen.Tests
         {
             hkClip clip = Create<hkClip>();
 
-            Choose(() => new hkAddStateWithModifierGeneratorCommand(m_root).Execute(), "Clip", "(New");
+            UiTest.Drive<hkDialogForm>(() => new hkAddStateWithModifierGeneratorCommand(m_root).Execute(),
+                form => UiTest.ChooseAndOk(form, "Clip"), form => UiTest.ChooseAndOk(form, "(New"));
 
             hkModifierGenerator generator = (hkModifierGenerator)m_root.States[0].Child;
             Assert.Same(clip, generator.ChildNode[0]);
@@ -291,7 +242,7 @@ namespace LanroRen.Tests
             hkModifierGenerator generator = Create<hkModifierGenerator>();
             hkBlend blend = Create<hkBlend>();
 
-            Choose(() => new hkAssignChildToModifierGeneratorCommand(generator).Execute(), "Blend");
+            UiTest.Drive<hkDialogForm>(() => new hkAssignChildToModifierGeneratorCommand(generator).Execute(), form => UiTest.ChooseAndOk(form, "Blend"));
 
             Assert.Same(blend, generator.ChildNode[0]);
         }

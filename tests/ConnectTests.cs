@@ -77,7 +77,7 @@ namespace LanroRen.Tests
             bool called = false;
             m_dialog.ConnectingCallback = (host, port) => called = true;
 
-            Assert.Equal(message, CommandsTests.AnswerMessageBox(() => Connect(address), "OK"));
+            Assert.Equal(message, UiTest.AnswerMessageBox(() => Connect(address), "OK"));
             Assert.False(called);
             Assert.Null(hkDataStore.Config.GetValue(k_history));
             Assert.Equal("Not connected", Find("statusLabel").Text);
@@ -95,10 +95,10 @@ namespace LanroRen.Tests
             Assert.Equal("a:1", machines.Text);
             Assert.Equal(3, machines.Items.Count);
 
-            string message = CommandsTests.AnswerMessageBox(() =>
+            string message = UiTest.AnswerMessageBox(() =>
             {
                 Connect(free);
-                DebuggerTests.WaitFor(() => Find("statusLabel").Text == "Not connected");
+                UiTest.WaitFor(() => Find("statusLabel").Text == "Not connected");
             }, "OK");
 
             Assert.StartsWith("Failed to connect", message);
@@ -121,7 +121,7 @@ namespace LanroRen.Tests
                 DataGridView grid = (DataGridView)Find("characterGrid");
 
                 Connect("localhost:" + port);
-                DebuggerTests.WaitFor(() => grid.Rows.Count == 2);
+                UiTest.WaitFor(() => grid.Rows.Count == 2);
                 Assert.Equal("Connected to remote server", Find("statusLabel").Text);
                 Assert.Equal(new object[] { "Hero5", "Villain-5" }, grid.Rows.Cast<DataGridViewRow>().Select(row => row.Cells[0].Value));
 

@@ -17,52 +17,6 @@ namespace LanroRen.Tests
             hkDataStore.Root.ChildDirectories.ForEach(folder => folder.ChildFiles.ClearRefs());
         }
 
-        // Runs the command while a timer hands each dialog it opens to the next step; a dialog
-        // beyond the steps is closed and fails the test.
-        private static void Drive(Action command, params Action<Form>[] steps)
-        {
-            int next = 0;
-            Form last = null;
-            using (Timer timer = new Timer())
-            {
-                timer.Interval = 50;
-                timer.Tick += delegate
-                {
-                    Form form = Application.OpenForms.OfType<hkDialogForm>().LastOrDefault();
-                    if (form == null || form == last)
-                        return;
-                    last = form;
-                    if (next < steps.Length)
-                        steps[next](form);
-                    else
-                        form.Close();
-                    next++;
-                };
-                timer.Start();
-                command();
-            }
-            Assert.Equal(steps.Length, next);
-        }
-
-        private static T Find<T>(Form form, string name) where T : Control
-        {
-            return (T)form.Controls.Find(name, true)[0];
-        }
-
-        private static void Click(Form form, string button)
-        {
-            Find<Button>(form, button).PerformClick();
-        }
-
-        // Selects the entries starting with the texts in the dialog's list, then clicks OK.
-        private static void ChooseAndOk(Form form, params string[] texts)
-        {
-            ListBox list = Find<ListBox>(form, "m_list");
-            foreach (string text in texts)
-                list.SetSelected(Enumerable.Range(0, list.Items.Count).First(i => list.GetItemText(list.Items[i]).StartsWith(text)), true);
-            Click(form, "m_okButton");
-        }
-
         private static hkStateMachine NewBehavior()
         {
             hkRefFile file = new hkRefFile("Behaviors/Walk.hkb", new hkFileBaseNode());
@@ -82,7 +36,7 @@ namespace LanroRen.Tests
             AddAnimations("Walk", "Run");
             hkRefFile file = NewBehavior().GetRefFile();
 
-            Drive(() => new hkAddClipToBehaviorFileCommand(file, 30, 40).Execute(), form => ChooseAndOk(form, "Run"));
+            UiTest.Drive<hkDialogForm>(() => new hkAddClipToBehaviorFileCommand(file, 30, 40).Execute(), form => UiTest.ChooseAndOk(form, "Run"));
 
             hkClip clip = (hkClip)file.EnumItems(typeof(hkClip)).Single();
             Assert.Equal("Run", clip.Animation[0].Name);
@@ -97,16 +51,16 @@ namespace LanroRen.Tests
             hkState state = stateMachine.AddState(null, System.Drawing.Point.Empty);
             string[] refusals = new string[2];
 
-            Drive(() => new hkRenameCommand(state).Execute(), form =>
+            UiTest.Drive<hkDialogForm>(() => new hkRenameCommand(state).Execute(), form =>
             {
-                TextBox box = Find<TextBox>(form, "m_nameBox");
+                TextBox box = UiTest.Find<TextBox>(form, "m_nameBox");
                 string[] names = { " ", "State", "Idle" };
                 for (int i = 0; i < names.Length; i++)
                 {
                     box.Text = names[i];
-                    Click(form, "m_okButton");
+                    UiTest.Click(form, "m_okButton");
                     if (i < 2 && form.DialogResult == DialogResult.None)
-                        refusals[i] = Find<Label>(form, "m_errorLabel").Text;
+                        refusals[i] = UiTest.Find<Label>(form, "m_errorLabel").Text;
                 }
             });
 
@@ -126,16 +80,16 @@ namespace LanroRen.Tests
             run.Name = "Run";
             jump.Name = "Jump";
 
-            Drive(() => new hkCreateTransitionFromStateCommand(walk, stateMachine, false, 0).Execute(),
-                form => ChooseAndOk(form, "Jump", "Run"),
+            UiTest.Drive<hkDialogForm>(() => new hkCreateTransitionFromStateCommand(walk, stateMachine, false, 0).Execute(),
+                form => UiTest.ChooseAndOk(form, "Jump", "Run"),
                 // Jump comes first in the list: Cancel skips it.
-                form => Click(form, "m_cancelButton"),
-                form => ChooseAndOk(form, "(New Event)"),
+                form => UiTest.Click(form, "m_cancelButton"),
+                form => UiTest.ChooseAndOk(form, "(New Event)"),
                 form =>
                 {
-                    Find<CheckBox>(form, "m_addTrigger").Checked = true;
-                    Find<NumericUpDown>(form, "m_fraction0").Value = 0.25m;
-                    Click(form, "m_okButton");
+                    UiTest.Find<CheckBox>(form, "m_addTrigger").Checked = true;
+                    UiTest.Find<NumericUpDown>(form, "m_fraction0").Value = 0.25m;
+                    UiTest.Click(form, "m_okButton");
                 });
 
             hkTransition transition = stateMachine.Transitions.DerefAll().Single();
@@ -154,9 +108,9 @@ namespace LanroRen.Tests
             stateMachine.AddState(null, System.Drawing.Point.Empty);
 
             // A second event dialog, for State1, would fail the test.
-            Drive(() => new hkCreateTransitionFromStateCommand(walk, stateMachine, false, 0).Execute(),
-                form => ChooseAndOk(form, "State ", "State1"),
-                form => Click(form, "m_abortButton"));
+            UiTest.Drive<hkDialogForm>(() => new hkCreateTransitionFromStateCommand(walk, stateMachine, false, 0).Execute(),
+                form => UiTest.ChooseAndOk(form, "State ", "State1"),
+                form => UiTest.Click(form, "m_abortButton"));
 
             Assert.Equal(0, stateMachine.Transitions.RefCount);
         }
@@ -178,23 +132,23 @@ namespace LanroRen.Tests
             {
                 form.Controls.Find("m_nameBox", true).OfType<TextBox>().ToList().ForEach(box => box.Text = "Idle");
                 form.Controls.Find("m_list", true).OfType<ListBox>().ToList().ForEach(list => list.SelectedIndex = 0);
-                Click(form, "m_cancelButton");
+                UiTest.Click(form, "m_cancelButton");
             };
 
             switch (job)
             {
                 case "AddClip":
-                    Drive(() => new hkAddClipToBehaviorFileCommand(file, 0, 0).Execute(), cancel);
+                    UiTest.Drive<hkDialogForm>(() => new hkAddClipToBehaviorFileCommand(file, 0, 0).Execute(), cancel);
                     break;
                 case "Rename":
-                    Drive(() => new hkRenameCommand(state).Execute(), cancel);
+                    UiTest.Drive<hkDialogForm>(() => new hkRenameCommand(state).Execute(), cancel);
                     break;
                 case "AddStateWithBlend":
-                    Drive(() => new hkAddStateWithBlendCommand(stateMachine).Execute(), cancel);
+                    UiTest.Drive<hkDialogForm>(() => new hkAddStateWithBlendCommand(stateMachine).Execute(), cancel);
                     break;
                 case "AddModifierGenerator":
                     // The generator is chosen, then the modifier's dialog is cancelled.
-                    Drive(() => new hkAddModifierGeneratorToBehaviorFileCommand(file, 0, 0).Execute(), form => ChooseAndOk(form, "StateMachine"), cancel);
+                    UiTest.Drive<hkDialogForm>(() => new hkAddModifierGeneratorToBehaviorFileCommand(file, 0, 0).Execute(), form => UiTest.ChooseAndOk(form, "StateMachine"), cancel);
                     break;
             }
 

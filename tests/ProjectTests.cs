@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using Xunit;
 
 namespace LanroRen.Tests
@@ -32,42 +30,15 @@ namespace LanroRen.Tests
             return folder.ChildFiles.SafeDerefAllToList().Select(file => file.ItemName).ToList();
         }
 
-        // Runs act on the first open form that matches, once the code run next shows it.
-        private static Timer Drive(Func<Form, bool> which, Action<Form> act)
-        {
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += delegate
-            {
-                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(which);
-                if (form == null)
-                    return;
-                timer.Stop();
-                act(form);
-            };
-            timer.Start();
-            return timer;
-        }
-
-        private static void Click(Form form, string nameOrText)
-        {
-            form.Controls.Find(nameOrText, true).Concat(form.Controls.Cast<Control>()).OfType<Button>().First(b => b.Name == nameOrText || b.Text == nameOrText).PerformClick();
-        }
-
-        private static bool IsMessageBox(Form form)
-        {
-            return form.GetType().Name == "MessageBoxForm";
-        }
-
         [Fact]
         public void NewProjectIsMadeWhereTheDialogSays()
         {
-            using (Drive(f => f is hkNewProjectForm, f =>
+            UiTest.Drive<hkNewProjectForm>(() => new hkNewProjectCommand().Execute(), f =>
             {
                 f.Controls.Find("m_nameBox", true)[0].Text = "Game";
                 f.Controls.Find("m_folderBox", true)[0].Text = m_dir;
-                Click(f, "m_okButton");
-            }))
-                new hkNewProjectCommand().Execute();
+                UiTest.Click(f, "m_okButton");
+            });
 
             string path = Path.Combine(m_dir, "Game", "Game.hkp");
             Assert.True(hkDataStore.ProjectLoaded);
@@ -84,16 +55,11 @@ namespace LanroRen.Tests
             bool enabledBefore = command.Enabled;
             hkDataStore.NewProjectPath = Path.Combine(m_dir, "P.hkp");
             hkDataStore.LoadProject("", true);
-            bool opened = false;
-            using (Drive(f => f is hkOptionsForm, f =>
-            {
-                opened = true;
-                f.Close();
-            }))
-                command.Execute();
+            // Drive fails the test unless the options open.
+            UiTest.Drive<hkOptionsForm>(() => command.Execute(), f => f.Close());
 
             Assert.False(enabledBefore);
-            Assert.True(command.Enabled && opened);
+            Assert.True(command.Enabled);
         }
 
         [Fact]
@@ -137,8 +103,7 @@ namespace LanroRen.Tests
             hkDataStore.SetRecentProjects(new List<string> { missing, path });
             hkOpenRecentProjectCommand open = new hkOpenRecentProjectCommand(missing);
 
-            using (Drive(IsMessageBox, f => Click(f, "OK")))
-                open.Execute();
+            UiTest.AnswerMessageBox(() => open.Execute(), "OK");
 
             Assert.False(open.OperationSuccessful);
             Assert.Equal(new[] { path }, hkDataStore.GetRecentProjects());
@@ -167,8 +132,7 @@ namespace LanroRen.Tests
             NewProject();
             hkDataStore.CreateCharacter(true);
 
-            using (Drive(f => f is hkSaveChangesForm, f => Click(f, button)))
-                new hkCloseProjectCommand(true).Execute();
+            UiTest.Drive<hkSaveChangesForm>(() => new hkCloseProjectCommand(true).Execute(), f => UiTest.Click(f, button));
 
             Assert.Equal(closed, !hkDataStore.ProjectLoaded);
             Assert.Equal(closed, File.Exists(InProject("Characters", "Character.hkc")));
@@ -232,8 +196,7 @@ namespace LanroRen.Tests
             hkStateMachine root = SavedBehavior();
             root.States[0].Name = "Changed";
 
-            using (Drive(IsMessageBox, f => Click(f, answer)))
-                new hkRefreshNodesCommand(new hkBaseNode[] { root.GetRefFile().ChildItems[0] }).Execute();
+            UiTest.AnswerMessageBox(() => new hkRefreshNodesCommand(new hkBaseNode[] { root.GetRefFile().ChildItems[0] }).Execute(), answer);
 
             Assert.Equal(name, root.States[0].Name);
         }
@@ -276,8 +239,7 @@ namespace LanroRen.Tests
             file.ChildItems[0].Name = "Changed";
             File.SetAttributes(file.LongFilename, FileAttributes.ReadOnly);
 
-            using (Drive(f => f is hkChangeRWForm, f => Click(f, button)))
-                hkSaveChangesForm.QuickSaveAllModified();
+            UiTest.Drive<hkChangeRWForm>(() => hkSaveChangesForm.QuickSaveAllModified(), f => UiTest.Click(f, button));
 
             Assert.Equal(saved, !file.Dirty);
             Assert.Equal(saved, File.ReadAllText(file.LongFilename).Contains("Changed"));

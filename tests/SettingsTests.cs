@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -91,24 +90,14 @@ namespace LanroRen.Tests
             int edits = 0;
             hkMessagePump.AddReceiver((s, m, p1, p2, p3) => { if (m == "ConfigEdited" && s is hkOptionsForm) edits++; return null; });
             bool stayedOpen = false;
-            using (Timer timer = new Timer())
+            UiTest.Drive<hkOptionsForm>(() => new hkDisplayOptionsFormCommand().Execute(), form =>
             {
-                timer.Interval = 50;
-                timer.Tick += delegate
-                {
-                    Form form = Application.OpenForms.OfType<hkOptionsForm>().FirstOrDefault();
-                    if (form == null)
-                        return;
-                    timer.Stop();
-                    form.Controls.Find("Test.Size", true)[0].Text = text;
-                    ((Button)form.Controls.Find(button, true)[0]).PerformClick();
-                    stayedOpen = form.DialogResult == DialogResult.None;
-                    if (stayedOpen)
-                        ((Button)form.Controls.Find("m_cancelButton", true)[0]).PerformClick();
-                };
-                timer.Start();
-                new hkDisplayOptionsFormCommand().Execute();
-            }
+                form.Controls.Find("Test.Size", true)[0].Text = text;
+                UiTest.Click(form, button);
+                stayedOpen = form.DialogResult == DialogResult.None;
+                if (stayedOpen)
+                    UiTest.Click(form, "m_cancelButton");
+            });
             Assert.Equal(refused, stayedOpen);
             Assert.Equal(stored, new hkDataStoreConfig(UserFile, MachineFile).GetValue("Test.Size") ?? 1.0f);
             Assert.Equal(button == "m_okButton" && !refused ? 1 : 0, edits);

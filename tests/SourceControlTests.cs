@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using SourceControl;
 using Xunit;
 
@@ -45,23 +43,6 @@ namespace LanroRen.Tests
             return (File.GetAttributes(file) & FileAttributes.ReadOnly) != 0;
         }
 
-        // Clicks the button of the first open form of type T, once the code run next shows it.
-        private static Timer Drive<T>(string button, Action<T> fill = null) where T : Form
-        {
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += delegate
-            {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault();
-                if (form == null)
-                    return;
-                timer.Stop();
-                fill?.Invoke(form);
-                ((Button)form.Controls.Find(button, true)[0]).PerformClick();
-            };
-            timer.Start();
-            return timer;
-        }
-
         private void Submit()
         {
             hkSourceControlSystem.GetSourceControlSystem().AddFile(Files);
@@ -82,8 +63,11 @@ namespace LanroRen.Tests
             Assert.True(m_file.SourceControlData.OpenedForAdd && !m_file.SourceControlData.IsOnServer);
 
             hkCheckInToServerCommand checkIn = new hkCheckInToServerCommand(m_file);
-            using (Drive<hkSourceControlSubmitForm>("m_okButton", f => f.Controls.Find("m_descriptionBox", true)[0].Text = "New behavior"))
-                checkIn.Execute();
+            UiTest.Drive<hkSourceControlSubmitForm>(() => checkIn.Execute(), f =>
+            {
+                f.Controls.Find("m_descriptionBox", true)[0].Text = "New behavior";
+                UiTest.Click(f, "m_okButton");
+            });
 
             Assert.True(checkIn.OperationSuccessful && m_file.SourceControlData.IsOnServer && !m_file.SourceControlData.OpenedForAdd);
             Assert.True(ReadOnly(m_file.LongFilename));
@@ -186,8 +170,7 @@ namespace LanroRen.Tests
             Submit();
             string name = m_file.LongFilename;
 
-            using (Drive<hkVersionControlConfirmDeleteForm>("m_yesButton"))
-                new hkDeleteFromProjectAndServerCommand(m_file).Execute();
+            UiTest.Drive<hkVersionControlConfirmDeleteForm>(() => new hkDeleteFromProjectAndServerCommand(m_file).Execute(), f => UiTest.Click(f, "m_yesButton"));
 
             Assert.False(new Depot(DepotFolder, Path.Combine(m_dir, "P")).IsOnServer(name));
             Assert.False(File.Exists(name));

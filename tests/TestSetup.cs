@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 // The tests share static state (data store, message pump, render-state stack) and WinForms, which
@@ -46,6 +49,111 @@ namespace LanroRen.Tests
             hkDataStore.CloseProject();
             hkDataStore.Config = m_savedConfig;
             base.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Drives forms and menus as a user would. A form the code under test shows modally is found in
+    /// Application.OpenForms from a timer, whose ticks run in that form's message loop.
+    /// </summary>
+    static class UiTest
+    {
+        /// <summary>
+        /// Runs the command while a timer hands each form of type T it opens, the newest first, to
+        /// the next step; a form beyond the steps is closed and fails the test.
+        /// </summary>
+        public static void Drive<T>(Action command, params Action<Form>[] steps) where T : Form
+        {
+            Drive(command, form => form is T, steps);
+        }
+
+        /// <summary>
+        /// Runs the command while a timer answers the message box it opens with the button; returns
+        /// the box's text.
+        /// </summary>
+        public static string AnswerMessageBox(Action command, string button)
+        {
+            string text = null;
+            Drive(command, form => form.GetType().Name == "MessageBoxForm", box =>
+            {
+                text = (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+                Click(box, button);
+            });
+            return text;
+        }
+
+        private static void Drive(Action command, Func<Form, bool> which, params Action<Form>[] steps)
+        {
+            int next = 0;
+            Form last = null;
+            using (Timer timer = new Timer())
+            {
+                timer.Interval = 50;
+                timer.Tick += delegate
+                {
+                    Form form = Application.OpenForms.Cast<Form>().LastOrDefault(which);
+                    if (form == null || form == last)
+                        return;
+                    last = form;
+                    if (next < steps.Length)
+                        steps[next](form);
+                    else
+                        form.Close();
+                    next++;
+                };
+                timer.Start();
+                command();
+            }
+            Assert.Equal(steps.Length, next);
+        }
+
+        public static T Find<T>(Control parent, string name) where T : Control
+        {
+            return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>
+        /// Clicks the button of that name, or else the one of the parent's own with that text.
+        /// </summary>
+        public static void Click(Control parent, string nameOrText)
+        {
+            parent.Controls.Find(nameOrText, true).Concat(parent.Controls.Cast<Control>()).OfType<Button>().First(b => b.Name == nameOrText || b.Text == nameOrText).PerformClick();
+        }
+
+        /// <summary>
+        /// Clicks the menu item at the path of texts ("Edit Current Up Axis", "X").
+        /// </summary>
+        public static void ClickMenu(ToolStripItemCollection items, params string[] path)
+        {
+            ToolStripMenuItem item = items.OfType<ToolStripMenuItem>().First(i => i.Text == path[0]);
+            if (path.Length > 1)
+                ClickMenu(item.DropDownItems, path.Skip(1).ToArray());
+            else
+                item.PerformClick();
+        }
+
+        /// <summary>
+        /// Selects the entries starting with the texts in the dialog's list, then clicks OK.
+        /// </summary>
+        public static void ChooseAndOk(Form form, params string[] texts)
+        {
+            ListBox list = Find<ListBox>(form, "m_list");
+            foreach (string text in texts)
+                list.SetSelected(Enumerable.Range(0, list.Items.Count).First(i => list.GetItemText(list.Items[i]).StartsWith(text)), true);
+            Click(form, "m_okButton");
+        }
+
+        /// <summary>
+        /// Lets messages through until the condition holds, for 5 s at most.
+        /// </summary>
+        public static void WaitFor(Func<bool> condition)
+        {
+            for (int i = 0; i < 500 && !condition(); i++)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.True(condition());
         }
     }
 }

@@ -51,15 +51,6 @@ namespace LanroRen.Tests
             control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
         }
 
-        private static void Click(ToolStripItemCollection items, params string[] path)
-        {
-            ToolStripMenuItem item = items.OfType<ToolStripMenuItem>().First(i => i.Text == path[0]);
-            if (path.Length > 1)
-                Click(item.DropDownItems, path.Skip(1).ToArray());
-            else
-                item.PerformClick();
-        }
-
         private static IEnumerable<TreeNode> TreeNodes(TreeNodeCollection nodes)
         {
             return nodes.Cast<TreeNode>().SelectMany(node => new[] { node }.Concat(TreeNodes(node.Nodes)));
@@ -72,7 +63,7 @@ namespace LanroRen.Tests
             TreeNode states = TreeNodes(tree.Nodes).Single(node => node.Text == "States");
 
             Raise(tree, "OnNodeMouseClick", new TreeNodeMouseClickEventArgs(states, MouseButtons.Right, 1, 5, 5));
-            Click(tree.ShownMenu.Items, "Empty State");
+            UiTest.ClickMenu(tree.ShownMenu.Items, "Empty State");
 
             Assert.Equal(1, m_root.States.RefCount);
             Assert.Equal("Add Empty State", hkUndoSystem.UndoStack.Peek().Comment);
@@ -86,21 +77,11 @@ namespace LanroRen.Tests
             hkGraphView graph = Find<hkGraphView>("m_graphView");
             Raise(graph, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 200, 150, 0));
 
-            using (Timer timer = new Timer())
+            UiTest.Drive<hkDialogForm>(() => UiTest.ClickMenu(graph.ShownMenu.Items, "Add Blend..."), dialog =>
             {
-                timer.Interval = 50;
-                timer.Tick += delegate
-                {
-                    hkDialogForm dialog = Application.OpenForms.OfType<hkDialogForm>().FirstOrDefault();
-                    if (dialog == null)
-                        return;
-                    timer.Stop();
-                    ((ListBox)dialog.Controls.Find("m_list", true)[0]).SelectedIndex = 0;
-                    ((Button)dialog.Controls.Find("m_okButton", true)[0]).PerformClick();
-                };
-                timer.Start();
-                Click(graph.ShownMenu.Items, "Add Blend...");
-            }
+                UiTest.Find<ListBox>(dialog, "m_list").SelectedIndex = 0;
+                UiTest.Click(dialog, "m_okButton");
+            });
 
             hkBlend blend = (hkBlend)m_file.EnumItems(typeof(hkBlend))[0];
             Assert.Equal(new PointF(200, 150), new PointF(blend.X, blend.Y));
