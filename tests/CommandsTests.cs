@@ -12,33 +12,20 @@ namespace LanroRen.Tests
     /// The commands of the menus, each through its command as a click runs it.
     /// </summary>
     [Collection("WinForms")]
-    public class CommandsTests : IDisposable
+    public class CommandsTests : DataStoreFiles
     {
         private readonly hkStateMachine m_root;
         private readonly hkRefFile m_file;
 
         public CommandsTests()
         {
-            m_file = new hkRefFile(Path.Combine(Path.GetTempPath(), "Walk.hkb"), new hkFileBaseNode());
-            hkDataStore.Behaviors.ChildFiles.AddRef(m_file.RefEntryPoint);
-            m_root = Create<hkStateMachine>();
-        }
-
-        public void Dispose()
-        {
-            hkDataStore.Root.ChildDirectories.ForEach(folder => folder.ChildFiles.ClearRefs());
+            m_root = NewBehavior(Path.GetTempPath(), "Walk.hkb");
+            m_file = m_root.GetRefFile();
         }
 
         private T Create<T>() where T : hkBaseNode
         {
             return (T)hkDataStore.CreateObject(typeof(T), m_file, 50);
-        }
-
-        private static hkAnimation AddAnimation(string name)
-        {
-            hkRefFile file = new hkRefFile(Path.Combine("Animations", name + ".hkx"), new hkAnimation());
-            hkDataStore.Animations.ChildFiles.AddRef(file.RefEntryPoint);
-            return (hkAnimation)file.ChildItems[0];
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using hkManagedDataModel;
 using Xunit;
 
 namespace LanroRen.Tests
@@ -10,31 +9,14 @@ namespace LanroRen.Tests
     /// The dialogs, through the commands that open them, driven as a user would.
     /// </summary>
     [Collection("WinForms")]
-    public class DialogTests : IDisposable
+    public class DialogTests : DataStoreFiles
     {
-        public void Dispose()
-        {
-            hkDataStore.Root.ChildDirectories.ForEach(folder => folder.ChildFiles.ClearRefs());
-        }
-
-        private static hkStateMachine NewBehavior()
-        {
-            hkRefFile file = new hkRefFile("Behaviors/Walk.hkb", new hkFileBaseNode());
-            hkDataStore.Behaviors.ChildFiles.AddRef(file.RefEntryPoint);
-            return (hkStateMachine)hkDataStore.CreateObject(hkClassEnum.StateMachine, file, 50);
-        }
-
-        private static void AddAnimations(params string[] names)
-        {
-            foreach (string name in names)
-                hkDataStore.Animations.ChildFiles.AddRef(new hkRefFile("Animations/" + name + ".hkx", new hkAnimation()).RefEntryPoint);
-        }
-
         [Fact]
         public void AddClipMakesAClipOfTheChosenAnimation()
         {
-            AddAnimations("Walk", "Run");
-            hkRefFile file = NewBehavior().GetRefFile();
+            AddAnimation("Walk");
+            AddAnimation("Run");
+            hkRefFile file = NewBehavior("Behaviors", "Walk.hkb").GetRefFile();
 
             UiTest.Drive<hkDialogForm>(() => new hkAddClipToBehaviorFileCommand(file, 30, 40).Execute(), form => UiTest.ChooseAndOk(form, "Run"));
 
@@ -46,7 +28,7 @@ namespace LanroRen.Tests
         [Fact]
         public void RenameRefusesAnEmptyOrTakenNameAndTakesAFreeOne()
         {
-            hkStateMachine stateMachine = NewBehavior();
+            hkStateMachine stateMachine = NewBehavior("Behaviors", "Walk.hkb");
             stateMachine.AddState(null, System.Drawing.Point.Empty);
             hkState state = stateMachine.AddState(null, System.Drawing.Point.Empty);
             string[] refusals = new string[2];
@@ -71,7 +53,7 @@ namespace LanroRen.Tests
         [Fact]
         public void TransitionsGoFromAStateToTheChosenStatesWithTheirEventsAndTriggers()
         {
-            hkStateMachine stateMachine = NewBehavior();
+            hkStateMachine stateMachine = NewBehavior("Behaviors", "Walk.hkb");
             hkClip clip = (hkClip)hkDataStore.CreateObject(typeof(hkClip), stateMachine.GetRefFile(), 50);
             clip.Duration = 2;
             hkState walk = stateMachine.AddState(clip, System.Drawing.Point.Empty);
@@ -103,7 +85,7 @@ namespace LanroRen.Tests
         [Fact]
         public void AbortInTheEventDialogStopsTheWholeCommand()
         {
-            hkStateMachine stateMachine = NewBehavior();
+            hkStateMachine stateMachine = NewBehavior("Behaviors", "Walk.hkb");
             hkState walk = stateMachine.AddState(null, System.Drawing.Point.Empty);
             stateMachine.AddState(null, System.Drawing.Point.Empty);
 
@@ -122,8 +104,8 @@ namespace LanroRen.Tests
         [InlineData("AddModifierGenerator")]
         public void CancelledDialogChangesNothing(string job)
         {
-            AddAnimations("Walk");
-            hkStateMachine stateMachine = NewBehavior();
+            AddAnimation("Walk");
+            hkStateMachine stateMachine = NewBehavior("Behaviors", "Walk.hkb");
             hkState state = stateMachine.AddState(null, System.Drawing.Point.Empty);
             hkRefFile file = stateMachine.GetRefFile();
             file.Dirty = false;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using hkManagedDataModel;
 using Xunit;
 
 namespace LanroRen.Tests
@@ -11,13 +10,13 @@ namespace LanroRen.Tests
     /// <summary>
     /// The behavior data model, through the commands where one does the job without a dialog.
     /// </summary>
-    public class ModelTests : IDisposable
+    public class ModelTests : DataStoreFiles
     {
         private readonly string m_folder = Path.Combine(Path.GetTempPath(), "ModelTests" + Guid.NewGuid().ToString("N"));
 
-        public void Dispose()
+        public override void Dispose()
         {
-            hkDataStore.Root.ChildDirectories.ForEach(folder => folder.ChildFiles.ClearRefs());
+            base.Dispose();
             if (Directory.Exists(m_folder))
             {
                 Directory.Delete(m_folder, true);
@@ -27,9 +26,7 @@ namespace LanroRen.Tests
         // The root state machine of a new behavior file in the Behaviors folder.
         private hkStateMachine NewBehavior(string name)
         {
-            hkRefFile file = new hkRefFile(Path.Combine(m_folder, "Behaviors", name + ".hkb"), new hkFileBaseNode());
-            hkDataStore.Behaviors.ChildFiles.AddRef(file.RefEntryPoint);
-            return (hkStateMachine)hkDataStore.CreateObject(hkClassEnum.StateMachine, file, 50);
+            return NewBehavior(Path.Combine(m_folder, "Behaviors"), name + ".hkb");
         }
 
         private static T Create<T>(hkBaseNode inFileOf) where T : hkBaseNode

@@ -53,6 +53,33 @@ namespace LanroRen.Tests
     }
 
     /// <summary>
+    /// Behavior and animation files in the data store's folders, with no project on disk; afterwards
+    /// the data store is emptied.
+    /// </summary>
+    public abstract class DataStoreFiles : IDisposable
+    {
+        /// <summary>
+        /// The root state machine of a new behavior file named name in folder.
+        /// </summary>
+        protected static hkStateMachine NewBehavior(string folder, string name)
+        {
+            return (hkStateMachine)hkDataStore.CreateBehaviorFile(folder, name, false).EnumItems(typeof(hkStateMachine))[0];
+        }
+
+        protected static hkAnimation AddAnimation(string name)
+        {
+            hkRefFile file = new hkRefFile(Path.Combine("Animations", name + ".hkx"), new hkAnimation());
+            hkDataStore.Animations.ChildFiles.AddRef(file.RefEntryPoint);
+            return (hkAnimation)file.ChildItems[0];
+        }
+
+        public virtual void Dispose()
+        {
+            hkDataStore.CloseProject();
+        }
+    }
+
+    /// <summary>
     /// Drives forms and menus as a user would. A form the code under test shows modally is found in
     /// Application.OpenForms from a timer, whose ticks run in that form's message loop.
     /// </summary>

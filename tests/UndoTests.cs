@@ -1,6 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using hkManagedDataModel;
 using Xunit;
@@ -10,7 +10,7 @@ namespace LanroRen.Tests
     /// <summary>
     /// Undo, redo and the clipboard, through the commands as a menu click runs them.
     /// </summary>
-    public class UndoTests : IDisposable
+    public class UndoTests : DataStoreFiles
     {
         private readonly hkStateMachine m_root;
         private readonly hkRefFile m_file;
@@ -19,18 +19,16 @@ namespace LanroRen.Tests
         public UndoTests()
         {
             hkUndoSystem.Flush();
-            m_file = new hkRefFile("Walk.hkb", new hkFileBaseNode());
-            hkDataStore.Behaviors.ChildFiles.AddRef(m_file.RefEntryPoint);
-            m_root = (hkStateMachine)hkDataStore.CreateObject(hkClassEnum.StateMachine, m_file, 50);
+            m_root = NewBehavior(Path.GetTempPath(), "Walk.hkb");
+            m_file = m_root.GetRefFile();
             m_file.Dirty = false;
             hkMessagePump.AddReceiver(Receive);
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             hkMessagePump.RemoveReceiver(Receive);
-            hkDataStore.Root.ChildDirectories.ForEach(folder => folder.ChildFiles.ClearRefs());
-            hkUndoSystem.Flush();
+            base.Dispose();
         }
 
         private object Receive(object sender, string message, object p1, object p2, object p3)
