@@ -35,14 +35,13 @@ namespace LanroRen.Tests
         /// <summary>
         /// Makes the camera from (0,-10,z) to (0,0,z), up Z, current and draws a frame.
         /// </summary>
-        public hkOrbitCamera LookAlongY(hkDisplayWorld world, float z)
+        public void LookAlongY(hkDisplayWorld world, float z)
         {
             hkOrbitCamera camera = new hkOrbitCamera(RenderTest.V(0, 0, 1));
             camera.setFrom(RenderTest.V(0, -10, z));
             camera.setTo(RenderTest.V(0, 0, z));
             Camera = camera;
             Render(world);
-            return camera;
         }
 
         protected override void Dispose(bool disposing)
