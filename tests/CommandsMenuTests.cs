@@ -10,7 +10,6 @@ namespace LanroRen.Tests
     /// <summary>
     /// The main window's menus, as the factory fills them when they open.
     /// </summary>
-    [Collection("WinForms")]
     public class CommandsMenuTests : DataStoreSettings
     {
         public CommandsMenuTests()

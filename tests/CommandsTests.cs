@@ -11,7 +11,6 @@ namespace LanroRen.Tests
     /// <summary>
     /// The commands of the menus, each through its command as a click runs it.
     /// </summary>
-    [Collection("WinForms")]
     public class CommandsTests : DataStoreFiles
     {
         private readonly hkStateMachine m_root;

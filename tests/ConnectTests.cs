@@ -12,7 +12,6 @@ namespace LanroRen.Tests
     /// The connect dialog on a front end made without WPF (TestFrontEnd), its connection callbacks
     /// wired to the front end's connection handler as the main window wires them.
     /// </summary>
-    [Collection("WinForms")]
     public class ConnectTests : DataStoreSettings
     {
         private const string k_history = "ConnectDialog.ConnectionHistory";

@@ -8,7 +8,6 @@ namespace LanroRen.Tests
     /// <summary>
     /// The dialogs, through the commands that open them, driven as a user would.
     /// </summary>
-    [Collection("WinForms")]
     public class DialogTests : DataStoreFiles
     {
         [Fact]

@@ -4,7 +4,6 @@ using Xunit;
 
 namespace LanroRen.Tests
 {
-    [Collection("WinForms")]
     public class MainFormTests
     {
         [Fact]

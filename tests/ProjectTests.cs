@@ -8,7 +8,6 @@ namespace LanroRen.Tests
     /// <summary>
     /// Projects and their files, in a temp folder with temp settings; dialogs are driven from a timer.
     /// </summary>
-    [Collection("WinForms")]
     public class ProjectTests : DataStoreSettings
     {
         // A saved, loaded project named P.

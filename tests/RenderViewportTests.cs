@@ -90,7 +90,6 @@ namespace LanroRen.Tests
         public hkgLightCLR Flashlight { get { return m_flashlight; } }
     }
 
-    [Collection("Render")]
     public class RenderViewportTests
     {
         [Fact]

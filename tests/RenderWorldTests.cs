@@ -6,7 +6,6 @@ using Xunit;
 
 namespace LanroRen.Tests
 {
-    [Collection("Render")]
     public class RenderWorldTests
     {
         static hkgVector4CLR Diffuse(hkgDisplayObjectCLR obj)

@@ -74,9 +74,8 @@ namespace LanroRen.Tests
     }
 
     /// <summary>
-    /// Forms are made in one collection: Mono's WinForms breaks when threads make them at once.
+    /// The options dialog, on settings the data store uses while the test runs.
     /// </summary>
-    [Collection("WinForms")]
     public class OptionsDialogTests : DataStoreSettings
     {
         [Theory]

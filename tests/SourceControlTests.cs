@@ -10,7 +10,6 @@ namespace LanroRen.Tests
     /// The source-control commands on a saved behavior of a project in a temp folder, with a depot
     /// beside it set in temp settings; dialogs are driven from a timer.
     /// </summary>
-    [Collection("WinForms")]
     public class SourceControlTests : DataStoreSettings
     {
         private readonly hkStateMachine m_root;

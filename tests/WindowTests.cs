@@ -13,7 +13,6 @@ namespace LanroRen.Tests
     /// <summary>
     /// The main window's jobs: tree and graph menus, drag and drop, tool strip, properties and find.
     /// </summary>
-    [Collection("WinForms")]
     public class WindowTests : DataStoreSettings
     {
         private readonly hkRefFile m_file;
