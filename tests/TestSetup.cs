@@ -12,8 +12,8 @@ using Xunit;
 namespace LanroRen.Tests
 {
     /// <summary>
-    /// The settings files of a test, in a folder of their own that is removed afterwards, read-only
-    /// files included.
+    /// A temp folder of the test's own, with the paths of its settings files; it is removed
+    /// afterwards, read-only files included.
     /// </summary>
     public abstract class SettingsFiles : IDisposable
     {
