@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
@@ -11,23 +10,11 @@ namespace LanroRen.Tests
     /// <summary>
     /// The main window's menus, as the factory fills them when they open.
     /// </summary>
-    [Collection("WinForms")]
-    public class CommandsMenuTests : IDisposable
+    public class CommandsMenuTests : DataStoreSettings
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "CommandsMenuTests" + Guid.NewGuid().ToString("N"));
-        private readonly hkDataStoreConfig m_savedConfig = hkDataStore.Config;
-
         public CommandsMenuTests()
         {
-            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(m_dir, "user.xml"), Path.Combine(m_dir, "machine.xml"));
             hkUndoSystem.Flush();
-        }
-
-        public void Dispose()
-        {
-            hkDataStore.CloseProject();
-            hkDataStore.Config = m_savedConfig;
-            Directory.Delete(m_dir, true);
         }
 
         // The items of an open menu by path ("State/Add New/Clip..."), with whether each is enabled.
@@ -78,7 +65,7 @@ namespace LanroRen.Tests
                 // A click runs the command in an undo group named after it.
                 ToolStripMenuItem edit = (ToolStripMenuItem)form.MainMenuStrip.Items["Edit"];
                 edit.ShowDropDown();
-                edit.DropDownItems.OfType<ToolStripMenuItem>().First(item => item.Text == "Delete").PerformClick();
+                UiTest.ClickMenu(edit.DropDownItems, "Delete");
                 Assert.Null(state.GetRefFile());
                 Assert.Equal("Delete", hkUndoSystem.UndoStack.Peek().Comment);
             }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Havok;
 using Xunit;
@@ -13,12 +12,9 @@ namespace LanroRen.Tests
     /// The connect dialog on a front end made without WPF (TestFrontEnd), its connection callbacks
     /// wired to the front end's connection handler as the main window wires them.
     /// </summary>
-    [Collection("WinForms")]
-    public class ConnectTests : IDisposable
+    public class ConnectTests : DataStoreSettings
     {
         private const string k_history = "ConnectDialog.ConnectionHistory";
-        private readonly hkDataStoreConfig m_savedConfig = hkDataStore.Config;
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "connect-" + Guid.NewGuid());
         private TestFrontEnd m_frontEnd;
         private ConnectDialog m_dialog;
 
@@ -38,19 +34,14 @@ namespace LanroRen.Tests
 
         public ConnectTests()
         {
-            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(m_dir, "user.xml"), Path.Combine(m_dir, "machine.xml"));
             hkDataStore.Config.SetAttributes(k_history, new Attribute[] { new hkMachineAttrib() });
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             m_dialog.Dispose();
             m_frontEnd.Dispose();
-            hkDataStore.Characters.ChildFiles.ClearRefs();
-            hkDataStore.CurrentCharacter = null;
-            hkDataStore.Config = m_savedConfig;
-            if (Directory.Exists(m_dir))
-                Directory.Delete(m_dir, true);
+            base.Dispose();
         }
 
         private void Open()
@@ -84,7 +75,7 @@ namespace LanroRen.Tests
             bool called = false;
             m_dialog.ConnectingCallback = (host, port) => called = true;
 
-            Assert.Equal(message, CommandsTests.AnswerMessageBox(() => Connect(address), "OK"));
+            Assert.Equal(message, UiTest.AnswerMessageBox(() => Connect(address), "OK"));
             Assert.False(called);
             Assert.Null(hkDataStore.Config.GetValue(k_history));
             Assert.Equal("Not connected", Find("statusLabel").Text);
@@ -102,10 +93,10 @@ namespace LanroRen.Tests
             Assert.Equal("a:1", machines.Text);
             Assert.Equal(3, machines.Items.Count);
 
-            string message = CommandsTests.AnswerMessageBox(() =>
+            string message = UiTest.AnswerMessageBox(() =>
             {
                 Connect(free);
-                DebuggerTests.WaitFor(() => Find("statusLabel").Text == "Not connected");
+                UiTest.WaitFor(() => Find("statusLabel").Text == "Not connected");
             }, "OK");
 
             Assert.StartsWith("Failed to connect", message);
@@ -128,7 +119,7 @@ namespace LanroRen.Tests
                 DataGridView grid = (DataGridView)Find("characterGrid");
 
                 Connect("localhost:" + port);
-                DebuggerTests.WaitFor(() => grid.Rows.Count == 2);
+                UiTest.WaitFor(() => grid.Rows.Count == 2);
                 Assert.Equal("Connected to remote server", Find("statusLabel").Text);
                 Assert.Equal(new object[] { "Hero5", "Villain-5" }, grid.Rows.Cast<DataGridViewRow>().Select(row => row.Cells[0].Value));
 

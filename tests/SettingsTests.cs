@@ -1,27 +1,10 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
 namespace LanroRen.Tests
 {
-    /// <summary>
-    /// The settings files of a test, in a folder of their own that is removed afterwards.
-    /// </summary>
-    public abstract class SettingsFiles : IDisposable
-    {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid());
-        protected string UserFile { get { return Path.Combine(m_dir, "user.xml"); } }
-        protected string MachineFile { get { return Path.Combine(m_dir, "machine.xml"); } }
-
-        public void Dispose()
-        {
-            if (Directory.Exists(m_dir))
-                Directory.Delete(m_dir, true);
-        }
-    }
-
     public class SettingsTests : SettingsFiles
     {
 
@@ -91,10 +74,9 @@ namespace LanroRen.Tests
     }
 
     /// <summary>
-    /// Forms are made in one collection: Mono's WinForms breaks when threads make them at once.
+    /// The options dialog, on settings the data store uses while the test runs.
     /// </summary>
-    [Collection("WinForms")]
-    public class OptionsDialogTests : SettingsFiles
+    public class OptionsDialogTests : DataStoreSettings
     {
         [Theory]
         [InlineData("2.5", "m_okButton", 2.5f, false)]
@@ -103,40 +85,21 @@ namespace LanroRen.Tests
         [InlineData("abc", "m_okButton", 1.0f, true)]
         public void OptionsDialogStoresOnlyAcceptedValuesOnOk(string text, string button, float stored, bool refused)
         {
-            hkDataStoreConfig saved = hkDataStore.Config;
-            hkDataStore.Config = new hkDataStoreConfig(UserFile, MachineFile);
             hkDataStore.Config.SetAttributes("Test.Size", new Attribute[] { new hkExposeToUserAttrib(), new hkDefaultAttrib(1.0f), new hkFloatRangeAttrib(0.1f, 10f) });
             int edits = 0;
             hkMessagePump.AddReceiver((s, m, p1, p2, p3) => { if (m == "ConfigEdited" && s is hkOptionsForm) edits++; return null; });
             bool stayedOpen = false;
-            try
+            UiTest.Drive<hkOptionsForm>(() => new hkDisplayOptionsFormCommand().Execute(), form =>
             {
-                using (Timer timer = new Timer())
-                {
-                    timer.Interval = 50;
-                    timer.Tick += delegate
-                    {
-                        Form form = Application.OpenForms.OfType<hkOptionsForm>().FirstOrDefault();
-                        if (form == null)
-                            return;
-                        timer.Stop();
-                        form.Controls.Find("Test.Size", true)[0].Text = text;
-                        ((Button)form.Controls.Find(button, true)[0]).PerformClick();
-                        stayedOpen = form.DialogResult == DialogResult.None;
-                        if (stayedOpen)
-                            ((Button)form.Controls.Find("m_cancelButton", true)[0]).PerformClick();
-                    };
-                    timer.Start();
-                    new hkDisplayOptionsFormCommand().Execute();
-                }
-                Assert.Equal(refused, stayedOpen);
-                Assert.Equal(stored, new hkDataStoreConfig(UserFile, MachineFile).GetValue("Test.Size") ?? 1.0f);
-                Assert.Equal(button == "m_okButton" && !refused ? 1 : 0, edits);
-            }
-            finally
-            {
-                hkDataStore.Config = saved;
-            }
+                form.Controls.Find("Test.Size", true)[0].Text = text;
+                UiTest.Click(form, button);
+                stayedOpen = form.DialogResult == DialogResult.None;
+                if (stayedOpen)
+                    UiTest.Click(form, "m_cancelButton");
+            });
+            Assert.Equal(refused, stayedOpen);
+            Assert.Equal(stored, new hkDataStoreConfig(UserFile, MachineFile).GetValue("Test.Size") ?? 1.0f);
+            Assert.Equal(button == "m_okButton" && !refused ? 1 : 0, edits);
         }
     }
 }

@@ -1,8 +1,6 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Windows.Forms;
 using SourceControl;
 using Xunit;
 
@@ -12,18 +10,13 @@ namespace LanroRen.Tests
     /// The source-control commands on a saved behavior of a project in a temp folder, with a depot
     /// beside it set in temp settings; dialogs are driven from a timer.
     /// </summary>
-    [Collection("WinForms")]
-    public class SourceControlTests : IDisposable
+    public class SourceControlTests : DataStoreSettings
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "SourceControlTests" + Guid.NewGuid().ToString("N"));
-        private readonly hkDataStoreConfig m_savedConfig = hkDataStore.Config;
         private readonly hkStateMachine m_root;
         private readonly hkRefFile m_file;
 
         public SourceControlTests()
         {
-            Directory.CreateDirectory(m_dir);
-            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(m_dir, "user.xml"), Path.Combine(m_dir, "machine.xml"));
             hkDataStore.Config.SetValue("VersionControl.EnableVersionControl", true);
             hkDataStore.Config.SetValue("VersionControl.DepotFolder", DepotFolder);
             hkDataStore.NewProjectPath = Path.Combine(m_dir, "P", "P.hkp");
@@ -32,15 +25,6 @@ namespace LanroRen.Tests
             new hkAddEmptyStateCommand(m_root).Execute();
             hkDataStore.SaveProject(null);
             m_file = m_root.GetRefFile();
-        }
-
-        public void Dispose()
-        {
-            hkDataStore.CloseProject();
-            hkDataStore.Config = m_savedConfig;
-            foreach (string file in Directory.GetFiles(m_dir, "*", SearchOption.AllDirectories))
-                File.SetAttributes(file, FileAttributes.Normal);
-            Directory.Delete(m_dir, true);
         }
 
         private string DepotFolder
@@ -56,23 +40,6 @@ namespace LanroRen.Tests
         private static bool ReadOnly(string file)
         {
             return (File.GetAttributes(file) & FileAttributes.ReadOnly) != 0;
-        }
-
-        // Clicks the button of the first open form of type T, once the code run next shows it.
-        private static Timer Drive<T>(string button, Action<T> fill = null) where T : Form
-        {
-            Timer timer = new Timer { Interval = 50 };
-            timer.Tick += delegate
-            {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault();
-                if (form == null)
-                    return;
-                timer.Stop();
-                fill?.Invoke(form);
-                ((Button)form.Controls.Find(button, true)[0]).PerformClick();
-            };
-            timer.Start();
-            return timer;
         }
 
         private void Submit()
@@ -95,8 +62,11 @@ namespace LanroRen.Tests
             Assert.True(m_file.SourceControlData.OpenedForAdd && !m_file.SourceControlData.IsOnServer);
 
             hkCheckInToServerCommand checkIn = new hkCheckInToServerCommand(m_file);
-            using (Drive<hkSourceControlSubmitForm>("m_okButton", f => f.Controls.Find("m_descriptionBox", true)[0].Text = "New behavior"))
-                checkIn.Execute();
+            UiTest.Drive<hkSourceControlSubmitForm>(() => checkIn.Execute(), f =>
+            {
+                f.Controls.Find("m_descriptionBox", true)[0].Text = "New behavior";
+                UiTest.Click(f, "m_okButton");
+            });
 
             Assert.True(checkIn.OperationSuccessful && m_file.SourceControlData.IsOnServer && !m_file.SourceControlData.OpenedForAdd);
             Assert.True(ReadOnly(m_file.LongFilename));
@@ -199,8 +169,7 @@ namespace LanroRen.Tests
             Submit();
             string name = m_file.LongFilename;
 
-            using (Drive<hkVersionControlConfirmDeleteForm>("m_yesButton"))
-                new hkDeleteFromProjectAndServerCommand(m_file).Execute();
+            UiTest.Drive<hkVersionControlConfirmDeleteForm>(() => new hkDeleteFromProjectAndServerCommand(m_file).Execute(), f => UiTest.Click(f, "m_yesButton"));
 
             Assert.False(new Depot(DepotFolder, Path.Combine(m_dir, "P")).IsOnServer(name));
             Assert.False(File.Exists(name));

@@ -13,18 +13,14 @@ namespace LanroRen.Tests
     /// <summary>
     /// The main window's jobs: tree and graph menus, drag and drop, tool strip, properties and find.
     /// </summary>
-    [Collection("WinForms")]
-    public class WindowTests : IDisposable
+    public class WindowTests : DataStoreSettings
     {
-        private readonly string m_dir = Path.Combine(Path.GetTempPath(), "WindowTests" + Guid.NewGuid().ToString("N"));
-        private readonly hkDataStoreConfig m_savedConfig = hkDataStore.Config;
         private readonly hkRefFile m_file;
         private readonly hkStateMachine m_root;
         private readonly hkMainForm m_form;
 
         public WindowTests()
         {
-            hkDataStore.Config = new hkDataStoreConfig(Path.Combine(m_dir, "user.xml"), Path.Combine(m_dir, "machine.xml"));
             Directory.CreateDirectory(Path.Combine(m_dir, "P", "Animations"));
             File.WriteAllText(Path.Combine(m_dir, "P", "Animations", "Run.hkx"), "");
             File.WriteAllText(Path.Combine(m_dir, "P", "Animations", "Walk.hkx"), "");
@@ -37,12 +33,10 @@ namespace LanroRen.Tests
             m_form.Show();
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             m_form.Dispose();
-            hkDataStore.CloseProject();
-            hkDataStore.Config = m_savedConfig;
-            Directory.Delete(m_dir, true);
+            base.Dispose();
         }
 
         private T Find<T>(string name) where T : Control
@@ -54,15 +48,6 @@ namespace LanroRen.Tests
         private static void Raise(Control control, string method, EventArgs e)
         {
             control.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(control, new object[] { e });
-        }
-
-        private static void Click(ToolStripItemCollection items, params string[] path)
-        {
-            ToolStripMenuItem item = items.OfType<ToolStripMenuItem>().First(i => i.Text == path[0]);
-            if (path.Length > 1)
-                Click(item.DropDownItems, path.Skip(1).ToArray());
-            else
-                item.PerformClick();
         }
 
         private static IEnumerable<TreeNode> TreeNodes(TreeNodeCollection nodes)
@@ -77,7 +62,7 @@ namespace LanroRen.Tests
             TreeNode states = TreeNodes(tree.Nodes).Single(node => node.Text == "States");
 
             Raise(tree, "OnNodeMouseClick", new TreeNodeMouseClickEventArgs(states, MouseButtons.Right, 1, 5, 5));
-            Click(tree.ShownMenu.Items, "Empty State");
+            UiTest.ClickMenu(tree.ShownMenu.Items, "Empty State");
 
             Assert.Equal(1, m_root.States.RefCount);
             Assert.Equal("Add Empty State", hkUndoSystem.UndoStack.Peek().Comment);
@@ -91,21 +76,11 @@ namespace LanroRen.Tests
             hkGraphView graph = Find<hkGraphView>("m_graphView");
             Raise(graph, "OnMouseUp", new MouseEventArgs(MouseButtons.Right, 1, 200, 150, 0));
 
-            using (Timer timer = new Timer())
+            UiTest.Drive<hkDialogForm>(() => UiTest.ClickMenu(graph.ShownMenu.Items, "Add Blend..."), dialog =>
             {
-                timer.Interval = 50;
-                timer.Tick += delegate
-                {
-                    hkDialogForm dialog = Application.OpenForms.OfType<hkDialogForm>().FirstOrDefault();
-                    if (dialog == null)
-                        return;
-                    timer.Stop();
-                    ((ListBox)dialog.Controls.Find("m_list", true)[0]).SelectedIndex = 0;
-                    ((Button)dialog.Controls.Find("m_okButton", true)[0]).PerformClick();
-                };
-                timer.Start();
-                Click(graph.ShownMenu.Items, "Add Blend...");
-            }
+                UiTest.Find<ListBox>(dialog, "m_list").SelectedIndex = 0;
+                UiTest.Click(dialog, "m_okButton");
+            });
 
             hkBlend blend = (hkBlend)m_file.EnumItems(typeof(hkBlend))[0];
             Assert.Equal(new PointF(200, 150), new PointF(blend.X, blend.Y));
