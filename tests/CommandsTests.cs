@@ -232,5 +232,26 @@ namespace LanroRen.Tests
 
             Assert.Same(blend, generator.ChildNode[0]);
         }
+
+        [Fact]
+        public void AddModifierOnAStateWithAClipWrapsTheClipAndAddsTheChosenModifier()
+        {
+            hkClip clip = Create<hkClip>();
+            hkState state = m_root.AddState(clip, Point.Empty);
+
+            UiTest.Drive<hkDialogForm>(() => new hkAddModifierCommand(state).Execute(), form => UiTest.ChooseAndOk(form, "(New"));
+
+            hkModifierGenerator generator = (hkModifierGenerator)state.Child;
+            Assert.Same(clip, generator.ChildNode[0]);
+            Assert.IsType<hkCustomModifier>(generator.ChildModifier[0]);
+        }
+
+        [Fact]
+        public void AttributesFolderMenuAddsAnAttribute()
+        {
+            UiTest.ClickMenu(hkContextMenuFactory.CreateFromFolderName("Attributes", m_root).Items, "Add Attribute");
+
+            Assert.IsType<hkAttribute>(m_root.Attributes[0]);
+        }
     }
 }

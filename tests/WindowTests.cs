@@ -104,6 +104,7 @@ namespace LanroRen.Tests
             Raise(graph, "OnDragDrop", e);
 
             Assert.Same(walk, ((hkClip)blend.Generators[0]).Animation[0]);
+            Assert.Equal("Add Animation to " + blend.Name, hkUndoSystem.UndoStack.Peek().Comment);
         }
 
         [Fact]

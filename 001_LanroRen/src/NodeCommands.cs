@@ -72,6 +72,7 @@ namespace LanroRen
                     // Wrap state with a new modifier generator
                     hkWrapInsideNodeCommand command2 = new hkWrapInsideNodeCommand(child, state, hkClassEnum.ModifierGenerator);
                     command2.Execute();
+                    modGen = state.Child as hkModifierGenerator;
                 }
                 else return; // Abort!
             }

@@ -557,9 +557,8 @@ namespace LanroRen
             switch (folderName)
             {
                 case "Attributes":
-                    // The "Attributes" folder adds a BSBoneSwitchGeneratorBoneData child to the
-                    // given state machine.
-                    commands.Add(new hkAddChildCommand(hkClassEnum.BSBoneSwitchGeneratorBoneData, parentStateMachine));
+                    // The "Attributes" folder adds an attribute to the given state machine.
+                    commands.Add(new hkAddChildCommand(hkClassEnum.hkAttribute, parentStateMachine));
                     break;
 
                 case "Character Properties":

@@ -51,6 +51,7 @@ namespace LanroRen
             // attribute, whose text wins.
             if (m_command != null)
             {
+                m_command.Receiver = targetObject as hkBaseNode;
                 UndoCommandName = m_command.Name;
                 attributes = m_command.GetType().GetCustomAttributes(typeof(hkUndoDescriptionAttribute), false);
                 if (attributes.Length > 0)
@@ -59,7 +60,6 @@ namespace LanroRen
                     UndoCommandName = attrib.Text;
                 }
                 // Call execute on the command with fake undo group.
-                m_command.Receiver = targetObject as hkBaseNode;
                 // Begin and end wrap Execute so all of its edits undo as one step under the same
                 // name.
                 hkUndoSystem.BeginGroup(UndoCommandName);
