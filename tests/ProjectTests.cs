@@ -213,21 +213,6 @@ namespace LanroRen.Tests
             Assert.Equal(new[] { "Copy.hkb" }, Names(hkDataStore.Behaviors));
         }
 
-        [Fact]
-        public void RenamedFileMovesOnDisk()
-        {
-            NewProject();
-            hkRefFile file = SavedBehavior().GetRefFile();
-
-            hkRenameFileCommand rename = new hkRenameFileCommand(file, InProject("Behaviors", "Run.hkb"));
-            rename.Execute();
-
-            Assert.True(rename.OperationSuccessful);
-            Assert.Equal(InProject("Behaviors", "Run.hkb"), file.LongFilename);
-            Assert.True(File.Exists(file.LongFilename) && !File.Exists(InProject("Behaviors", "Behavior.hkb")));
-            Assert.Equal("Run", file.ChildItems[0].Name);
-        }
-
         [Theory]
         [InlineData("m_okButton", true)]
         [InlineData("m_cancelButton", false)]

@@ -108,6 +108,62 @@ namespace LanroRen.Tests
         }
 
         [Fact]
+        public void CharacterFileMenuActivatesAndDeletesTheCharacter()
+        {
+            hkDataStore.CreateCharacter(false);
+            hkAssetTreeView tree = Find<hkAssetTreeView>("treeViewAssets");
+            TreeNode file = TreeNodes(tree.Nodes).Single(node => node.Text == "Character.hkc");
+
+            Raise(tree, "OnNodeMouseClick", new TreeNodeMouseClickEventArgs(file, MouseButtons.Right, 1, 5, 5));
+            UiTest.ClickMenu(tree.ShownMenu.Items, "Active in Viewport");
+
+            Assert.True(((hkCharacter)file.Tag).IsActive());
+            Raise(tree, "OnNodeMouseClick", new TreeNodeMouseClickEventArgs(file, MouseButtons.Right, 1, 5, 5));
+            UiTest.AnswerMessageBox(() => UiTest.ClickMenu(tree.ShownMenu.Items, "Delete"), "Yes");
+            Assert.Empty(hkDataStore.Characters.ChildFiles.DerefAll());
+            Assert.DoesNotContain(TreeNodes(tree.Nodes), node => node.Text == "Character.hkc");
+        }
+
+        [Fact]
+        public void FileLabelEditRenamesTheFileOnDiskButNotToAnEmptyOrTakenName()
+        {
+            hkDataStore.CreateBehaviorFile(false);
+            hkDataStore.SaveProject(null);
+            string old = m_file.LongFilename;
+            hkAssetTreeView tree = Find<hkAssetTreeView>("treeViewAssets");
+            TreeNode folder = TreeNodes(tree.Nodes).First(node => node.Text == "States");
+            folder.BeginEdit();
+            Assert.False(folder.IsEditing);
+            TreeNode file = TreeNodes(tree.Nodes).Single(node => node.Text == "Behavior.hkb");
+            Action<string> edit = label =>
+            {
+                file.BeginEdit();
+                tree.Controls.OfType<TextBox>().Single().Text = label;
+                file.EndEdit(false);
+            };
+
+            edit("");
+            edit("Behavior1");
+            Assert.Equal(old, m_file.LongFilename);
+            edit("Run");
+
+            Assert.Equal(Path.Combine(Path.GetDirectoryName(old), "Run.hkb"), m_file.LongFilename);
+            Assert.True(File.Exists(m_file.LongFilename) && !File.Exists(old));
+            Assert.Equal("Run", m_file.ChildItems[0].Name);
+            Assert.Equal("Rename File", hkUndoSystem.UndoStack.Peek().Comment);
+        }
+
+        [Fact]
+        public void ExportedFilesShowInTheTreeAtOnce()
+        {
+            hkDataStore.SaveProject(null);
+
+            new hkExportAllCommand().Execute();
+
+            Assert.Contains(TreeNodes(Find<hkAssetTreeView>("treeViewAssets").Nodes), node => node.Text == "Behavior.hkb.xml");
+        }
+
+        [Fact]
         public void UndoAndRedoFromTheToolStrip()
         {
             hkUndoSystem.BeginGroup("Add State");

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using hkManagedDataModel;
@@ -14,7 +15,8 @@ namespace LanroRen
     /// the file's "Variables", "Character Properties", "Gamepad Configs" and "Sequences". A folder's
     /// tag is its name, a node's the node (a file's, its root item). A click selects the node in
     /// hkDataStore.Selection, a right-click shows the context menu, and an animation dragged away
-    /// carries an hkAddAnimationToReceiverCommand in an hkDragAndDropCommandBroker.
+    /// carries an hkAddAnimationToReceiverCommand in an hkDragAndDropCommandBroker. A file's label
+    /// can be edited: the file is renamed to it in its folder, with its extension.
     /// </summary>
     public class hkAssetTreeView : TreeView
     {
@@ -22,6 +24,7 @@ namespace LanroRen
         {
             Name = "treeViewAssets";
             HideSelection = false;
+            LabelEdit = true;
         }
 
         /// <summary>
@@ -201,6 +204,34 @@ namespace LanroRen
             if (menu != null)
             {
                 menu.Show(this, e.Location);
+            }
+        }
+
+        protected override void OnBeforeLabelEdit(NodeLabelEditEventArgs e)
+        {
+            base.OnBeforeLabelEdit(e);
+            e.CancelEdit = !(e.Node.Tag is hkFileBaseNode);
+        }
+
+        /// <summary>
+        /// Renames the file in one undo step; the tree shows the new name when it is built again.
+        /// </summary>
+        protected override void OnAfterLabelEdit(NodeLabelEditEventArgs e)
+        {
+            base.OnAfterLabelEdit(e);
+            e.CancelEdit = true;
+            hkRefFile file = ((hkBaseNode)e.Node.Tag).GetRefFile();
+            // The label is null when the edit was cancelled, empty when the name was erased.
+            if (string.IsNullOrEmpty(e.Label) || file == null)
+            {
+                return;
+            }
+            hkUndoSystem.BeginGroup("Rename File");
+            bool renamed = hkDataStore.RenameFile(file, e.Label, Path.GetExtension(file.LongFilename), false, false);
+            hkUndoSystem.EndGroup("Rename File");
+            if (renamed)
+            {
+                hkMessagePump.Send(this, "ProjectChange");
             }
         }
 

@@ -20,7 +20,7 @@ namespace LanroRen
             m_list.Height = 280;
             m_list.SelectionMode = multiple ? SelectionMode.MultiExtended : SelectionMode.One;
             m_list.DisplayMember = "Name";
-            m_list.Items.AddRange(files.SelectMany(file => file.EnumItems(typeof(hkAnimation), null, 0, 0)).OrderBy(animation => ((hkAnimation)animation).Name).ToArray());
+            m_list.Items.AddRange(files.SelectMany(file => file.EnumItems(typeof(hkAnimation), null, 1, 1)).OrderBy(animation => ((hkAnimation)animation).Name).ToArray());
             m_list.SelectedIndex = m_list.FindStringExact(selectedName);
             AddOkCancel();
         }

@@ -330,7 +330,7 @@ namespace LanroRen
         /// <summary>
         /// Gives file the name name (its extension replaced by extension), asking for it first if
         /// promptForName. With keepOriginal, a copy is written under the new name and joins the
-        /// project; else the file itself is renamed, on disk too. False when nothing was done.
+        /// project; else hkRenameFileCommand renames the file. False when nothing was done.
         /// </summary>
         public static bool RenameFile(hkRefFile file, string name, string extension, bool promptForName, bool keepOriginal)
         {
@@ -356,13 +356,9 @@ namespace LanroRen
             }
             if (!keepOriginal)
             {
-                if (File.Exists(file.LongFilename))
-                {
-                    File.Move(file.LongFilename, path);
-                }
-                file.LongFilename = path;
-                file.UseFilenameForNamespace();
-                return true;
+                hkRenameFileCommand command = new hkRenameFileCommand(file, path);
+                command.Execute();
+                return command.OperationSuccessful;
             }
             if (IsToolFile(file))
             {
@@ -398,6 +394,7 @@ namespace LanroRen
                 File.Delete(file.LongFilename);
             }
             RemoveFile(file);
+            hkMessagePump.Send(null, "ProjectChange");
             return true;
         }
 
@@ -471,6 +468,7 @@ namespace LanroRen
                     Log.AddMessage("Exported " + target);
                 }
             }
+            hkMessagePump.Send(null, "ProjectChange");
         }
 
         /// <summary>

@@ -56,6 +56,12 @@ namespace LanroRen
             {
                 return;
             }
+            // The root item of a file stands for the whole file, which is deleted with it.
+            if (m_baseNode.IsRefFile && m_baseNode.GetRefFile() != null)
+            {
+                hkDataStore.DeleteFile(m_baseNode.GetRefFile());
+                return;
+            }
             // DeleteObject also removes every reference to the node, as the tooltip describes, not
             // only the node itself.
             hkDataStore.DeleteObject(m_baseNode);

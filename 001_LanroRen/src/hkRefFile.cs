@@ -14,7 +14,7 @@ namespace LanroRen
 {
     /// <summary>
     /// A file of the project: its items (the root item, an hkFileBaseNode standing for the whole
-    /// file, at depth 0, and the other nodes at depth 1) and whether it changed since it was saved.
+    /// file, and the other nodes, all at depth 1) and whether it changed since it was saved.
     /// A file is written as plain XML: each node with its number, class, persisted properties
     /// (public read-write ones of simple types) and reference lists (the list fields of its class);
     /// a reference names the target node by number, with the target's file when it is another
@@ -132,9 +132,11 @@ namespace LanroRen
         private List<hkIRefFileItem> Enumerate(Func<hkBaseNode, bool> typeTest, string name, int minDepth, int maxDepth)
         {
             List<hkIRefFileItem> items = new List<hkIRefFileItem>();
-            foreach (hkBaseNode item in m_items)
+            // The root item comes last, so the first item is a behavior file's root state machine,
+            // or the root itself in a file that holds nothing else.
+            foreach (hkBaseNode item in m_items.OrderBy(item => item is hkFileBaseNode))
             {
-                int depth = item is hkFileBaseNode ? 0 : 1;
+                const int depth = 1;
                 if (typeTest(item) && (string.IsNullOrEmpty(name) || item.Name == name) && depth >= minDepth && (maxDepth < 0 || depth <= maxDepth))
                 {
                     items.Add(item);
@@ -567,7 +569,7 @@ namespace hkManagedDataModel
             foreach (hkRefFile file in m_childFiles.SafeDerefAllToList())
             {
                 if ((extension == null || Path.GetExtension(file.LongFilename) == extension) &&
-                    (rootType == null || file.EnumItems(rootType, null, 0, 0).Count > 0))
+                    (rootType == null || file.EnumItems(rootType, null, 1, 1).Count > 0))
                 {
                     files.Add(file);
                 }
