@@ -132,12 +132,16 @@ namespace LanroRen
         private List<hkIRefFileItem> Enumerate(Func<hkBaseNode, bool> typeTest, string name, int minDepth, int maxDepth)
         {
             List<hkIRefFileItem> items = new List<hkIRefFileItem>();
+            // Every item is at depth 1, below the file itself.
+            if (minDepth > 1 || maxDepth == 0)
+            {
+                return items;
+            }
             // The root item comes last, so the first item is a behavior file's root state machine,
             // or the root itself in a file that holds nothing else.
             foreach (hkBaseNode item in m_items.OrderBy(item => item is hkFileBaseNode))
             {
-                const int depth = 1;
-                if (typeTest(item) && (string.IsNullOrEmpty(name) || item.Name == name) && depth >= minDepth && (maxDepth < 0 || depth <= maxDepth))
+                if (typeTest(item) && (string.IsNullOrEmpty(name) || item.Name == name))
                 {
                     items.Add(item);
                 }
