@@ -136,19 +136,28 @@ namespace LanroRen.Tests
         }
 
         [Fact]
-        public void PasteSpecialAddsAUseOfTheSameNode()
+        public void PasteSpecialDialogPastesAUseOfTheSameNodeOrACopyOrNothing()
         {
             hkBaseNode blend = hkDataStore.CreateObject(typeof(hkBlend), m_file, 50);
             hkState full = m_root.AddState(blend, Point.Empty);
             hkState empty = m_root.AddState(null, Point.Empty);
+            hkState other = m_root.AddState(null, Point.Empty);
             hkDataStore.Selection.SelectFromScratch(blend);
             hkCutCopyPaste.Copy();
+            hkUndoSystem.Flush();
             hkDataStore.Selection.SelectFromScratch(empty);
 
-            hkCutCopyPaste.PasteSpecial();
+            UiTest.Drive<hkPasteSpecialForm>(hkCutCopyPaste.PasteSpecial, form => UiTest.Click(form, "m_cancelButton"));
+            Assert.Null(empty.Child);
+            UiTest.Drive<hkPasteSpecialForm>(hkCutCopyPaste.PasteSpecial, form => UiTest.ChooseAndOk(form, "New uses"));
+            hkDataStore.Selection.SelectFromScratch(other);
+            UiTest.Drive<hkPasteSpecialForm>(hkCutCopyPaste.PasteSpecial, form => UiTest.ChooseAndOk(form, "Copies"));
 
             Assert.Same(blend, empty.Child);
             Assert.Equal(new hkBaseNode[] { full, empty }, blend.ParentNodes.DerefAll());
+            Assert.IsType<hkBlend>(other.Child);
+            Assert.NotSame(blend, other.Child);
+            Assert.Equal(new[] { "Paste Special", "Paste Special" }, hkUndoSystem.GetUndoCommentStrings(25));
         }
 
         [Fact]

@@ -9,9 +9,10 @@ namespace LanroRen
     /// Cut, copy and paste of the selected nodes. Each copy goes into a history of buffers, the
     /// latest last: the text of the nodes with all they use in their file, as their file writes it,
     /// and the nodes themselves. Paste reads a copy into the file of the paste target, with unique
-    /// names; paste special adds the nodes themselves as new uses. Either way each node goes to the
-    /// first of the first selected node, the selection trace and the current character's root state
-    /// machine that takes it; a node none takes stays in the file unused (paste) or is left (special).
+    /// names; paste special asks whether to do that or to add the nodes themselves as new uses.
+    /// Either way each node goes to the first of the first selected node, the selection trace and
+    /// the current character's root state machine that takes it; a node none takes stays in the
+    /// file unused (paste) or is left (special).
     /// </summary>
     public static class hkCutCopyPaste
     {
@@ -99,13 +100,25 @@ namespace LanroRen
         }
 
         /// <summary>
-        /// Adds new uses of the nodes of the buffer at index that are still in the project, where
-        /// that makes no cycle and the target doesn't use them yet.
+        /// Asks how to paste the buffer at index: as a copy, or as new uses of its nodes that are
+        /// still in the project, where that makes no cycle and the target doesn't use them yet.
         /// </summary>
         public static void PasteSpecialFromHistory(int index)
         {
+            bool asCopies;
+            if (!hkPasteSpecialForm.DoPasteSpecialForm(s_buffers[index].DisplayString, out asCopies))
+            {
+                return;
+            }
             hkUndoSystem.BeginGroup("Paste Special");
-            Attach(PasteTargets(), s_buffers[index].Nodes.Where(node => node.GetRefFile() != null).ToArray(), true);
+            if (asCopies)
+            {
+                PasteFromHistory(index);
+            }
+            else
+            {
+                Attach(PasteTargets(), s_buffers[index].Nodes.Where(node => node.GetRefFile() != null).ToArray(), true);
+            }
             hkUndoSystem.EndGroup("Paste Special");
         }
 

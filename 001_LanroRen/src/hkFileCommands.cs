@@ -79,7 +79,7 @@ namespace LanroRen
     * Paste special from an item in the history.
     *-----------------------------------------------------*/
 #if !HK_PLATFORM_ANDROID
-    [hkToolTip("Paste the nodes themselves of the item with the given name from the copy history, as new uses.\r\n"+
+    [hkToolTip("Display the Paste Special dialog for the item with the given name from the copy history.\r\n"+
                "This option is disabled if nothing is in the copy history buffer or if a behavior is not in the selection trace.")]
     [hkNonUndoableCommand]
 #endif
