@@ -70,6 +70,42 @@ namespace LanroRen.Tests
         }
 
         [Fact]
+        public void StatesAddedThroughTheMenuStandSideBySide()
+        {
+            hkAssetTreeView tree = Find<hkAssetTreeView>("treeViewAssets");
+            for (int i = 0; i < 3; i++)
+            {
+                Raise(tree, "OnNodeMouseClick", new TreeNodeMouseClickEventArgs(TreeNodes(tree.Nodes).Single(node => node.Text == "States"), MouseButtons.Right, 1, 5, 5));
+                UiTest.ClickMenu(tree.ShownMenu.Items, "Empty State");
+            }
+
+            Assert.Equal(new[] { new PointF(0, 0), new PointF(150, 0), new PointF(300, 0) }, m_root.States.DerefAll().Select(state => new PointF(state.X, state.Y)));
+        }
+
+        [Fact]
+        public void ExitWithAChangedFileAsksAndCancelKeepsTheToolWhileNoLeavesWithoutSaving()
+        {
+            hkDataStore.SaveProject(null);
+            m_root.Name = "Changed";
+            m_file.Dirty = true;
+            ToolStripMenuItem menu = (ToolStripMenuItem)m_form.MainMenuStrip.Items["File"];
+            Action exit = () =>
+            {
+                menu.ShowDropDown();
+                UiTest.ClickMenu(menu.DropDownItems, "Exit");
+            };
+
+            UiTest.Drive<hkSaveChangesForm>(exit, form => UiTest.Click(form, "m_cancelButton"));
+            Assert.False(m_form.IsDisposed);
+            Assert.True(hkDataStore.ProjectLoaded && m_file.Dirty);
+            UiTest.Drive<hkSaveChangesForm>(exit, form => UiTest.Click(form, "m_noButton"));
+
+            Assert.True(m_form.IsDisposed);
+            Assert.False(hkDataStore.ProjectLoaded);
+            Assert.DoesNotContain("Changed", File.ReadAllText(m_file.LongFilename));
+        }
+
+        [Fact]
         public void GraphBackgroundMenuAddsANodeWhereItWasClicked()
         {
             hkDataStore.Selection.SelectFromScratch(m_file.ChildItems[0]);
@@ -182,7 +218,7 @@ namespace LanroRen.Tests
         [InlineData(2)]
         public void PropertyEditThroughThePropertiesWindowLandsAndUndoes(int count)
         {
-            hkState[] states = Enumerable.Range(0, count).Select(i => m_root.AddState(null, Point.Empty)).ToArray();
+            hkState[] states = Enumerable.Range(0, count).Select(i => m_root.AddState(null, new Point(0, 40 * i))).ToArray();
             hkDataStore.Selection.SelectFromScratch(states.ToList<hkBaseNode>(), null);
             hkMessagePump.Send(null, "ShowScratchPad");
             PropertyGrid grid = (PropertyGrid)m_form.OwnedForms.OfType<hkPropertiesForm>().Single().Controls["m_grid"];

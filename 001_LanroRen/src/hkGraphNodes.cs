@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 
 namespace LanroRen
 {
@@ -54,7 +55,8 @@ namespace LanroRen
 
         /// <summary>
         /// Adds a new state at the given position, holding child (none when null) and named after
-        /// it. The first state of an empty state machine becomes its start state.
+        /// it. The first state of an empty state machine becomes its start state. With no position
+        /// (Point.Empty) a state goes right of all the others, level with the last one.
         /// </summary>
         public hkState AddState(hkBaseNode child, Point position)
         {
@@ -67,6 +69,10 @@ namespace LanroRen
                     state.Name = hkDataStore.ForceUniqueObjectName(state, file, typeof(hkState), child.Name, false);
                 }
                 state.AddNewChildGenerator(child);
+            }
+            if (position == Point.Empty && m_states.RefCount > 0)
+            {
+                position = new Point((int)m_states.DerefAll().Max(other => other.X) + 150, (int)m_states[m_states.RefCount - 1].Y);
             }
             state.X = position.X;
             state.Y = position.Y;

@@ -109,6 +109,20 @@ namespace LanroRen
         }
 
         /// <summary>
+        /// Leaving the tool closes the project, asking first to save changed files as Close
+        /// Project does; a cancel keeps the project and the tool open.
+        /// </summary>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            base.OnFormClosing(e);
+            if (hkDataStore.ProjectLoaded)
+            {
+                new hkCloseProjectCommand(true).Execute();
+                e.Cancel = hkDataStore.ProjectLoaded;
+            }
+        }
+
+        /// <summary>
         /// Fills a menu with the commands the factory gives for it now; a click runs one through
         /// hkMenuFactoryUtils.OnMenuItemClicked.
         /// </summary>

@@ -6,7 +6,7 @@ namespace LanroRen
 {
     /// <summary>
     /// The save prompt: lists the project's changed files, all checked. OK saves the checked ones;
-    /// Cancel saves none and tells the caller to stop.
+    /// No saves none and lets the caller go on; Cancel saves none and tells the caller to stop.
     /// </summary>
     public class hkSaveChangesForm : hkDialogForm
     {
@@ -22,6 +22,7 @@ namespace LanroRen
                 m_fileList.Items.Add(file.LongFilename, true);
             }
             AddOkCancel();
+            AddButton("m_noButton", "No", DialogResult.No);
         }
 
         public static bool AreAnyFilesDirty()
@@ -42,9 +43,10 @@ namespace LanroRen
             }
             using (hkSaveChangesForm form = new hkSaveChangesForm(files))
             {
-                if (form.ShowDialog() != DialogResult.OK)
+                DialogResult result = form.ShowDialog();
+                if (result != DialogResult.OK)
                 {
-                    return false;
+                    return result == DialogResult.No;
                 }
                 hkDataStore.SaveProject(form.m_fileList.CheckedIndices.Cast<int>().Select(i => files[i]).ToList());
                 return true;
