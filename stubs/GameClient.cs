@@ -511,6 +511,12 @@ namespace Havok
             for (int i = 0; i < vectorNames.Count; i++) setVariable(vectorNames[i], vectorValues[i]);
         }
 
+        // Raises the event, by name, on the character in the linked game.
+        public void raiseEvent(ulong characterId, string eventName)
+        {
+            if (m_vdbClient.game != null) m_vdbClient.game.raiseEvent(characterId, eventName);
+        }
+
         // The simulated game's characters play no clips, extract no motion and run no scripts.
         public void setLocalTimeOfClipGenerator(ulong characterId, ushort nodeId, float localTime) { }
         public void accumulateMotionAll(bool accumulate) { }
@@ -726,6 +732,7 @@ namespace Havok
         readonly List<hkbClientCharacterState> m_characters = new List<hkbClientCharacterState>();
         readonly List<KeyValuePair<hbtVdbClient, int>> m_links = new List<KeyValuePair<hbtVdbClient, int>>();
         readonly List<TcpClient> m_accepted = new List<TcpClient>();
+        readonly List<KeyValuePair<ulong, string>> m_raisedEvents = new List<KeyValuePair<ulong, string>>();
         TcpListener m_listener;
         int m_port;
         ulong m_lastId;
@@ -806,6 +813,21 @@ namespace Havok
                 if (id >= 0) character.m_variables[id] = variable;
                 else character.m_variables.Add(variable);
             }
+        }
+
+        // Keeps an event raised on one of its characters.
+        internal void raiseEvent(ulong characterId, string eventName)
+        {
+            lock (this)
+            {
+                if (m_characters.Exists(c => c.m_characterId == characterId)) m_raisedEvents.Add(new KeyValuePair<ulong, string>(characterId, eventName));
+            }
+        }
+
+        // The events raised on its characters so far, oldest first: the character's id and the event's name.
+        public List<KeyValuePair<ulong, string>> getRaisedEvents()
+        {
+            lock (this) return new List<KeyValuePair<ulong, string>>(m_raisedEvents);
         }
 
         // Advances the game's time and sends every character's state to the linked clients.

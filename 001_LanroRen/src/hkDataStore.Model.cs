@@ -94,11 +94,16 @@ namespace LanroRen
         public static float DefaultTransitionDuration { get; set; }
 
         /// <summary>
-        /// A simulation runs in the engine only, so none runs here.
+        /// The remote debugger's front end, once the main window has made it (hkDebuggerHost).
+        /// </summary>
+        public static hkVdbFrontEnd VdbFrontEnd { get; set; }
+
+        /// <summary>
+        /// True while the remote debugger's front end simulates.
         /// </summary>
         public static bool IsSimulating
         {
-            get { return false; }
+            get { return VdbFrontEnd != null && VdbFrontEnd.PlaybackController.IsSimulating(); }
         }
 
         /// <summary>

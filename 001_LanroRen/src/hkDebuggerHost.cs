@@ -53,6 +53,7 @@ namespace LanroRen
             }
             hkVdbSetOptionsUtil.InitializeVdbFrontEndOptions(null);
             hkVdbFrontEnd frontEnd = new hkVdbFrontEnd(true, true);
+            hkDataStore.VdbFrontEnd = frontEnd;
             frontEnd.Dock = DockStyle.Fill;
             frontEnd.OnOptionsButtonClick = delegate { hkDataStore.DoConfigForm(string.Empty); };
             Form debuggerForm = new Form();

@@ -1,9 +1,8 @@
 namespace LanroRen
 {
     /// <summary>
-    /// Raises an event in the running simulation. Simulations run in the game engine only
-    /// (hkDataStore.IsSimulating is false here), so the command stays disabled and there is no
-    /// simulation to raise the event in.
+    /// Raises an event in the running simulation: the remote debugger's (hkDataStore.IsSimulating),
+    /// on the character it has selected, through its behavior client.
     /// </summary>
     [hkToolTip("Raises the event in the running simulation.\r\nThis is disabled while no simulation runs.")]
     [hkNonUndoableCommand]
@@ -32,8 +31,14 @@ namespace LanroRen
             {
                 return;
             }
-            // Passing the event to a simulation is the engine's; say what could not be done.
-            hkDataStore.Log.AddWarning("Event \"" + m_event.Name + "\" was not raised: no simulation is running.");
+            if (!hkDataStore.IsSimulating)
+            {
+                hkDataStore.Log.AddWarning("Event \"" + m_event.Name + "\" was not raised: no simulation is running.");
+                return;
+            }
+            hkVdbFrontEnd frontEnd = hkDataStore.VdbFrontEnd;
+            frontEnd.BehaviorClient.raiseEvent(frontEnd.SelectedCharacterId, m_event.Name);
+            hkDataStore.Log.AddMessage("Raised event \"" + m_event.Name + "\" on character " + frontEnd.SelectedCharacterId + ".");
         }
     }
 }
