@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -244,6 +245,29 @@ namespace LanroRen.Tests
             hkModifierGenerator generator = (hkModifierGenerator)state.Child;
             Assert.Same(clip, generator.ChildNode[0]);
             Assert.IsType<hkCustomModifier>(generator.ChildModifier[0]);
+        }
+
+        [Fact]
+        public void WildCardOnSelectedStatesAddsATransitionIntoEachAndShowsIt()
+        {
+            hkState[] states = { m_root.AddState(null, Point.Empty), m_root.AddState(null, Point.Empty) };
+            List<object> shown = new List<object>();
+            Func<object, string, object, object, object, object> receive = (s, m, p1, p2, p3) => { if (m == "ObjectsAdded") shown.AddRange((object[])p1); return null; };
+            hkMessagePump.AddReceiver(receive);
+            hkDataStore.AutoCreateEvents = true;
+            try
+            {
+                UiTest.ClickMenu(hkContextMenuFactory.CreateFromMultipleBaseNodes(states, null).Items, "Wild-Card");
+            }
+            finally
+            {
+                hkDataStore.AutoCreateEvents = false;
+                hkMessagePump.RemoveReceiver(receive);
+            }
+
+            hkTransition[] transitions = m_root.Transitions.DerefAll();
+            Assert.Equal(states, transitions.Select(transition => transition.StateTo[0]));
+            Assert.Subset(new HashSet<object>(shown), new HashSet<object>(transitions));
         }
 
         [Fact]

@@ -246,9 +246,7 @@ namespace LanroRen
                     break;
 
                 case hkCharacterPropertyTypeEnum.Animation:
-                    // Unlike the other cases, the Animation name is made unique against
-                    // hkFloatVariable objects rather than hkCharacterProperty.
-                    ncp.Name = hkDataStore.ForceUniqueObjectName(ncp, refFile, typeof(hkFloatVariable), "AnimationCharacterProperty", false);
+                    ncp.Name = hkDataStore.ForceUniqueObjectName(ncp, refFile, typeof(hkCharacterProperty), "AnimationCharacterProperty", false);
                     break;
             }
             hkDataStore.Selection.SelectExistingObjectOrParent(StateMachine, true);

@@ -69,6 +69,7 @@ namespace LanroRen
                     childNode = userForm.NewSelectionTargets[0].OwnerObj as hkBaseNode;
                 }
             }
+            userForm.Dispose();
             bool targetWasShared = false;
             hkBaseNode newState = null;
             if (childNode != null)

@@ -94,6 +94,7 @@ namespace LanroRen
                 // A null source state makes this a wildcard transition into the state.
                 // attemptedToMakeEvent is passed on, and it stays false when auto-create is on.
                 stateMachine.AddTransition(null, state, evt, info, attemptedToMakeEvent);
+                hkDataStore.FixGraphOnNewNodesAdded(false, refFile);
             }
         }
     }

@@ -103,7 +103,11 @@ namespace LanroRen
 
                     bool successful = hkDataStore.RefreshAllTerrains();
                     if (!successful)
+                    {
+                        foreach (hkTerrainHKX activeTerrain in terrains)
+                            hkDataStore.ToolEnvironment.AddTerrain(activeTerrain);
                         break;
+                    }
 
                     refreshedFiles.AddRange(hkDataStore.Terrains.ChildFiles.SafeDerefAllToList());
 
@@ -263,7 +267,9 @@ namespace LanroRen
                 // For each of the refFiles given to us, find a hkRefFile with the passed in name in the list of file currently in the project
                 for (int refFileIndex = 0; refFileIndex < refFilesLocal.Count; refFileIndex++)
                 {
-                    int foundIndex = oldRefFileCompressedNames.IndexOf(refFilesLocal[refFileIndex].LongFilename);
+                    string compressedName = refFilesLocal[refFileIndex].LongFilename;
+                    hkDirectoryUtils.CompressPath(ref compressedName);
+                    int foundIndex = oldRefFileCompressedNames.IndexOf(compressedName);
                     if (foundIndex > -1)
                     {
                         // We found a match, let's delete it!

@@ -116,6 +116,7 @@ namespace LanroRen
 					node = selectForm.NewSelectionTargets[0].OwnerObj as hkBaseNode;
 				}
 			}
+			selectForm.Dispose();
 
 			if (node != null)
 			{

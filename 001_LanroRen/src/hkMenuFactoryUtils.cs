@@ -195,15 +195,15 @@ namespace LanroRen
             if (menuItems == null || menuItems.Count < 1)
                 return;
 
-            // The loop stops one short of the end because it compares each item with the next.
-            // After removing a duplicate separator, i-- re-checks the same position, so a run of
-            // three separators collapses to one.
-            for (int i = 0; i < menuItems.Count - 1; i++)
+            // Each item's flyout is organized too, the last item's included; each item is compared
+            // with the next. After removing a duplicate separator, i-- re-checks the same position,
+            // so a run of three separators collapses to one.
+            for (int i = 0; i < menuItems.Count; i++)
             {
                 if (menuItems[i] is ToolStripMenuItem)
                     OrganizeSeparators((menuItems[i] as ToolStripMenuItem).DropDownItems);
 
-                if (menuItems[i] is ToolStripSeparator && menuItems[i + 1] is ToolStripSeparator)
+                if (i + 1 < menuItems.Count && menuItems[i] is ToolStripSeparator && menuItems[i + 1] is ToolStripSeparator)
                 {
                     menuItems.RemoveAt(i + 1);
                     i--;

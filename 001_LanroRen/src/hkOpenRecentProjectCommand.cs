@@ -45,8 +45,8 @@ namespace LanroRen
 
         public void Execute()
         {
-            // An empty path does nothing. A missing file shows a warning, but execution still
-            // continues to the save prompt and the load attempt.
+            // An empty path does nothing. A missing file shows a warning and asks nothing about
+            // saving: the load fails at once, which drops it from the recent projects.
             if (m_fullpath == string.Empty)
             {
                 return;
@@ -54,6 +54,8 @@ namespace LanroRen
             if (!System.IO.File.Exists(m_fullpath))
             {
                 MessageBox.Show("Could not find project " + m_fullpath, "Havok Animation Tool", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                OperationSuccessful = hkDataStore.LoadProject(m_fullpath, false);
+                return;
             }
             // If the user cancels the save-changes prompt, the current project stays loaded and
             // OperationSuccessful is left unchanged.

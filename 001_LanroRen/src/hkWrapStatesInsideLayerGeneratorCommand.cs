@@ -158,7 +158,7 @@ namespace LanroRen
             // The new state is added only after the old ones are gone, and it takes over the start
             // role if one of them held it.
             hkState nestedState = m_parentStateMachine.AddState(layGenerator, Point.Empty); // add the state to the state machine
-            if (setDefaultState)
+            if (setDefaultState && nestedState != null)
             {
                 // The start state is cleared and then set, so it holds exactly one reference, to
                 // the new state.
