@@ -117,17 +117,20 @@ namespace LanroRen.Tests
             Assert.Equal("game", camera.getCameraName());
         }
 
-        [Fact]
-        public void OrbitPitchIsClampedNearThePole()
+        // Pitching 1.5 rad up gives (0.7074, 0, 9.9749), whose unit dot with up, 0.9975, is over
+        // 0.92: the excess 0.0775 moves from Z to X, (0.1482, 0, 0.92), rescaled to length 10.
+        // Pitching down mirrors it below.
+        [Theory]
+        [InlineData(-1.5f, 9.8727f)]
+        [InlineData(1.5f, -9.8727f)]
+        public void OrbitPitchIsClampedNearThePole(float pitch, float z)
         {
             hkOrbitCamera camera = ZUp();
             camera.setFrom(RenderTest.V(10, 0, 0));
 
-            camera.Orbit(0, -1.5f);
+            camera.Orbit(0, pitch);
 
-            // Pitching 1.5 rad gives (0.7074, 0, 9.9749), whose unit dot with up, 0.9975, is over
-            // 0.92: the excess 0.0775 moves from Z to X, (0.1482, 0, 0.92), rescaled to length 10.
-            RenderTest.Near(1.5907f, 0, 9.8727f, camera.getFrom());
+            RenderTest.Near(1.5907f, 0, z, camera.getFrom());
         }
 
         [Theory]

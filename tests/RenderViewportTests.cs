@@ -225,6 +225,10 @@ namespace LanroRen.Tests
             {
                 world.SetupDefaultLighting(10, RenderTest.V(0, 0, 1), RenderTest.V(0, 1, 0), 0.2f);
                 Assert.Equal(1, world.Lights.getNumLights());
+                // Set up again over two lights, it leaves only its own.
+                world.Lights.addLight(new hkgLightCLR());
+                world.SetupDefaultLighting(10, RenderTest.V(0, 0, 1), RenderTest.V(0, 1, 0), 0.2f);
+                Assert.Equal(1, world.Lights.getNumLights());
                 Assert.Equal(0.2f, world.AmbientLevel);
                 RenderTest.Near(0, -0.7071f, -0.7071f, world.Flashlight.m_direction);
 

@@ -168,10 +168,10 @@ namespace LanroRen.Tests
         }
 
         // A bone to a child at (10,0,0): tips at 0 and 10, ring at 2 of width 1. A leaf bone is
-        // that shape shrunk to 5 % and centred: tips at +-0.5, ring 0.5 wide.
+        // that shape shrunk to 5 % and centred on the bone: tips at 10 +-0.5, ring 0.5 wide.
         [Theory]
         [InlineData(false, 0f, -1f, 10f, 1f)]
-        [InlineData(true, -0.5f, -0.5f, 0.5f, 0.5f)]
+        [InlineData(true, 9.5f, -0.5f, 10.5f, 0.5f)]
         public void BoneMeshesSpanParentToChild(bool leaf, float minX, float minYZ, float maxX, float maxYZ)
         {
             using (TestViewport v = new TestViewport())

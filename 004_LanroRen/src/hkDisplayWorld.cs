@@ -106,10 +106,8 @@ namespace LanroRen
         {
             using (var lightManager = m_displayWorld.getLightManager())
             {
-                // Always removes index 0 while both the counter and getNumLights move, so the loop
-                // stops after about half the lights. With 4 lights it removes 2, because i reaches
-                // 2 when 2 lights remain.
-                for (int i = 0; i < lightManager.getNumLights(); i++)
+                // Always removes index 0 until no light is left.
+                while (lightManager.getNumLights() > 0)
                 {
                     hkgLightCLR light = lightManager.removeLight(0);
                     if (light != null) light.Dispose();
@@ -162,7 +160,7 @@ namespace LanroRen
             m_flashlight.setDiffuse(clr);
             m_shadowLight.setDiffuse(clr);
             m_flashlight.setSpecular(clr);
-            m_shadowLight.setDiffuse(clr);
+            m_shadowLight.setSpecular(clr);
 
             m_flashlight.setDesiredEnabledState(true);
             m_shadowLight.setDesiredEnabledState(false);

@@ -203,8 +203,8 @@ namespace LanroRen
             // The edge order is chosen from the cross product's sign along the normal, so the
             // plane faces worldUp.
             hkgGeometryCLR geom = hkgDisplayObjectBuilderCLR.buildPlane(m_displayWorld.Context, minimum,
-                                                      worldUp.dot(cross) < 1 ? vertex1 : vertex2,
-                                                      worldUp.dot(cross) < 1 ? vertex2 : vertex1,
+                                                      worldUp.dot(cross) < 0 ? vertex1 : vertex2,
+                                                      worldUp.dot(cross) < 0 ? vertex2 : vertex1,
                                                       m_planeColor);
             m_mesh.addGeometry(geom);
             geom.Dispose();

@@ -157,7 +157,10 @@ namespace LanroRen
             // Modified keys pass straight to the base handler, so shortcuts such as Ctrl+S or
             // Ctrl+Z never start camera movement.
             if(e.Control || e.Shift || e.Alt)
+            {
+                base.OnKeyDown(sender, e);
                 return;
+            }
             if(e.KeyCode == Keys.W) { m_movementKeyState[(int)MovementKeys.MOVEMENT_KEY_W] = true; e.Handled = true; }
             if(e.KeyCode == Keys.A) { m_movementKeyState[(int)MovementKeys.MOVEMENT_KEY_A] = true; e.Handled = true; }
             if(e.KeyCode == Keys.S) { m_movementKeyState[(int)MovementKeys.MOVEMENT_KEY_S] = true; e.Handled = true; }
@@ -315,10 +318,11 @@ namespace LanroRen
                 else if (rollAngle < -clampAngle)
                 {
                     // Here the excess is negative, so subtracting it from the vertical component
-                    // raises the vector back toward the limit.
+                    // raises the vector back toward the limit, and the horizontal components grow
+                    // away from zero by as much.
                     additionalValue = clampAngle + rollAngle;
-                    vector[index1] += factor1 * additionalValue;
-                    vector[index2] += factor2 * additionalValue;
+                    vector[index1] -= factor1 * additionalValue * Math.Sign(vector[index1]);
+                    vector[index2] -= factor2 * additionalValue * Math.Sign(vector[index2]);
                 }
 
                 //The cap means that we need to subtract this excess. Yes, its a slight cheat,

@@ -450,8 +450,8 @@ namespace LanroRen
 
             //Make the triangles
             int[] triangleIndices = {     0,2,5,    5,3,0,
-                                          0,2,4,    4,3,0,
-                                          5,1,3,    5,1,2,
+                                          0,4,2,    3,4,0,
+                                          5,1,3,    2,1,5,
                                           4,1,2,    4,3,1 };
 
             int numTriangles = (int)(triangleIndices.Length / 3);
@@ -619,13 +619,16 @@ namespace LanroRen
             refPoints[5] = refPoints[4];
             refPoints[4].sub( out_ );
             refPoints[5].add( out_ );
-            // The tip is set to twice the center, and then every point is moved back by dir. This
-            // places the ring at the origin and the tips at -dir and +dir, so the marker is
-            // centered on the bone's position.
+            // The tip is set to twice the center, and then every point is moved back by dir and
+            // on to the bone's position. This places the ring there and the tips at -dir and
+            // +dir from it, so the marker is centered on the bone's position.
             refPoints[1].set(center.X,center.Y,center.Z);
             refPoints[1].mult(2);
             for (minorAxis=0;minorAxis<refPoints.Length;minorAxis++)
+            {
                 refPoints[minorAxis].sub( dir );
+                refPoints[minorAxis].add( bindWorldInv.getTranslation() );
+            }
 
             //Fill up the DisplayObject in Havok
             hkgVertexSetCLR vertexSet = faceSet2.getVertexSet();

@@ -225,6 +225,10 @@ namespace LanroRen
         {
             if( m_defaultCamera != null)
             {
+                if( m_camera == m_defaultCamera )
+                {
+                    Camera = null;
+                }
                 m_defaultCamera.Dispose();
                 m_defaultCamera = null;
             }
@@ -232,16 +236,20 @@ namespace LanroRen
             if( m_font != null)
             {
                 m_font.Dispose();
+                m_font = null;
             }
 
             if( m_context != null )
             {
                 m_context.Dispose();
+                m_context = null;
             }
 
             if( m_window != null )
             {
+                this.Resize -= new EventHandler(m_window.eventResize);
                 m_window.Dispose();
+                m_window = null;
             }
         }
 
