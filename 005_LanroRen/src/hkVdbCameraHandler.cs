@@ -217,8 +217,11 @@ namespace LanroRen
                 return;
             }
 
-            m_lastTrackingCamera.CharacterID = characterId;
             ActiveCamera = m_lastTrackingCamera; 
+            // Set after the switch, which takes the data store's current character when it comes
+            // from a camera that tracks nothing.
+            m_characterIdToTrack = characterId;
+            m_lastTrackingCamera.CharacterID = characterId;
         }
 
 
