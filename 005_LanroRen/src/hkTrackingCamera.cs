@@ -141,10 +141,10 @@ namespace LanroRen
 
         public override void ZoomToAabb(hkgAabbCLR aabb)
         {
-            // Only queries the behavior client when no box was given, and passes that null
-            // reference to it.
+            // With no box given, the tracked character's box is taken from the behavior client.
             if (aabb == null && CharacterID != ulong.MaxValue)
             {
+                aabb = new hkgAabbCLR();
                 m_behaviorClient.getAabb(CharacterID, aabb);
             }
             base.ZoomToAabb(aabb);
