@@ -448,15 +448,17 @@ namespace LanroRen
 
         void OnEnterReconnectForRecordingPhase(hbtVdbClient sender)
         {
-            // Only add, remove, show, hide and the hash events are redirected. Transform, color,
-            // transparency and pickability keep reaching the live handlers throughout the
-            // reconnect.
+            // Only add, remove, show, hide and the hash events are redirected; finished hashed
+            // geometry is held with the added geometry, and a hash added alone is dropped.
+            // Transform, color, transparency and pickability keep reaching the live handlers
+            // throughout the reconnect.
             m_vdbFrontEnd.VdbClient.OnGeometryHashAdded -= new hbtVdbClient.GeometryHashAddedHandler(DisplayObjectHashAdded);
             m_vdbFrontEnd.VdbClient.OnGeometryHashFinalized -= new hbtVdbClient.GeometryHashFinalizedHandler(DisplayObjectHashFinalized);
             m_vdbFrontEnd.VdbClient.OnGeometryAdded -= new hbtVdbClient.GeometryAddedHandler(DisplayObjectAdded);
             m_vdbFrontEnd.VdbClient.OnGeometryRemoved -= new hbtVdbClient.GeometryHandler(DisplayObjectRemoved);
             m_vdbFrontEnd.VdbClient.OnGeometryShown -= new hbtVdbClient.GeometryHandler(DisplayObjectShown);
             m_vdbFrontEnd.VdbClient.OnGeometryHidden -= new hbtVdbClient.GeometryHandler(DisplayObjectHidden);
+            m_vdbFrontEnd.VdbClient.OnGeometryHashFinalized += new hbtVdbClient.GeometryHashFinalizedHandler(DisplayObjectHashFinalizedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryAdded += new hbtVdbClient.GeometryAddedHandler(DisplayObjectAddedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryRemoved += new hbtVdbClient.GeometryHandler(DisplayObjectRemovedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryShown += new hbtVdbClient.GeometryHandler(OnDisplayObjectShownDuringMovieReset);
@@ -476,6 +478,11 @@ namespace LanroRen
                 m_dispayObjectsToAddAfterMovieReset.Add(id, geometry);
                 m_displayObjectVisibleStateAfterMovieReset.Add(id, true);
             }
+        }
+
+        void DisplayObjectHashFinalizedDuringMovieReset(object sender, UInt64 hash, hkgDisplayObjectCLR geometry, UInt64 id)
+        {
+            DisplayObjectAddedDuringMovieReset(sender, geometry, id);
         }
 
         void DisplayObjectRemovedDuringMovieReset(object sender, UInt64 id)
@@ -511,6 +518,7 @@ namespace LanroRen
             m_vdbFrontEnd.VdbClient.OnGeometryRemoved += new hbtVdbClient.GeometryHandler(DisplayObjectRemoved);
             m_vdbFrontEnd.VdbClient.OnGeometryHidden += new hbtVdbClient.GeometryHandler(DisplayObjectHidden);
             m_vdbFrontEnd.VdbClient.OnGeometryShown += new hbtVdbClient.GeometryHandler(DisplayObjectShown);
+            m_vdbFrontEnd.VdbClient.OnGeometryHashFinalized -= new hbtVdbClient.GeometryHashFinalizedHandler(DisplayObjectHashFinalizedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryAdded -= new hbtVdbClient.GeometryAddedHandler(DisplayObjectAddedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryRemoved -= new hbtVdbClient.GeometryHandler(DisplayObjectRemovedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryShown -= new hbtVdbClient.GeometryHandler(OnDisplayObjectShownDuringMovieReset);
