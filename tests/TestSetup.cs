@@ -109,6 +109,19 @@ namespace LanroRen.Tests
             return text;
         }
 
+        /// <summary>
+        /// Runs the command while a timer types the path into the file dialog it opens and clicks
+        /// Open.
+        /// </summary>
+        public static void ChooseFile(Action command, string path)
+        {
+            Drive(command, form => form.GetType().Name == "DialogForm", dialog =>
+            {
+                dialog.Controls.OfType<ComboBox>().First(box => box.GetType() == typeof(ComboBox) && box.DropDownStyle != ComboBoxStyle.DropDownList).Text = path;
+                Click(dialog, "Open");
+            });
+        }
+
         private static void Drive(Action command, Func<Form, bool> which, params Action<Form>[] steps)
         {
             int next = 0;

@@ -172,15 +172,17 @@ namespace LanroRen
             hkModalProgress progressFrm = new hkModalProgress();
             progressFrm.Text = "Loading Movie...";
             progressFrm.Show();
-            // Adds a new handler on every load and never removes it, so handlers from earlier
-            // loads keep updating their closed progress forms.
-            m_frontEnd.VdbClient.OnMovieFrameCached += delegate(object sender, int bytesLoaded, int totalBytes)
+            // The handler is removed once the movie is loaded, so no later load reaches this
+            // closed progress form.
+            hbtVdbClient.MovieFrameCachedHandler progressHandler = delegate(object sender, int bytesLoaded, int totalBytes)
             {
                 progressFrm.progressUpdatedHandler(null, bytesLoaded / (float)totalBytes);
             };
+            m_frontEnd.VdbClient.OnMovieFrameCached += progressHandler;
 
             m_fileSimulationConnection = new hkFileConnection(m_frontEnd.VdbClient, filename, LoopPlayback, m_frontEnd.PlaybackController);
             m_fileSimulationConnection.Connect();
+            m_frontEnd.VdbClient.OnMovieFrameCached -= progressHandler;
 
             progressFrm.Close();
 
