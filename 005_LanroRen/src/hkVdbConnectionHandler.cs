@@ -330,8 +330,8 @@ namespace LanroRen
                 // connection and other movies recorded this connection have overlapping geometry id's (not uncommon)
                 if (m_activeConnection != null)
                 {
-                    // Disconnects without clearing m_activeConnection, so it keeps pointing at the
-                    // disconnected connection unless a file connection replaces it below.
+                    // Disconnects without clearing m_activeConnection: a file connection replaces
+                    // it below, or, when the file is no movie, it is connected again.
                     m_activeConnection.Disconnect();
                 }
 
@@ -344,13 +344,17 @@ namespace LanroRen
                     outFileStream.Read(firstNumBytes, 0, 4);
                     // The first four bytes are read as a little-endian Int32 header value. Values
                     // below 256 are treated as a package version, and only then is the movie
-                    // opened.
+                    // opened; otherwise the connection left for it is taken up again.
                     int readValue = BitConverter.ToInt32(firstNumBytes, 0);
 
                     // If we find a package version which is smaller than 256, it is a package version
                     if (readValue < 256)
                     {
                         ConnectToFileSimulation(m_cacheWithGeometryFilepath);
+                    }
+                    else if (m_activeConnection != null)
+                    {
+                        m_activeConnection.Connect();
                     }
                 }
                 Cursor.Current = currentCursor;
