@@ -487,6 +487,11 @@ namespace LanroRen
 
         void DisplayObjectRemovedDuringMovieReset(object sender, UInt64 id)
         {
+            hkgDisplayObjectCLR geometry = null;
+            if (m_dispayObjectsToAddAfterMovieReset.TryGetValue(id, out geometry))
+            {
+                geometry.Dispose();
+            }
             m_dispayObjectsToAddAfterMovieReset.Remove(id);
             m_displayObjectVisibleStateAfterMovieReset.Remove(id);
         }
