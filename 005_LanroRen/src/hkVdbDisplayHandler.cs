@@ -100,9 +100,19 @@ namespace LanroRen
             m_vdbFrontEnd.VdbClient.OnGeometryShown -= new hbtVdbClient.GeometryHandler(DisplayObjectShown);
             m_vdbFrontEnd.VdbClient.OnGeometryHidden -= new hbtVdbClient.GeometryHandler(DisplayObjectHidden);
             m_vdbFrontEnd.VdbClient.OnGeometryAllHidden -= new hbtVdbClient.RemoveAllGeometryHandler(DisplayObjectsAllHidden);
+            m_vdbFrontEnd.VdbClient.OnGeometrySetPickable -= new hbtVdbClient.GeometrySetPickableHandler(DisplayObjectSetPickable);
             m_vdbFrontEnd.VdbClient.OnDrawText3D -= new hbtVdbClient.DrawTextHandler(Draw3dText);
             m_vdbFrontEnd.VdbClient.EnterReconnectForRecordingPhase -= new hbtVdbClient.EventHandler(OnEnterReconnectForRecordingPhase);
             m_vdbFrontEnd.VdbClient.ExitReconnectForRecordingPhase -= new hbtVdbClient.EventHandler(OnExitReconnectForRecordingPhase);
+            // Disposed in the middle of a reconnect, the handlers of its phase are still attached.
+            m_vdbFrontEnd.VdbClient.OnGeometryHashFinalized -= new hbtVdbClient.GeometryHashFinalizedHandler(DisplayObjectHashFinalizedDuringMovieReset);
+            m_vdbFrontEnd.VdbClient.OnGeometryAdded -= new hbtVdbClient.GeometryAddedHandler(DisplayObjectAddedDuringMovieReset);
+            m_vdbFrontEnd.VdbClient.OnGeometryRemoved -= new hbtVdbClient.GeometryHandler(DisplayObjectRemovedDuringMovieReset);
+            m_vdbFrontEnd.VdbClient.OnGeometryShown -= new hbtVdbClient.GeometryHandler(OnDisplayObjectShownDuringMovieReset);
+            m_vdbFrontEnd.VdbClient.OnGeometryHidden -= new hbtVdbClient.GeometryHandler(OnDisplayObjectHiddenDuringMovieReset);
+
+            m_vdbFrontEnd.Viewport.PreDisplayObjectsRender -= new hkViewportControl.RenderHandler(OnPreDisplayObjectsRender);
+            m_vdbFrontEnd.Viewport.PostDisplayObjectsRender -= new hkViewportControl.RenderHandler(OnPostDisplayObjectsRender);
 
             // Meshes go before the world is disposed, because DiscardMeshes asks the world whether
             // each mesh is still in it.
