@@ -93,8 +93,9 @@ namespace LanroRen
             // character transparency override
             m_vdbFrontEnd.BehaviorClient.OnCharacterStepped -= OnCharacterStepped;
 
-            // Clearing list to avoid a leak
+            // Clearing lists to avoid a leak
             m_vdbFrontEnd.m_viewersMenuItem.DropDownItems.Clear();
+            m_vdbFrontEnd.m_characterMenuItem.DropDownItems.Clear();
         }
 
         /// <summary>
