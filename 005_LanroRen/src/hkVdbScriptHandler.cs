@@ -148,8 +148,11 @@ namespace LanroRen
 
         public void Dispose()
         {
-            // Disconnect from lua ...
-            Kore.Debugger.Session.Instance.Disconnect();
+            // Disconnect from lua, dropping the handlers on the connection ...
+            Disconnect();
+
+            hkDataStore.ScriptsChanged -= new hkDataStore.ScriptsChangedHandler(ResetScripts);
+            Kore.Debugger.CodeDocumentModelView.UserPromptFileReadOnlyHandler -= new Kore.Debugger.CodeDocumentModelView.OnUserPromptFileReadOnly(OnUserPromptFileReadOnly);
         }
 
         /// <summary>
