@@ -46,7 +46,7 @@ namespace LanroRen
         private float m_deltaTime = -1.0f;
         /// <summary>
         /// Counts server steps not yet matched by a client update. The server thread increments it
-        /// and UpdateClient decrements it; the two sides do not lock around it.
+        /// and UpdateClient decrements it, each through Interlocked, so neither change is lost.
         /// </summary>
         private int m_numServerSteps;
 
@@ -247,7 +247,7 @@ namespace LanroRen
                 // Matches each server step the client has not caught up on with a client update,
                 // bringing the count back to zero before a new server step is started.
                 m_frontEnd.ConnectionHandler.ActiveConnection.UpdateClient(dt);
-                m_numServerSteps--;
+                Interlocked.Decrement(ref m_numServerSteps);
             }
 
             // The state is playing, so we can update the server before the client while we block waiting for the lock.
@@ -279,7 +279,7 @@ namespace LanroRen
                     // Uses the same dt that was handed to the server. The decrement pairs this
                     // client update with the server step started above.
                     m_frontEnd.ConnectionHandler.ActiveConnection.UpdateClient(dt);
-                    m_numServerSteps--;
+                    Interlocked.Decrement(ref m_numServerSteps);
                 }
             }
 
@@ -308,7 +308,7 @@ namespace LanroRen
                         m_isServerStepping = true;
                         m_frontEnd.ConnectionHandler.ActiveConnection.UpdateServer(m_deltaTime);
                         m_isServerStepping = false;
-                        ++m_numServerSteps;
+                        Interlocked.Increment(ref m_numServerSteps);
                     }
                     m_serverStepHandle.Reset();
                     m_clientStepHandle.Set();
