@@ -93,6 +93,8 @@ namespace LanroRen
                 m_simulationStepThread.Abort();
                 m_simulationStepThread = null;
             }
+
+            hkMessagePump.RemoveReceiver(OnMessagePumpMessage);
         }
 
         public hbtEnvironment Environment { get { return m_environment; } }
