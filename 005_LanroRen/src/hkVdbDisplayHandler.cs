@@ -100,9 +100,19 @@ namespace LanroRen
             m_vdbFrontEnd.VdbClient.OnGeometryShown -= new hbtVdbClient.GeometryHandler(DisplayObjectShown);
             m_vdbFrontEnd.VdbClient.OnGeometryHidden -= new hbtVdbClient.GeometryHandler(DisplayObjectHidden);
             m_vdbFrontEnd.VdbClient.OnGeometryAllHidden -= new hbtVdbClient.RemoveAllGeometryHandler(DisplayObjectsAllHidden);
+            m_vdbFrontEnd.VdbClient.OnGeometrySetPickable -= new hbtVdbClient.GeometrySetPickableHandler(DisplayObjectSetPickable);
             m_vdbFrontEnd.VdbClient.OnDrawText3D -= new hbtVdbClient.DrawTextHandler(Draw3dText);
             m_vdbFrontEnd.VdbClient.EnterReconnectForRecordingPhase -= new hbtVdbClient.EventHandler(OnEnterReconnectForRecordingPhase);
             m_vdbFrontEnd.VdbClient.ExitReconnectForRecordingPhase -= new hbtVdbClient.EventHandler(OnExitReconnectForRecordingPhase);
+            // Disposed in the middle of a reconnect, the handlers of its phase are still attached.
+            m_vdbFrontEnd.VdbClient.OnGeometryHashFinalized -= new hbtVdbClient.GeometryHashFinalizedHandler(DisplayObjectHashFinalizedDuringMovieReset);
+            m_vdbFrontEnd.VdbClient.OnGeometryAdded -= new hbtVdbClient.GeometryAddedHandler(DisplayObjectAddedDuringMovieReset);
+            m_vdbFrontEnd.VdbClient.OnGeometryRemoved -= new hbtVdbClient.GeometryHandler(DisplayObjectRemovedDuringMovieReset);
+            m_vdbFrontEnd.VdbClient.OnGeometryShown -= new hbtVdbClient.GeometryHandler(OnDisplayObjectShownDuringMovieReset);
+            m_vdbFrontEnd.VdbClient.OnGeometryHidden -= new hbtVdbClient.GeometryHandler(OnDisplayObjectHiddenDuringMovieReset);
+
+            m_vdbFrontEnd.Viewport.PreDisplayObjectsRender -= new hkViewportControl.RenderHandler(OnPreDisplayObjectsRender);
+            m_vdbFrontEnd.Viewport.PostDisplayObjectsRender -= new hkViewportControl.RenderHandler(OnPostDisplayObjectsRender);
 
             // Meshes go before the world is disposed, because DiscardMeshes asks the world whether
             // each mesh is still in it.
@@ -448,15 +458,17 @@ namespace LanroRen
 
         void OnEnterReconnectForRecordingPhase(hbtVdbClient sender)
         {
-            // Only add, remove, show, hide and the hash events are redirected. Transform, color,
-            // transparency and pickability keep reaching the live handlers throughout the
-            // reconnect.
+            // Only add, remove, show, hide and the hash events are redirected; finished hashed
+            // geometry is held with the added geometry, and a hash added alone is dropped.
+            // Transform, color, transparency and pickability keep reaching the live handlers
+            // throughout the reconnect.
             m_vdbFrontEnd.VdbClient.OnGeometryHashAdded -= new hbtVdbClient.GeometryHashAddedHandler(DisplayObjectHashAdded);
             m_vdbFrontEnd.VdbClient.OnGeometryHashFinalized -= new hbtVdbClient.GeometryHashFinalizedHandler(DisplayObjectHashFinalized);
             m_vdbFrontEnd.VdbClient.OnGeometryAdded -= new hbtVdbClient.GeometryAddedHandler(DisplayObjectAdded);
             m_vdbFrontEnd.VdbClient.OnGeometryRemoved -= new hbtVdbClient.GeometryHandler(DisplayObjectRemoved);
             m_vdbFrontEnd.VdbClient.OnGeometryShown -= new hbtVdbClient.GeometryHandler(DisplayObjectShown);
             m_vdbFrontEnd.VdbClient.OnGeometryHidden -= new hbtVdbClient.GeometryHandler(DisplayObjectHidden);
+            m_vdbFrontEnd.VdbClient.OnGeometryHashFinalized += new hbtVdbClient.GeometryHashFinalizedHandler(DisplayObjectHashFinalizedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryAdded += new hbtVdbClient.GeometryAddedHandler(DisplayObjectAddedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryRemoved += new hbtVdbClient.GeometryHandler(DisplayObjectRemovedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryShown += new hbtVdbClient.GeometryHandler(OnDisplayObjectShownDuringMovieReset);
@@ -478,8 +490,18 @@ namespace LanroRen
             }
         }
 
+        void DisplayObjectHashFinalizedDuringMovieReset(object sender, UInt64 hash, hkgDisplayObjectCLR geometry, UInt64 id)
+        {
+            DisplayObjectAddedDuringMovieReset(sender, geometry, id);
+        }
+
         void DisplayObjectRemovedDuringMovieReset(object sender, UInt64 id)
         {
+            hkgDisplayObjectCLR geometry = null;
+            if (m_dispayObjectsToAddAfterMovieReset.TryGetValue(id, out geometry))
+            {
+                geometry.Dispose();
+            }
             m_dispayObjectsToAddAfterMovieReset.Remove(id);
             m_displayObjectVisibleStateAfterMovieReset.Remove(id);
         }
@@ -511,6 +533,7 @@ namespace LanroRen
             m_vdbFrontEnd.VdbClient.OnGeometryRemoved += new hbtVdbClient.GeometryHandler(DisplayObjectRemoved);
             m_vdbFrontEnd.VdbClient.OnGeometryHidden += new hbtVdbClient.GeometryHandler(DisplayObjectHidden);
             m_vdbFrontEnd.VdbClient.OnGeometryShown += new hbtVdbClient.GeometryHandler(DisplayObjectShown);
+            m_vdbFrontEnd.VdbClient.OnGeometryHashFinalized -= new hbtVdbClient.GeometryHashFinalizedHandler(DisplayObjectHashFinalizedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryAdded -= new hbtVdbClient.GeometryAddedHandler(DisplayObjectAddedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryRemoved -= new hbtVdbClient.GeometryHandler(DisplayObjectRemovedDuringMovieReset);
             m_vdbFrontEnd.VdbClient.OnGeometryShown -= new hbtVdbClient.GeometryHandler(OnDisplayObjectShownDuringMovieReset);
