@@ -111,10 +111,12 @@ namespace LanroRen.Tests
 
         /// <summary>
         /// Runs the command while a timer types the path into the file dialog it opens and clicks
-        /// Open.
+        /// Open. Mono's dialog opens in the folder it used last, and opens no file while that
+        /// folder is gone, so it is told to start in the current one.
         /// </summary>
         public static void ChooseFile(Action command, string path)
         {
+            typeof(Form).Assembly.GetType("System.Windows.Forms.MWFConfig")?.GetMethod("SetValue").Invoke(null, new object[] { "FileDialog", "LastFolder", Environment.CurrentDirectory });
             Drive(command, form => form.GetType().Name == "DialogForm", dialog =>
             {
                 dialog.Controls.OfType<ComboBox>().First(box => box.GetType() == typeof(ComboBox) && box.DropDownStyle != ComboBoxStyle.DropDownList).Text = path;
