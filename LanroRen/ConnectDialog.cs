@@ -178,7 +178,6 @@ namespace LanroRen
 
         private void HandleCellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
-            object value0 = this.characterGrid[0, e.RowIndex].Value;
             object value1 = this.characterGrid[1, e.RowIndex].Value;
 
             // Rows inserted by CharacterActivated leave column 1 null, and their Tag is set after
