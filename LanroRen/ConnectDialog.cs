@@ -97,8 +97,8 @@ namespace LanroRen
             Disconnect( false );
             // The failure box is shown unless the user cancelled. m_closedMessageBox keeps a
             // second failure from opening another box while the modal one is still open.
-            bool statusWasPrematurelyCanceled = statusLabel.Text != "Connection canceled";
-            if( statusWasPrematurelyCanceled && m_closedMessageBox )
+            bool notCanceledByUser = statusLabel.Text != "Connection canceled";
+            if( notCanceledByUser && m_closedMessageBox )
             {
                 m_closedMessageBox = false;
                 MessageBox.Show( "Failed to connect: \n" + reason, "Connection Failed", MessageBoxButtons.OK, MessageBoxIcon.Information );
@@ -186,15 +186,15 @@ namespace LanroRen
             {
                 bool bShow = (bool)value1;
                 // Tag holds a boxed UInt64, so it must be unboxed as exactly ulong.
-                ulong uiChar = (ulong)this.characterGrid[0, e.RowIndex].Tag;
+                ulong characterId = (ulong)this.characterGrid[0, e.RowIndex].Tag;
 
                 if (bShow)
                 {
-                    ShowCharacter(uiChar);
+                    ShowCharacter(characterId);
                 }
                 else
                 {
-                    HideCharacter(uiChar);
+                    HideCharacter(characterId);
                 }
             }
         }
@@ -303,11 +303,11 @@ namespace LanroRen
             // Remove character from combo box and list
             for (int i = 0; i < m_debugCharacterComboBox.Items.Count; i++ )
             {
-                System.String _str = m_debugCharacterComboBox.Items[i] as System.String;
+                System.String templateName = m_debugCharacterComboBox.Items[i] as System.String;
                 // "(None)" is never a key in m_characterNameToId, and the indexer throws on a
                 // missing key, so it must be skipped.
-                if( _str != k_NoneString &&
-                    m_characterNameToId[ _str ] == characterId )
+                if( templateName != k_NoneString &&
+                    m_characterNameToId[ templateName ] == characterId )
                 {
                     m_characterNameToId.Remove(m_debugCharacterComboBox.Items[i] as System.String);
                     m_debugCharacterComboBox.Items.RemoveAt(i);
