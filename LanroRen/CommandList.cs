@@ -251,7 +251,7 @@ namespace LanroRen
             }
             // The first parent file of the target state is used for the dialog, for new events and
             // for the graph fix-up.
-            hkRefFile targetRefFile = ((hkRefFileItemBase)State).ParentFile[0];
+            hkRefFile targetRefFile = State.ParentFile[0];
             if (targetRefFile == null)
             {
                 return;
@@ -322,7 +322,7 @@ namespace LanroRen
                 {
                     // The setup dialog sees the source state's clips and the target's first clip;
                     // a null result skips this transition, but an event created above remains.
-                    hkTransitionSetupInfo transInfo = hkCreateTransitionDialog.CreateTransitionSetupInfo(clips, State.GetFirstChildClip(), otherState.Name, State.Name, ((hkRefFileItemBase)otherState).ParentFile[0]);
+                    hkTransitionSetupInfo transInfo = hkCreateTransitionDialog.CreateTransitionSetupInfo(clips, State.GetFirstChildClip(), otherState.Name, State.Name, otherState.ParentFile[0]);
                     if (transInfo != null)
                     {
                         // Triggers go onto the source clips at the chosen time fractions before
@@ -365,7 +365,7 @@ namespace LanroRen
             {
                 return;
             }
-            hkRefFile targetRefFile = ((hkRefFileItemBase)BlendNode).ParentFile[0];
+            hkRefFile targetRefFile = BlendNode.ParentFile[0];
             if (targetRefFile == null)
             {
                 return;
@@ -419,12 +419,12 @@ namespace LanroRen
                 }
                 // All selected states must be in the same file and under the same state machine as
                 // the first one, because only one dialog of source states is shown.
-                hkRefFile commonRefFile = ((hkRefFileItemBase)States[0]).ParentFile[0];
-                hkStateMachine commonStateMachine = ((hkBaseNode)States[0]).ParentNodes[0] as hkStateMachine;
+                hkRefFile commonRefFile = States[0].ParentFile[0];
+                hkStateMachine commonStateMachine = States[0].ParentNodes[0] as hkStateMachine;
                 foreach (hkState state in States)
                 {
-                    if (((hkRefFileItemBase)state).ParentFile[0] != commonRefFile ||
-                        ((hkBaseNode)state).ParentNodes[0] as hkStateMachine != commonStateMachine)
+                    if (state.ParentFile[0] != commonRefFile ||
+                        state.ParentNodes[0] as hkStateMachine != commonStateMachine)
                     {
                         return false;
                     }
@@ -438,12 +438,12 @@ namespace LanroRen
             {
                 return;
             }
-            hkRefFile targetRefFile = ((hkRefFileItemBase)States[0]).ParentFile[0];
+            hkRefFile targetRefFile = States[0].ParentFile[0];
             if (targetRefFile == null)
             {
                 return;
             }
-            hkStateMachine stateMachine = ((hkBaseNode)States[0]).ParentNodes[0] as hkStateMachine;
+            hkStateMachine stateMachine = States[0].ParentNodes[0] as hkStateMachine;
             if (stateMachine == null)
             {
                 return;
@@ -452,8 +452,8 @@ namespace LanroRen
             // read.
             foreach (hkState state in States)
             {
-                if (((hkRefFileItemBase)state).ParentFile[0] != targetRefFile ||
-                    ((hkBaseNode)state).ParentNodes[0] as hkStateMachine != stateMachine)
+                if (state.ParentFile[0] != targetRefFile ||
+                    state.ParentNodes[0] as hkStateMachine != stateMachine)
                 {
                     return;
                 }
@@ -516,7 +516,7 @@ namespace LanroRen
                     }
                     List<hkClip> foreignClips = otherState.GetChildClips();
                     {
-                        hkTransitionSetupInfo transInfo = hkCreateTransitionDialog.CreateTransitionSetupInfo(foreignClips, state.GetFirstChildClip(), otherState.Name, state.Name, ((hkRefFileItemBase)otherState).ParentFile[0]);
+                        hkTransitionSetupInfo transInfo = hkCreateTransitionDialog.CreateTransitionSetupInfo(foreignClips, state.GetFirstChildClip(), otherState.Name, state.Name, otherState.ParentFile[0]);
                         if (transInfo != null)
                         {
                             if (transInfo.m_addEventTriggerToFromGenerator)
@@ -562,7 +562,7 @@ namespace LanroRen
             {
                 return;
             }
-            hkRefFile targetRefFile = ((hkRefFileItemBase)StateMachine).ParentFile[0];
+            hkRefFile targetRefFile = StateMachine.ParentFile[0];
             if (targetRefFile == null)
             {
                 return;
@@ -661,11 +661,11 @@ namespace LanroRen
                 {
                     return false;
                 }
-                hkRefFile commonRefFile = ((hkRefFileItemBase)m_states[0]).ParentFile[0];
+                hkRefFile commonRefFile = m_states[0].ParentFile[0];
                 foreach (hkState state in m_states)
                 {
-                    if (((hkRefFileItemBase)state).ParentFile[0] != commonRefFile ||
-                        ((hkBaseNode)state).ParentNodes[0] as hkStateMachine != m_parentStateMachine)
+                    if (state.ParentFile[0] != commonRefFile ||
+                        state.ParentNodes[0] as hkStateMachine != m_parentStateMachine)
                     {
                         return false;
                     }
@@ -679,7 +679,7 @@ namespace LanroRen
             {
                 return;
             }
-            hkRefFile targetRefFile = ((hkRefFileItemBase)m_states[0]).ParentFile[0];
+            hkRefFile targetRefFile = m_states[0].ParentFile[0];
             if (targetRefFile == null)
             {
                 return;
@@ -689,8 +689,8 @@ namespace LanroRen
             // their first parent.
             foreach (hkState state in m_states)
             {
-                if (((hkRefFileItemBase)state).ParentFile[0] != targetRefFile ||
-                    ((hkBaseNode)state).ParentNodes[0] as hkStateMachine != m_parentStateMachine)
+                if (state.ParentFile[0] != targetRefFile ||
+                    state.ParentNodes[0] as hkStateMachine != m_parentStateMachine)
                 {
                     return;
                 }
@@ -702,14 +702,14 @@ namespace LanroRen
             custom.RebuildNew();
 
             // Give new selector node a unique name.
-            string selectorName = ((hkRefFileItemBase)m_states[0]).Name == null ? "Selector" : ((hkRefFileItemBase)m_states[0]).Name + " Selector";
+            string selectorName = m_states[0].Name == null ? "Selector" : m_states[0].Name + " Selector";
             // The name is forced unique only when a clash is found, so a free name such as "Walk
             // Selector" is kept exactly as built.
             if (!hkDataStore.NameUnique(null, targetRefFile, custom.GetType(), selectorName, false, false))
             {
                 selectorName = hkSelectObjectsForm.ForceUniqueName(custom, targetRefFile, custom.GetType(), selectorName, false);
             }
-            ((hkRefFileItemBase)custom).Name = selectorName;
+            custom.Name = selectorName;
 
             // Handle start node replacement
             bool needToChangeStartState = false;
@@ -727,12 +727,12 @@ namespace LanroRen
                 hkBaseNode stateGenerator = state.ChildNode[0];
                 if (stateGenerator != null)
                 {
-                    ((hkBaseNode)stateGenerator).ParentNodes.ClearRefs();
+                    stateGenerator.ParentNodes.ClearRefs();
                     // The selector's generator list holds references made from the generator's own
                     // ParentNodes, not the generators themselves; one entry is added per state
                     // that has a child, so states with no child add nothing.
                     hkRefMaker<hkBaseNode> generatorInStateParentNodesReference = new hkRefMaker<hkBaseNode>();
-                    generatorInStateParentNodesReference.AddRef(((hkBaseNode)stateGenerator).ParentNodes);
+                    generatorInStateParentNodesReference.AddRef(stateGenerator.ParentNodes);
                     generatorsList.Add(generatorInStateParentNodesReference);
                 }
             }
@@ -833,15 +833,15 @@ namespace LanroRen
             {
                 return;
             }
-            hkRefFile targetRefFile = ((hkRefFileItemBase)m_states[0]).ParentFile[0];
+            hkRefFile targetRefFile = m_states[0].ParentFile[0];
             if (targetRefFile == null)
             {
                 return;
             }
             foreach (hkState state in m_states)
             {
-                if (((hkRefFileItemBase)state).ParentFile[0] != targetRefFile ||
-                    ((hkBaseNode)state).ParentNodes[0] as hkStateMachine != m_parentStateMachine)
+                if (state.ParentFile[0] != targetRefFile ||
+                    state.ParentNodes[0] as hkStateMachine != m_parentStateMachine)
                 {
                     return;
                 }
@@ -851,12 +851,12 @@ namespace LanroRen
             custom.RebuildNew();
 
             // Give new motion generator node a unique name.
-            string motionGeneratorName = ((hkRefFileItemBase)m_states[0]).Name == null ? "Motion Generator" : ((hkRefFileItemBase)m_states[0]).Name + " Motion Generator";
+            string motionGeneratorName = m_states[0].Name == null ? "Motion Generator" : m_states[0].Name + " Motion Generator";
             if (!hkDataStore.NameUnique(null, targetRefFile, custom.GetType(), motionGeneratorName, false, false))
             {
                 motionGeneratorName = hkSelectObjectsForm.ForceUniqueName(custom, targetRefFile, custom.GetType(), motionGeneratorName, false);
             }
-            ((hkRefFileItemBase)custom).Name = motionGeneratorName;
+            custom.Name = motionGeneratorName;
 
             // Handle start node replacement
             bool needToChangeStartState = false;
@@ -872,9 +872,9 @@ namespace LanroRen
                 hkBaseNode stateGenerator = state.ChildNode[0];
                 if (stateGenerator != null)
                 {
-                    ((hkBaseNode)stateGenerator).ParentNodes.ClearRefs();
+                    stateGenerator.ParentNodes.ClearRefs();
                     hkRefMaker<hkBaseNode> generatorInStateParentNodesReference = new hkRefMaker<hkBaseNode>();
-                    generatorInStateParentNodesReference.AddRef(((hkBaseNode)stateGenerator).ParentNodes);
+                    generatorInStateParentNodesReference.AddRef(stateGenerator.ParentNodes);
                     generatorsList.Add(generatorInStateParentNodesReference);
                 }
             }
@@ -923,11 +923,11 @@ namespace LanroRen
             {
                 return false;
             }
-            hkRefFile commonRefFile = ((hkRefFileItemBase)m_states[0]).ParentFile[0];
+            hkRefFile commonRefFile = m_states[0].ParentFile[0];
             foreach (hkState state in m_states)
             {
-                if (((hkRefFileItemBase)state).ParentFile[0] != commonRefFile ||
-                    ((hkBaseNode)state).ParentNodes[0] as hkStateMachine != m_parentStateMachine)
+                if (state.ParentFile[0] != commonRefFile ||
+                    state.ParentNodes[0] as hkStateMachine != m_parentStateMachine)
                 {
                     return false;
                 }

@@ -24,7 +24,7 @@ namespace LanroRen
                 if (m_baseNode is hkModifierGenerator) return true;
                 if (m_baseNode is hkCustomModifier)
                 {
-                    hkBaseNode parent = (m_baseNode as hkCustomModifier).ParentNodes.QuickDeref(0);
+                    hkBaseNode parent = m_baseNode.ParentNodes.QuickDeref(0);
                     return parent is hkModifierGenerator || (parent is hkCustomModifier && (parent as hkCustomModifier).CustomNodeType == "Modifier List");
                 }
                 if (m_baseNode is hkState) return true;
@@ -48,7 +48,7 @@ namespace LanroRen
             // then the list's first parent.
             if (m_baseNode is hkCustomModifier)
             {
-                hkBaseNode parent = (m_baseNode as hkCustomModifier).ParentNodes.QuickDeref(0);
+                hkBaseNode parent = m_baseNode.ParentNodes.QuickDeref(0);
                 if (parent is hkModifierGenerator) modGen = parent as hkModifierGenerator;
                 else if (parent is hkCustomModifier && (parent as hkCustomModifier).CustomNodeType == "Modifier List") modGen = parent.ParentNodes.QuickDeref(0) as hkModifierGenerator;
             }

@@ -58,7 +58,7 @@ namespace LanroRen
             }
             
             //Let the user select a type of modifier generator
-            hkModifierGenerator newModifierGenerator = hkSelectObjectsForm.CreateUserChosenModifierGenerator(typeof(hkModifierGenerator), file, State, (List<hkIRefBase>)null, (string)null, 0f, 0f);
+            hkModifierGenerator newModifierGenerator = hkSelectObjectsForm.CreateUserChosenModifierGenerator(typeof(hkModifierGenerator), file, State, null, null, 0f, 0f);
 
             if (newModifierGenerator != null)
             {

@@ -44,7 +44,7 @@ namespace LanroRen
                 return;
             }
 
-            hkRefFile rf = (hkRefFile)State.ParentFile.QuickDeref(0);
+            hkRefFile rf = State.ParentFile.QuickDeref(0);
             if (null == rf)
             {
                 return;

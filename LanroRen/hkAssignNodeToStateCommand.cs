@@ -39,14 +39,14 @@ namespace LanroRen
                 return;
             }
 
-            hkRefFile refFile = (hkRefFile)State.ParentFile.QuickDeref(0);
+            hkRefFile refFile = State.ParentFile.QuickDeref(0);
             if (refFile == null)
             {
                 return;
             }
 
             // A state already holding a child asks for confirmation before that child is replaced.
-            if (((hkRefMakerList<hkBaseNode>)State.ChildNode).RefCount > 0)
+            if (State.ChildNode.RefCount > 0)
             {
                 string message = "This will remove the current node. Are you sure you want to replace it?";
                 string caption = "Confirm Node Replacement";
@@ -64,15 +64,15 @@ namespace LanroRen
                 m_newChild = clips[0];
             }
 
-            ((hkRefMakerList<hkBaseNode>)State.ChildNode).AddRef(m_newChild.ParentNodes);
+            State.ChildNode.AddRef(m_newChild.ParentNodes);
 
             // Remove the previous children, keeping only the new one
             hkRefUtils.BeginAutoDeleting();
             // The new child is added last, so removing index 0 until one reference remains drops
             // every earlier child and keeps the new one.
-            while (((hkRefMakerList<hkBaseNode>)State.ChildNode).RefCount > 1)
+            while (State.ChildNode.RefCount > 1)
             {
-                ((hkRefMakerList<hkBaseNode>)State.ChildNode).RemoveRefAt(0);
+                State.ChildNode.RemoveRefAt(0);
             }
             hkRefUtils.EndAutoDeleting();
         }

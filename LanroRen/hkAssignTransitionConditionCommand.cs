@@ -35,7 +35,7 @@ namespace LanroRen
             // Lets the user choose a single custom condition to put in child slot 0 of the
             // transition's Condition; the data-changed notice is sent only when a choice was
             // actually assigned.
-            if (hkSelectObjectsForm.PickAndAssignSingleChild("Transition", m_baseNode as hkBaseNode, "Custom Condition", (m_baseNode as hkTransition).Condition, 0, hkClassEnum.CustomCondition, typeof(hkCustomCondition), false))
+            if (hkSelectObjectsForm.PickAndAssignSingleChild("Transition", m_baseNode, "Custom Condition", (m_baseNode as hkTransition).Condition, 0, hkClassEnum.CustomCondition, typeof(hkCustomCondition), false))
             {   
                 hkDataStore.DataChanged(m_baseNode, "Transition");
             }

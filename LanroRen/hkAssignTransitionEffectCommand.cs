@@ -35,7 +35,7 @@ namespace LanroRen
 
             // Same selection flow as the condition command, but for the transition effect slot;
             // nothing is signalled if the user makes no assignment.
-            if (hkSelectObjectsForm.PickAndAssignSingleChild("Transition", m_baseNode as hkBaseNode, "Transition Effect", (m_baseNode as hkTransition).TransitionEffect, 0, hkClassEnum.CustomTransitionEffect, typeof(hkCustomTransitionEffect), false))
+            if (hkSelectObjectsForm.PickAndAssignSingleChild("Transition", m_baseNode, "Transition Effect", (m_baseNode as hkTransition).TransitionEffect, 0, hkClassEnum.CustomTransitionEffect, typeof(hkCustomTransitionEffect), false))
             {
                 hkDataStore.DataChanged(m_baseNode, "Transition");
             }

@@ -65,7 +65,7 @@ namespace LanroRen
                     }
 
                     // Mark the assets parent ref file as dirty
-                    hkRefFile parentFile = (hkRefFile)((hkBaseNode)baseNode).ParentFile.QuickDeref(0);
+                    hkRefFile parentFile = ((hkBaseNode)baseNode).ParentFile.QuickDeref(0);
                     if (parentFile != null)
                     {
                         parentFile.Dirty = true;

@@ -470,7 +470,7 @@ namespace LanroRen
                             commands.Add(new hkAddNewBehaviorToCharacterCommand(character));
                             // The copy is saved from the character's owning file (its first
                             // ParentFile), not from the node.
-                            commands.Add(new hkSaveCopyAsCommand(((hkRefFileItemBase)character).ParentFile.QuickDeref(0)));
+                            commands.Add(new hkSaveCopyAsCommand(character.ParentFile.QuickDeref(0)));
                             commands.Add(new hkNonUndoableCommand(new hkDeleteNodeCommand(node)));
                         }
 

@@ -47,14 +47,14 @@ namespace LanroRen
                     return false;
                 }
 
-                hkRefFile refFile = (hkRefFile)this.States[0].ParentFile.QuickDeref(0);
-                hkStateMachine parentStateMachine = ((hkRefMakerList<hkBaseNode>)this.States[0].ParentNodes).QuickDeref(0) as hkStateMachine;
+                hkRefFile refFile = this.States[0].ParentFile.QuickDeref(0);
+                hkStateMachine parentStateMachine = this.States[0].ParentNodes.QuickDeref(0) as hkStateMachine;
             
 
                 foreach (hkState state in this.States)
                 {
-                    if ((hkRefFile)state.ParentFile.QuickDeref(0) != refFile
-                        || (((hkRefMakerList<hkBaseNode>)state.ParentNodes).QuickDeref(0) as hkStateMachine) != parentStateMachine)
+                    if (state.ParentFile.QuickDeref(0) != refFile
+                        || (state.ParentNodes.QuickDeref(0) as hkStateMachine) != parentStateMachine)
                     {
                         return false;
                     }
@@ -72,13 +72,13 @@ namespace LanroRen
             }
 
             // Set up from states criteria
-            hkRefFile refFile = (hkRefFile)this.States[0].ParentFile.QuickDeref(0);
+            hkRefFile refFile = this.States[0].ParentFile.QuickDeref(0);
             if (refFile == null)
             {
                 return;
             }
             
-            hkStateMachine parentStateMachine = (((hkRefMakerList<hkBaseNode>)this.States[0].ParentNodes).QuickDeref(0) as hkStateMachine);
+            hkStateMachine parentStateMachine = (this.States[0].ParentNodes.QuickDeref(0) as hkStateMachine);
             if (parentStateMachine == null)
             {
                 return;
@@ -88,8 +88,8 @@ namespace LanroRen
             // Verify every from state has same parent file and state machine
             foreach (hkState state in this.States)
             {
-                if ((hkRefFile)state.ParentFile.QuickDeref(0) != refFile
-                    || (((hkRefMakerList<hkBaseNode>)state.ParentNodes).QuickDeref(0) as hkStateMachine) != parentStateMachine)
+                if (state.ParentFile.QuickDeref(0) != refFile
+                    || (state.ParentNodes.QuickDeref(0) as hkStateMachine) != parentStateMachine)
                 {
                     return;
                 }
@@ -106,9 +106,9 @@ namespace LanroRen
             // dialog lists them in a stable order.
             for (int i = 0; i < parentStateMachine.States.RefCount; i++)
             {
-                if (((hkRefMakerList<hkState>)parentStateMachine.States).QuickDeref((int)i) != null)
+                if (parentStateMachine.States.QuickDeref(i) != null)
                 {
-                    toStatesList.Add(((hkRefMakerList<hkState>)parentStateMachine.States).QuickDeref((int)i));
+                    toStatesList.Add(parentStateMachine.States.QuickDeref(i));
                 }
             }
             toStatesList.Sort(new hkIRefFileItemComparer());

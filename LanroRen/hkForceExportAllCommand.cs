@@ -55,7 +55,7 @@ namespace LanroRen
             }
             // Null file and config lists are passed for an export of everything. The trailing
             // flags force overwrites, as the tooltip describes.
-            hkDataStore.Export((List<hkRefFile>)null, (hkGamepadConfig)null, false, true, true);
+            hkDataStore.Export(null, null, false, true, true);
         }
         #endregion
     }

@@ -353,7 +353,7 @@ namespace LanroRen
                     case hkClassEnum.MeshFolder:
                     case hkClassEnum.TerrainFolder:
                     {
-                        command = new hkDeleteFromProjectAndServerCommand(((hkRefFileItemBase)refObject).ParentFile.QuickDeref(0));
+                        command = new hkDeleteFromProjectAndServerCommand(refObject.ParentFile.QuickDeref(0));
                         break;
                     }
                     default:

@@ -66,11 +66,11 @@ namespace LanroRen
                     return false;
                 }
 
-                hkRefFile refFile = (hkRefFile)m_states[0].ParentFile.QuickDeref(0);
+                hkRefFile refFile = m_states[0].ParentFile.QuickDeref(0);
                 foreach (hkState state in m_states)
                 {
-                    if ((hkRefFile)state.ParentFile.QuickDeref(0) != refFile
-                        || (((hkRefMakerList<hkBaseNode>)state.ParentNodes).QuickDeref(0) as hkStateMachine) != m_parentStateMachine)
+                    if (state.ParentFile.QuickDeref(0) != refFile
+                        || (state.ParentNodes.QuickDeref(0) as hkStateMachine) != m_parentStateMachine)
                     {
                         return false;
                     }
@@ -88,7 +88,7 @@ namespace LanroRen
             }
 
             // The states share a parent file
-            hkRefFile refFile = (hkRefFile)m_states[0].ParentFile.QuickDeref(0);
+            hkRefFile refFile = m_states[0].ParentFile.QuickDeref(0);
             if (refFile == null)
             {
                 return;
@@ -96,8 +96,8 @@ namespace LanroRen
 
             foreach (hkState state in m_states)
             {
-                if ((hkRefFile)state.ParentFile.QuickDeref(0) != refFile
-                    || (((hkRefMakerList<hkBaseNode>)state.ParentNodes).QuickDeref(0) as hkStateMachine) != m_parentStateMachine)
+                if (state.ParentFile.QuickDeref(0) != refFile
+                    || (state.ParentNodes.QuickDeref(0) as hkStateMachine) != m_parentStateMachine)
                 {
                     return;
                 }
@@ -114,16 +114,16 @@ namespace LanroRen
                 {
                     // If any wrapped state was the start state, the new blend state takes over
                     // that role.
-                    if (((hkRefMakerList<hkState>)m_parentStateMachine.StartState).QuickDeref(0) == state)
+                    if (m_parentStateMachine.StartState.QuickDeref(0) == state)
                     {
                         isStartState = true;
                     }
 
-                    hkBaseNode childNode = ((hkRefMakerList<hkBaseNode>)state.ChildNode).QuickDeref(0);
+                    hkBaseNode childNode = state.ChildNode.QuickDeref(0);
                     if (childNode != null)
                     {
                         // Add the child node to the blend
-                        ((hkRefMakerList<hkBaseNode>)childNode.ParentNodes).ClearRefs();
+                        childNode.ParentNodes.ClearRefs();
                         // The child moves into the blend before its state is deleted below, so
                         // deleting the state leaves the child in place.
                         blendNode.AddNodeToBlend(childNode);
@@ -145,8 +145,8 @@ namespace LanroRen
                     hkState newState = m_parentStateMachine.AddState(blendNode, Point.Empty);
                     if (isStartState)
                     {
-                        ((hkRefMakerList<hkState>)m_parentStateMachine.StartState).ClearRefs();
-                        ((hkRefMakerList<hkState>)m_parentStateMachine.StartState).AddRef(newState.RefEntryPoint);
+                        m_parentStateMachine.StartState.ClearRefs();
+                        m_parentStateMachine.StartState.AddRef(newState.RefEntryPoint);
                     }
                     
                     if  (newState != null)
