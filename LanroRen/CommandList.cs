@@ -300,7 +300,7 @@ namespace LanroRen
                 // transition.
                 if (m_autoCreateEvent)
                 {
-                    eventObj = hkDataStore.CreateObject(typeof(hkEvent), targetRefFile, 1) as hkEvent;
+                    eventObj = hkDataStore.CreateObject(typeof(hkEvent), targetRefFile, (int)hkPositionedBaseNode.Size.TINY) as hkEvent;
                     hkDataStore.SendObjectsAddedMessage(eventObj, false);
                 }
                 else
@@ -497,7 +497,7 @@ namespace LanroRen
                     bool dummyPickedNewEventType = false;
                     if (m_autoCreateEvent)
                     {
-                        eventObj = hkDataStore.CreateObject(typeof(hkEvent), targetRefFile, 1) as hkEvent;
+                        eventObj = hkDataStore.CreateObject(typeof(hkEvent), targetRefFile, (int)hkPositionedBaseNode.Size.TINY) as hkEvent;
                         hkDataStore.SendObjectsAddedMessage(eventObj, false);
                     }
                     else
@@ -697,7 +697,7 @@ namespace LanroRen
             }
             // The new selector is created in the file that holds the states, so every reference
             // made below stays within one file.
-            hkCustomGenerator custom = hkDataStore.CreateObject(hkClassEnum.CustomGenerator, targetRefFile, 50) as hkCustomGenerator;
+            hkCustomGenerator custom = hkDataStore.CreateObject(hkClassEnum.CustomGenerator, targetRefFile, (int)hkPositionedBaseNode.Size.MEDIUM) as hkCustomGenerator;
             custom.CustomNodeType = "Manual Selector Generator";
             custom.RebuildNew();
 
@@ -846,7 +846,7 @@ namespace LanroRen
                     return;
                 }
             }
-            hkCustomGenerator custom = hkDataStore.CreateObject(hkClassEnum.CustomGenerator, targetRefFile, 50) as hkCustomGenerator;
+            hkCustomGenerator custom = hkDataStore.CreateObject(hkClassEnum.CustomGenerator, targetRefFile, (int)hkPositionedBaseNode.Size.MEDIUM) as hkCustomGenerator;
             custom.CustomNodeType = "Parametric Motion Generator";
             custom.RebuildNew();
 

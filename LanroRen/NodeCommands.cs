@@ -117,7 +117,7 @@ namespace LanroRen
                 {
                     // The existing head modifier is replaced by a new "Modifier List" holding the
                     // old head first and the picked modifier second, so their order is kept.
-                    headModifier = hkDataStore.CreateObject(typeof(hkCustomModifier), refFile, 50) as hkCustomModifier;
+                    headModifier = hkDataStore.CreateObject(typeof(hkCustomModifier), refFile, (int)hkPositionedBaseNode.Size.MEDIUM) as hkCustomModifier;
                     headModifier.Name = hkDataStore.ForceUniqueObjectName(headModifier, refFile, typeof(hkCustomModifier), "ModifierList", true);
                     headModifier.CustomNodeType = "Modifier List";
                     // Clear before adding so the generator keeps exactly one child modifier, the
@@ -180,7 +180,7 @@ namespace LanroRen
             if (StateMachine == null) return;
             hkRefFile refFile = StateMachine.ParentFile.QuickDeref(0);
             if (refFile == null) return;
-            hkCharacterProperty ncp = hkDataStore.CreateObject(typeof(hkCharacterProperty), refFile, 1) as hkCharacterProperty;
+            hkCharacterProperty ncp = hkDataStore.CreateObject(typeof(hkCharacterProperty), refFile, (int)hkPositionedBaseNode.Size.TINY) as hkCharacterProperty;
             // The type is set before naming; each case gives a type-specific base name that
             // ForceUniqueObjectName makes unique within the file.
             ncp.TheProp.PropType = m_characterPropertyType;

@@ -69,8 +69,7 @@ namespace LanroRen
             hkClip[] chosenAnims = hkChooseAnimationForm.GetClipsFromUserChosenAnimations(refFile);
             if (chosenAnims != null)
             {
-                // The value 50 is passed through to CreateObject unchanged.
-                hkBlend newBlend = hkDataStore.CreateObject(hkClassEnum.hkBlend, refFile, 50) as hkBlend;
+                hkBlend newBlend = hkDataStore.CreateObject(hkClassEnum.hkBlend, refFile, (int)hkPositionedBaseNode.Size.MEDIUM) as hkBlend;
                 foreach (hkClip clip in chosenAnims)
                 {
                     newBlend.AddNodeToBlend(clip);

@@ -115,7 +115,7 @@ namespace LanroRen
             {
                 hkDataStore.RebuildStarted();
             }
-            hkBaseNode newNode = hkDataStore.CreateObject(m_classType, refFile, 1);
+            hkBaseNode newNode = hkDataStore.CreateObject(m_classType, refFile, (int)hkPositionedBaseNode.Size.TINY);
             // Gamepad configs and sequences are selected through the parent. Events and attributes
             // reselect the state machine itself, so the new node is selected beneath it.
             if (m_classType == hkClassEnum.hkGamepadConfig || m_classType == hkClassEnum.hkSequence)

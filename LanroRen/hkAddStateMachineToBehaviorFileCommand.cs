@@ -26,7 +26,7 @@ namespace LanroRen
 				// The created machine takes the click position; each chosen clip becomes one
 				// state, added at Point.Empty.
 				hkStateMachine stateMachine = hkDataStore.CreateObject(hkClassEnum.StateMachine, m_refFiles[0],
-					50) as hkStateMachine;
+					(int)hkPositionedBaseNode.Size.MEDIUM) as hkStateMachine;
 				stateMachine.X = m_nodeX;
 				stateMachine.Y = m_nodeY;
 

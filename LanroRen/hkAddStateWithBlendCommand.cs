@@ -41,7 +41,7 @@ namespace LanroRen
 				// Each chosen clip becomes an input of a new blend, and the blend is then wrapped
 				// in a new state.
 				hkBlend blend = hkDataStore.CreateObject(hkClassEnum.Blend, parentRefFile,
-					50) as hkBlend;
+					(int)hkPositionedBaseNode.Size.MEDIUM) as hkBlend;
 				foreach (hkClip clip in clips)
 				{
 					blend.AddNodeToBlend(clip);

@@ -41,7 +41,7 @@ namespace LanroRen
 				// This mirrors the blend command but uses a layer generator: each clip is added as
 				// a layer and the generator is wrapped in a state.
 				hkLayerGenerator layerGenerator = hkDataStore.CreateObject(hkClassEnum.LayerGenerator, parentRefFile,
-					50) as hkLayerGenerator;
+					(int)hkPositionedBaseNode.Size.MEDIUM) as hkLayerGenerator;
 				foreach (hkClip clip in clips)
 				{
 					layerGenerator.AddNodeToLayer(clip);

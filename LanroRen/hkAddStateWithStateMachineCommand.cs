@@ -50,7 +50,7 @@ namespace LanroRen
             {
                 // Create state machine and add clips as states inside it
                 hkStateMachine newSt = 
-                    hkDataStore.CreateObject(hkClassEnum.StateMachine, parRefFile, 50) as hkStateMachine;
+                    hkDataStore.CreateObject(hkClassEnum.StateMachine, parRefFile, (int)hkPositionedBaseNode.Size.MEDIUM) as hkStateMachine;
 
                 for (int i = 0; i < clips.Length; i++)
                 {

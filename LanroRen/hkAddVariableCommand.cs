@@ -54,7 +54,7 @@ namespace LanroRen
 
             
             // Every variable is created as a float variable with its type set afterwards.
-            hkFloatVariable variable = (hkFloatVariable)hkDataStore.CreateObject(typeof(hkFloatVariable), file, 1);
+            hkFloatVariable variable = (hkFloatVariable)hkDataStore.CreateObject(typeof(hkFloatVariable), file, (int)hkPositionedBaseNode.Size.TINY);
             // The variable is created as a float variable and then given its real type. The type
             // must be set before naming so the variable carries the right type.
             variable.VariableType = m_variableType;

@@ -75,7 +75,7 @@ namespace LanroRen
             hkClip[] newAnimations = hkChooseAnimationForm.GetClipsFromUserChosenAnimations(m_refFiles[0]);
             if (newAnimations != null)
             {
-                hkBlend newGraphNode = hkDataStore.CreateObject(hkClassEnum.Blend, m_refFiles[0], 50) as hkBlend;
+                hkBlend newGraphNode = hkDataStore.CreateObject(hkClassEnum.Blend, m_refFiles[0], (int)hkPositionedBaseNode.Size.MEDIUM) as hkBlend;
                 newGraphNode.X = m_nodeX;
                 newGraphNode.Y = m_nodeY;
 

@@ -101,7 +101,7 @@ namespace LanroRen
 
             if (AutoCreateEvent())
             {
-                newEvent = hkDataStore.CreateObject(typeof(hkEvent), stateMachine.ParentFile.QuickDeref(0), 1) as hkEvent;
+                newEvent = hkDataStore.CreateObject(typeof(hkEvent), stateMachine.ParentFile.QuickDeref(0), (int)hkPositionedBaseNode.Size.TINY) as hkEvent;
                 // A new event gets its added message at once, before the setup dialog; cancelling
                 // the setup afterwards does not remove it.
                 hkDataStore.SendObjectsAddedMessage(newEvent, false);

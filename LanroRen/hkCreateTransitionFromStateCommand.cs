@@ -92,7 +92,7 @@ namespace LanroRen
 				{
 					hkRefFile refFileEvent = refFile;
 					hkeventRef = hkDataStore.CreateObject(typeof(hkEvent), refFileEvent,
-						1) as hkEvent;
+						(int)hkPositionedBaseNode.Size.TINY) as hkEvent;
 					hkDataStore.SendObjectsAddedMessage(hkeventRef, false);
 				}
 				else

@@ -49,7 +49,7 @@ namespace LanroRen
 			if (m_autoCreateEvent)
 			{
 				hkeventRef = hkDataStore.CreateObject(typeof(hkEvent), refFile,
-					1) as hkEvent;
+					(int)hkPositionedBaseNode.Size.TINY) as hkEvent;
 				hkDataStore.SendObjectsAddedMessage(hkeventRef, false);
 			}
 			else

@@ -66,7 +66,7 @@ namespace LanroRen
                 {
                     // With auto-create on, a new event is made in the state's file for every
                     // state, and listeners are told about it straight away.
-                    evt = hkDataStore.CreateObject(typeof(hkEvent), refFile, 1) as hkEvent;
+                    evt = hkDataStore.CreateObject(typeof(hkEvent), refFile, (int)hkPositionedBaseNode.Size.TINY) as hkEvent;
                     hkDataStore.SendObjectsAddedMessage(evt, false);
                 }
                 else

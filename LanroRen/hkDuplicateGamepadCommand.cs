@@ -36,7 +36,7 @@ namespace LanroRen
             }
 
             // create a new game pad object
-            hkGamepadConfig newGamepad = hkDataStore.CreateObject(typeof(hkGamepadConfig), file, 1) as hkGamepadConfig;
+            hkGamepadConfig newGamepad = hkDataStore.CreateObject(typeof(hkGamepadConfig), file, (int)hkPositionedBaseNode.Size.TINY) as hkGamepadConfig;
 
             if (newGamepad != null)
             {

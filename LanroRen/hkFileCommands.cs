@@ -279,7 +279,7 @@ namespace LanroRen
             foreach (hkClip clip in m_clips)
             {
                 // Create the trigger
-                hkEventTrigger trigger = (hkEventTrigger)hkDataStore.CreateObject(typeof(hkEventTrigger), parentRefFile, 50);
+                hkEventTrigger trigger = (hkEventTrigger)hkDataStore.CreateObject(typeof(hkEventTrigger), parentRefFile, (int)hkPositionedBaseNode.Size.MEDIUM);
 
                 // Assign trigger to clip
                 clip.ClipEventTriggers.AddRef(trigger.ParentNodes);

@@ -53,7 +53,7 @@ namespace LanroRen
 			if (clips != null)
 			{
 				hkStateMachine subSM = hkDataStore.CreateObject(hkClassEnum.StateMachine, parentFile,
-					50) as hkStateMachine;
+					(int)hkPositionedBaseNode.Size.MEDIUM) as hkStateMachine;
 
 				// States are placed at cascading points by index, so they do not stack on top of
 				// each other.
@@ -79,7 +79,7 @@ namespace LanroRen
 			if (clips != null)
 			{
 				hkBlend blend = hkDataStore.CreateObject(hkClassEnum.Blend, parentFile,
-					50) as hkBlend;
+					(int)hkPositionedBaseNode.Size.MEDIUM) as hkBlend;
 				foreach (hkClip clip in clips)
 				{
 					blend.AddNodeToBlend(clip);

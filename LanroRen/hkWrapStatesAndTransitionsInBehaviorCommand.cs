@@ -70,7 +70,7 @@ namespace LanroRen
 
 			// create an SM state to wrap all of the states and transitions in
 			hkStateMachine newSM = hkDataStore.CreateObject(hkClassEnum.StateMachine, parentRefFile,
-				50) as hkStateMachine;
+				(int)hkPositionedBaseNode.Size.MEDIUM) as hkStateMachine;
 			// The new machine is added to the parent as a state and takes the place of the wrapped
 			// states.
 			hkState wrapperState = m_parentStateMachine.AddState(newSM, System.Drawing.Point.Empty);

@@ -121,7 +121,7 @@ namespace LanroRen
 
             // Create the layer generator that will reside inside a state within the parent state machine
             hkLayerGenerator layGenerator =
-                hkDataStore.CreateObject(hkClassEnum.LayerGenerator, parRefFile, 50) as hkLayerGenerator;
+                hkDataStore.CreateObject(hkClassEnum.LayerGenerator, parRefFile, (int)hkPositionedBaseNode.Size.MEDIUM) as hkLayerGenerator;
 
             // Connect all children nodes to layer generator
             hkBaseNode child;
