@@ -44,8 +44,7 @@ namespace LanroRen
             // returned, only the first one is assigned.
             if (animations != null && animations.Length > 0)
             {
-                hkAnimation anim = animations[0];
-                Clip.AssignAnimation(anim);
+                Clip.AssignAnimation(animations[0]);
             }
         }
     }

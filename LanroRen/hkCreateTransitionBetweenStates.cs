@@ -144,8 +144,7 @@ namespace LanroRen
             bool invert = Control.ModifierKeys == Keys.Alt;
             // XOR with the global setting: with auto-create on, Alt gives the dialog; with it off,
             // Alt creates the event.
-            bool createEvent = hkDataStore.AutoCreateEvents ^ invert;
-            return createEvent;
+            return hkDataStore.AutoCreateEvents ^ invert;
         }
         #endregion hkRightClickMenu.IMenuCommand implementation
     }

@@ -90,8 +90,7 @@ namespace LanroRen
 				// shown.
 				if (m_autoCreateEvent)
 				{
-					hkRefFile refFileEvent = refFile;
-					hkeventRef = hkDataStore.CreateObject(typeof(hkEvent), refFileEvent,
+					hkeventRef = hkDataStore.CreateObject(typeof(hkEvent), refFile,
 						(int)hkPositionedBaseNode.Size.TINY) as hkEvent;
 					hkDataStore.SendObjectsAddedMessage(hkeventRef, false);
 				}

@@ -53,8 +53,7 @@ namespace LanroRen
             List<hkRefFile> refreshedFiles = new List<hkRefFile>();
             if (updateSourceControl)
             {
-                bool retVal = hkDataStore.PromptForFileRefresh(refreshedFiles, false);
-                if (!retVal)
+                if (!hkDataStore.PromptForFileRefresh(refreshedFiles, false))
                     return;
             }
 
