@@ -380,14 +380,14 @@ namespace LanroRen
             hkBaseNode generatorNode = modGenerator.ChildNode[0];
             // True only when the chosen generator has fewer than two parents, that is, when the
             // blend just added is its only parent.
-            bool wasGeneratorInUse = (generatorNode != null && generatorNode.ParentNodes.RefCount < 2);
+            bool generatorIsSingleUse = (generatorNode != null && generatorNode.ParentNodes.RefCount < 2);
 
             if (modGenerator != null)
             {
                 BlendNode.AddNodeToBlend(modGenerator);
                 // The flag passed here depends on how many parents the generator had before the
                 // blend took it.
-                hkDataStore.FixGraphOnNewNodesAdded(wasGeneratorInUse, targetRefFile);
+                hkDataStore.FixGraphOnNewNodesAdded(generatorIsSingleUse, targetRefFile);
             }
         }
     }
@@ -582,9 +582,9 @@ namespace LanroRen
             }
             else
             {
-                foreach (hkClip textSceneClip in m_clips)
+                foreach (hkClip clip in m_clips)
                 {
-                    StateMachine.AddState(textSceneClip, Point.Empty);
+                    StateMachine.AddState(clip, Point.Empty);
                 }
             }
             {

@@ -359,8 +359,8 @@ namespace LanroRen
         public override void Execute()
         {
             if (StateMachine == null) return;
-            hkRefFile sel = StateMachine.ParentFile.QuickDeref(0);
-            if (sel == null) return;
+            hkRefFile behaviorFile = StateMachine.ParentFile.QuickDeref(0);
+            if (behaviorFile == null) return;
             List<hkRefFile> files = new List<hkRefFile>();
             hkDataStore.Characters.EnumerateFiles(files, hkRefEnumerateDirection.All, null, null);
             hkCharacter dest = null;
@@ -395,7 +395,7 @@ namespace LanroRen
             {
                 // Both references are replaced, not added to, so the character points to exactly
                 // one behaviour file and state machine.
-                dest.BehaviorFile.ClearAndAddRef(sel.RefEntryPoint);
+                dest.BehaviorFile.ClearAndAddRef(behaviorFile.RefEntryPoint);
                 dest.StateMachine.ClearAndAddRef(StateMachine.RefEntryPoint);
                 // The character is selected from scratch and made current before the state machine
                 // is selected as its child.

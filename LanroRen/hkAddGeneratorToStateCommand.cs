@@ -92,8 +92,8 @@ namespace LanroRen
             {
                 // RefCount below 2 means the picked node has only this state as a parent, so the
                 // value is true when the node was not shared before. It is passed on unchanged.
-                bool targetWasShared = newChild.ParentNodes.RefCount < 2;
-                hkDataStore.FixGraphOnNewNodesAdded(targetWasShared, refFile);
+                bool targetIsSingleUse = newChild.ParentNodes.RefCount < 2;
+                hkDataStore.FixGraphOnNewNodesAdded(targetIsSingleUse, refFile);
             }
         }
     }

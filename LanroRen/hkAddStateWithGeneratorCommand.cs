@@ -70,13 +70,13 @@ namespace LanroRen
                 }
             }
             userForm.Dispose();
-            bool targetWasShared = false;
+            bool targetIsSingleUse = false;
             hkBaseNode newState = null;
             if (childNode != null)
             {
                 newState = StateMachine.AddState(childNode, Point.Empty);
                 // RefCount below 2 means the new state is the child's only parent.
-                targetWasShared = childNode.ParentNodes.RefCount < 2;
+                targetIsSingleUse = childNode.ParentNodes.RefCount < 2;
             }
             if (newState != null)
             {
@@ -85,7 +85,7 @@ namespace LanroRen
                 hkDataStore.Selection.SelectExistingObjectOrParent(StateMachine, true);
                 hkDataStore.Selection.SelectChild(newState);
                 hkDataStore.Selection.SelectChild(childNode);
-                hkDataStore.FixGraphOnNewNodesAdded(targetWasShared, refFile);
+                hkDataStore.FixGraphOnNewNodesAdded(targetIsSingleUse, refFile);
             }
         }
     }

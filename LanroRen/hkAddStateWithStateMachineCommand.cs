@@ -49,18 +49,18 @@ namespace LanroRen
             if (clips != null)
             {
                 // Create state machine and add clips as states inside it
-                hkStateMachine newSt = 
+                hkStateMachine newStateMachine = 
                     hkDataStore.CreateObject(hkClassEnum.StateMachine, parRefFile, (int)hkPositionedBaseNode.Size.MEDIUM) as hkStateMachine;
 
                 for (int i = 0; i < clips.Length; i++)
                 {
                     // Each clip gets a cascading position by its index, so clip 0, 1, 2 are offset
                     // from one another rather than stacked on one point.
-                    newSt.AddState(clips[i], hkScreenUtils.GetCascadingPointForGraphViewNode(i));
+                    newStateMachine.AddState(clips[i], hkScreenUtils.GetCascadingPointForGraphViewNode(i));
                 }
                 
                 // Create a nesting state with the new state machine
-                hkState nestedState = StateMachine.AddState(newSt, Point.Empty);
+                hkState nestedState = StateMachine.AddState(newStateMachine, Point.Empty);
 
                 // The parent must be selected before the nested state, so that SelectChild has a
                 // context to select within.

@@ -47,16 +47,16 @@ namespace LanroRen
 			// Only states of the same parent state machine are offered as targets, sorted, with
 			// null entries skipped.
 			hkSelectObjectsForm selectForm = new hkSelectObjectsForm("Select To State", false, true, false, hkClassEnum.State, refFile);
-			List<hkIRefFileItem> fromStates = new List<hkIRefFileItem>();
+			List<hkIRefFileItem> targetItems = new List<hkIRefFileItem>();
 			for (int i = 0; i < m_parentStateMachine.States.RefCount; ++i)
 			{
 				if (m_parentStateMachine.States.QuickDeref(i) != null)
 				{
-					fromStates.Add(m_parentStateMachine.States.QuickDeref(i));
+					targetItems.Add(m_parentStateMachine.States.QuickDeref(i));
 				}
 			}
-			fromStates.Sort(new hkIRefFileItemComparer());
-			hkSelectObjectsForm.AppendList(selectForm.TargetList, fromStates);
+			targetItems.Sort(new hkIRefFileItemComparer());
+			hkSelectObjectsForm.AppendList(selectForm.TargetList, targetItems);
 			if (selectForm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 			{
 				// The selection is accepted only if its first entry is a state; the later entries

@@ -169,13 +169,13 @@ namespace LanroRen
 
                     // The trigger goes onto every clip under the from state, while only the first
                     // clip under the to state feeds the setup dialog.
-                    List<hkClip> bundles = fromState.GetChildClips();
-                    hkClip bundle = toState.GetFirstChildClip();
+                    List<hkClip> fromClips = fromState.GetChildClips();
+                    hkClip toClip = toState.GetFirstChildClip();
 
 
                     
                     // Get setup info from user
-                    hkTransitionSetupInfo info = hkCreateTransitionDialog.CreateTransitionSetupInfo(bundles, bundle, 
+                    hkTransitionSetupInfo info = hkCreateTransitionDialog.CreateTransitionSetupInfo(fromClips, toClip, 
                         fromState.Name, toState.Name, fromState.ParentFile.QuickDeref(0));
 
                     // A null setup info means the dialog was dismissed, so no trigger or
@@ -186,7 +186,7 @@ namespace LanroRen
                         {
                             // Create event trigger
                             hkAddTriggerToClipsCommand command = new hkAddTriggerToClipsCommand(
-                                bundles, userChosenEvent, info.m_eventTriggerTimeFractions);
+                                fromClips, userChosenEvent, info.m_eventTriggerTimeFractions);
                             command.Execute();
                         }
 

@@ -68,12 +68,12 @@ namespace LanroRen
                 return true;
             }
             // We've got a type, check if it can take our target object.
-            ConstructorInfo argumentParser = hkAssembly.FindConstructor(m_commandType, targetObject.GetType());
+            ConstructorInfo constructor = hkAssembly.FindConstructor(m_commandType, targetObject.GetType());
             // Without an instance, a new command is built through a constructor taking the
             // target's type, so every drop runs a fresh command.
-            if (argumentParser != null)
+            if (constructor != null)
             {
-                object instance = argumentParser.Invoke(new object[] { targetObject });
+                object instance = constructor.Invoke(new object[] { targetObject });
                 hkCommand commandObject = instance as hkCommand;
                 UndoCommandName = commandObject.Name;
                 attributes = commandObject.GetType().GetCustomAttributes(typeof(hkUndoDescriptionAttribute), false);

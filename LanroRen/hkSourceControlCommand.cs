@@ -25,20 +25,20 @@ namespace LanroRen
         /// <summary>
         /// The constructor for a command acting on multiple RefFiles.
         /// </summary>
-        protected hkSourceControlCommand(List<hkRefFile> refFile)
+        protected hkSourceControlCommand(List<hkRefFile> refFiles)
         {
             // The list is stored by reference. Subclass Enabled checks loop over it without a null
             // check.
-            m_refFiles = refFile;
+            m_refFiles = refFiles;
         }
         /// <summary>
         /// The constructor for a command acting on a single RefFile.
         /// </summary>
-        protected hkSourceControlCommand(hkRefFile refFiles)
+        protected hkSourceControlCommand(hkRefFile refFile)
         {
             m_refFiles = new List<hkRefFile>();
             // A single file is wrapped in a one-item list.
-            m_refFiles.Add( refFiles );
+            m_refFiles.Add( refFile );
         }
 
         public virtual bool Enabled
