@@ -62,16 +62,16 @@ namespace LanroRen
                 if (child == null)
                 {
                     // Convert state into a modifier generator
-                    hkAddModifierGeneratorToStateCommand command2 = new hkAddModifierGeneratorToStateCommand(state);
-                    command2.Execute();
+                    hkAddModifierGeneratorToStateCommand addCommand = new hkAddModifierGeneratorToStateCommand(state);
+                    addCommand.Execute();
                     return; // No need to look for a new modifier because we appended a new one.
                 }
                 else if (child.ClassType == hkClassEnum.ModifierGenerator) modGen = child as hkModifierGenerator;
                 else if (child is hkIGeneratorCLI)
                 {
                     // Wrap state with a new modifier generator
-                    hkWrapInsideNodeCommand command2 = new hkWrapInsideNodeCommand(child, state, hkClassEnum.ModifierGenerator);
-                    command2.Execute();
+                    hkWrapInsideNodeCommand wrapCommand = new hkWrapInsideNodeCommand(child, state, hkClassEnum.ModifierGenerator);
+                    wrapCommand.Execute();
                     modGen = state.Child as hkModifierGenerator;
                 }
                 else return; // Abort!

@@ -28,14 +28,14 @@ namespace LanroRen
 
                     // The item just appended is the last one; for a separator the cast yields null
                     // and the check and name overrides are skipped.
-                    ToolStripMenuItem m = topLevelItem.DropDownItems[topLevelItem.DropDownItems.Count - 1] as ToolStripMenuItem;
-                    if (m != null)
+                    ToolStripMenuItem menuItem = topLevelItem.DropDownItems[topLevelItem.DropDownItems.Count - 1] as ToolStripMenuItem;
+                    if (menuItem != null)
                     {
-                        m.Checked = commandMenuItem.Checked;
+                        menuItem.Checked = commandMenuItem.Checked;
                         // An empty Name keeps the command's own name as the item text.
                         if (commandMenuItem.Name != string.Empty)
                         {
-                            m.Text = commandMenuItem.Name;
+                            menuItem.Text = commandMenuItem.Name;
                         }
                     }
                 }
