@@ -24,7 +24,7 @@ namespace LanroRen
                 if (m_baseNode is hkModifierGenerator) return true;
                 if (m_baseNode is hkCustomModifier)
                 {
-                    hkBaseNode parent = (m_baseNode as hkCustomModifier).ParentNodes.QuickDeref(0);
+                    hkBaseNode parent = m_baseNode.ParentNodes.QuickDeref(0);
                     return parent is hkModifierGenerator || (parent is hkCustomModifier && (parent as hkCustomModifier).CustomNodeType == "Modifier List");
                 }
                 if (m_baseNode is hkState) return true;
@@ -48,7 +48,7 @@ namespace LanroRen
             // then the list's first parent.
             if (m_baseNode is hkCustomModifier)
             {
-                hkBaseNode parent = (m_baseNode as hkCustomModifier).ParentNodes.QuickDeref(0);
+                hkBaseNode parent = m_baseNode.ParentNodes.QuickDeref(0);
                 if (parent is hkModifierGenerator) modGen = parent as hkModifierGenerator;
                 else if (parent is hkCustomModifier && (parent as hkCustomModifier).CustomNodeType == "Modifier List") modGen = parent.ParentNodes.QuickDeref(0) as hkModifierGenerator;
             }
@@ -62,16 +62,16 @@ namespace LanroRen
                 if (child == null)
                 {
                     // Convert state into a modifier generator
-                    hkAddModifierGeneratorToStateCommand command2 = new hkAddModifierGeneratorToStateCommand(state);
-                    command2.Execute();
+                    hkAddModifierGeneratorToStateCommand addCommand = new hkAddModifierGeneratorToStateCommand(state);
+                    addCommand.Execute();
                     return; // No need to look for a new modifier because we appended a new one.
                 }
                 else if (child.ClassType == hkClassEnum.ModifierGenerator) modGen = child as hkModifierGenerator;
                 else if (child is hkIGeneratorCLI)
                 {
                     // Wrap state with a new modifier generator
-                    hkWrapInsideNodeCommand command2 = new hkWrapInsideNodeCommand(child, state, hkClassEnum.ModifierGenerator);
-                    command2.Execute();
+                    hkWrapInsideNodeCommand wrapCommand = new hkWrapInsideNodeCommand(child, state, hkClassEnum.ModifierGenerator);
+                    wrapCommand.Execute();
                     modGen = state.Child as hkModifierGenerator;
                 }
                 else return; // Abort!
@@ -117,7 +117,7 @@ namespace LanroRen
                 {
                     // The existing head modifier is replaced by a new "Modifier List" holding the
                     // old head first and the picked modifier second, so their order is kept.
-                    headModifier = hkDataStore.CreateObject(typeof(hkCustomModifier), refFile, 50) as hkCustomModifier;
+                    headModifier = hkDataStore.CreateObject(typeof(hkCustomModifier), refFile, (int)hkPositionedBaseNode.Size.MEDIUM) as hkCustomModifier;
                     headModifier.Name = hkDataStore.ForceUniqueObjectName(headModifier, refFile, typeof(hkCustomModifier), "ModifierList", true);
                     headModifier.CustomNodeType = "Modifier List";
                     // Clear before adding so the generator keeps exactly one child modifier, the
@@ -180,7 +180,7 @@ namespace LanroRen
             if (StateMachine == null) return;
             hkRefFile refFile = StateMachine.ParentFile.QuickDeref(0);
             if (refFile == null) return;
-            hkCharacterProperty ncp = hkDataStore.CreateObject(typeof(hkCharacterProperty), refFile, 1) as hkCharacterProperty;
+            hkCharacterProperty ncp = hkDataStore.CreateObject(typeof(hkCharacterProperty), refFile, (int)hkPositionedBaseNode.Size.TINY) as hkCharacterProperty;
             // The type is set before naming; each case gives a type-specific base name that
             // ForceUniqueObjectName makes unique within the file.
             ncp.TheProp.PropType = m_characterPropertyType;
@@ -359,8 +359,8 @@ namespace LanroRen
         public override void Execute()
         {
             if (StateMachine == null) return;
-            hkRefFile sel = StateMachine.ParentFile.QuickDeref(0);
-            if (sel == null) return;
+            hkRefFile behaviorFile = StateMachine.ParentFile.QuickDeref(0);
+            if (behaviorFile == null) return;
             List<hkRefFile> files = new List<hkRefFile>();
             hkDataStore.Characters.EnumerateFiles(files, hkRefEnumerateDirection.All, null, null);
             hkCharacter dest = null;
@@ -395,7 +395,7 @@ namespace LanroRen
             {
                 // Both references are replaced, not added to, so the character points to exactly
                 // one behaviour file and state machine.
-                dest.BehaviorFile.ClearAndAddRef(sel.RefEntryPoint);
+                dest.BehaviorFile.ClearAndAddRef(behaviorFile.RefEntryPoint);
                 dest.StateMachine.ClearAndAddRef(StateMachine.RefEntryPoint);
                 // The character is selected from scratch and made current before the state machine
                 // is selected as its child.

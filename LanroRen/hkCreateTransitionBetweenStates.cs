@@ -101,7 +101,7 @@ namespace LanroRen
 
             if (AutoCreateEvent())
             {
-                newEvent = hkDataStore.CreateObject(typeof(hkEvent), stateMachine.ParentFile.QuickDeref(0), 1) as hkEvent;
+                newEvent = hkDataStore.CreateObject(typeof(hkEvent), stateMachine.ParentFile.QuickDeref(0), (int)hkPositionedBaseNode.Size.TINY) as hkEvent;
                 // A new event gets its added message at once, before the setup dialog; cancelling
                 // the setup afterwards does not remove it.
                 hkDataStore.SendObjectsAddedMessage(newEvent, false);
@@ -144,8 +144,7 @@ namespace LanroRen
             bool invert = Control.ModifierKeys == Keys.Alt;
             // XOR with the global setting: with auto-create on, Alt gives the dialog; with it off,
             // Alt creates the event.
-            bool createEvent = hkDataStore.AutoCreateEvents ^ invert;
-            return createEvent;
+            return hkDataStore.AutoCreateEvents ^ invert;
         }
         #endregion hkRightClickMenu.IMenuCommand implementation
     }

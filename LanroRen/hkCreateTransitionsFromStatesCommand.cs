@@ -47,14 +47,14 @@ namespace LanroRen
                     return false;
                 }
 
-                hkRefFile refFile = (hkRefFile)this.States[0].ParentFile.QuickDeref(0);
-                hkStateMachine parentStateMachine = ((hkRefMakerList<hkBaseNode>)this.States[0].ParentNodes).QuickDeref(0) as hkStateMachine;
+                hkRefFile refFile = this.States[0].ParentFile.QuickDeref(0);
+                hkStateMachine parentStateMachine = this.States[0].ParentNodes.QuickDeref(0) as hkStateMachine;
             
 
                 foreach (hkState state in this.States)
                 {
-                    if ((hkRefFile)state.ParentFile.QuickDeref(0) != refFile
-                        || (((hkRefMakerList<hkBaseNode>)state.ParentNodes).QuickDeref(0) as hkStateMachine) != parentStateMachine)
+                    if (state.ParentFile.QuickDeref(0) != refFile
+                        || (state.ParentNodes.QuickDeref(0) as hkStateMachine) != parentStateMachine)
                     {
                         return false;
                     }
@@ -72,13 +72,13 @@ namespace LanroRen
             }
 
             // Set up from states criteria
-            hkRefFile refFile = (hkRefFile)this.States[0].ParentFile.QuickDeref(0);
+            hkRefFile refFile = this.States[0].ParentFile.QuickDeref(0);
             if (refFile == null)
             {
                 return;
             }
             
-            hkStateMachine parentStateMachine = (((hkRefMakerList<hkBaseNode>)this.States[0].ParentNodes).QuickDeref(0) as hkStateMachine);
+            hkStateMachine parentStateMachine = (this.States[0].ParentNodes.QuickDeref(0) as hkStateMachine);
             if (parentStateMachine == null)
             {
                 return;
@@ -88,8 +88,8 @@ namespace LanroRen
             // Verify every from state has same parent file and state machine
             foreach (hkState state in this.States)
             {
-                if ((hkRefFile)state.ParentFile.QuickDeref(0) != refFile
-                    || (((hkRefMakerList<hkBaseNode>)state.ParentNodes).QuickDeref(0) as hkStateMachine) != parentStateMachine)
+                if (state.ParentFile.QuickDeref(0) != refFile
+                    || (state.ParentNodes.QuickDeref(0) as hkStateMachine) != parentStateMachine)
                 {
                     return;
                 }
@@ -106,9 +106,9 @@ namespace LanroRen
             // dialog lists them in a stable order.
             for (int i = 0; i < parentStateMachine.States.RefCount; i++)
             {
-                if (((hkRefMakerList<hkState>)parentStateMachine.States).QuickDeref((int)i) != null)
+                if (parentStateMachine.States.QuickDeref(i) != null)
                 {
-                    toStatesList.Add(((hkRefMakerList<hkState>)parentStateMachine.States).QuickDeref((int)i));
+                    toStatesList.Add(parentStateMachine.States.QuickDeref(i));
                 }
             }
             toStatesList.Sort(new hkIRefFileItemComparer());
@@ -138,7 +138,7 @@ namespace LanroRen
                 foreach (hkState toState in toStates)
                 {
                     // Get event from user
-                    refFile.EnumItems(typeof(hkEvent), string.Empty, (int)hkPositionedBaseNode.Size.TINY, 1);
+                    refFile.EnumItems(typeof(hkEvent), string.Empty, 1, 1);
 
                     hkEvent userChosenEvent;
                     bool noEventTrigger = false;
@@ -169,13 +169,13 @@ namespace LanroRen
 
                     // The trigger goes onto every clip under the from state, while only the first
                     // clip under the to state feeds the setup dialog.
-                    List<hkClip> bundles = fromState.GetChildClips();
-                    hkClip bundle = toState.GetFirstChildClip();
+                    List<hkClip> fromClips = fromState.GetChildClips();
+                    hkClip toClip = toState.GetFirstChildClip();
 
 
                     
                     // Get setup info from user
-                    hkTransitionSetupInfo info = hkCreateTransitionDialog.CreateTransitionSetupInfo(bundles, bundle, 
+                    hkTransitionSetupInfo info = hkCreateTransitionDialog.CreateTransitionSetupInfo(fromClips, toClip, 
                         fromState.Name, toState.Name, fromState.ParentFile.QuickDeref(0));
 
                     // A null setup info means the dialog was dismissed, so no trigger or
@@ -186,7 +186,7 @@ namespace LanroRen
                         {
                             // Create event trigger
                             hkAddTriggerToClipsCommand command = new hkAddTriggerToClipsCommand(
-                                bundles, userChosenEvent, info.m_eventTriggerTimeFractions);
+                                fromClips, userChosenEvent, info.m_eventTriggerTimeFractions);
                             command.Execute();
                         }
 
