@@ -11,11 +11,11 @@ namespace LanroRen
     [hkNonUndoableCommand]
     public class hkOpenContainingFolderCommand : hkCommand
     {
-        private object m_object;
+        private object m_node;
 
-        public hkOpenContainingFolderCommand(object obj)
+        public hkOpenContainingFolderCommand(object node)
         {
-            m_object = obj;
+            m_node = node;
         }
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace LanroRen
         {
             get
             {
-                hkBaseNode node = m_object as hkBaseNode;
+                hkBaseNode node = m_node as hkBaseNode;
                 hkRefFile refFile = node == null ? null : node.GetRefFile();
                 string folder = refFile == null ? null : Path.GetDirectoryName(Path.GetFullPath(refFile.LongFilename));
                 return folder != null && Directory.Exists(folder) ? folder : null;
