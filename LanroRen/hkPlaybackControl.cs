@@ -1308,7 +1308,7 @@ namespace LanroRen
         /// </summary>
         public int SecondsToFrames(float seconds)
         {
-            double frames = seconds * PlaybackSamplesPerSecond / (float)PlaybackSpeedMultiplier;
+            double frames = seconds * PlaybackSamplesPerSecond / PlaybackSpeedMultiplier;
             frames = Math.Round(frames, MidpointRounding.AwayFromZero);
             return (int)frames;
         }
