@@ -52,14 +52,12 @@ namespace LanroRen
             hkgVector3CLR cameraCenter = new hkgVector3CLR();
             cameraCenter.setZero();
             cameraCenter.transform(transform);
-            hkgVector3CLR newCameraPosition = new hkgVector3CLR();
-            newCameraPosition = cameraCenter;
 
             hkgVector3CLR cameraTarget = CameraVector;
             // The target is the bone-space vector carried into world space, so the view turns with
             // the bone.
             cameraTarget.transform(transform);
-            setFrom(newCameraPosition);
+            setFrom(cameraCenter);
             setTo(cameraTarget);
             setUp(UpWorldSpace);
             computeModelView(false);

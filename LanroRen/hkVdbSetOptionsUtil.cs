@@ -383,9 +383,6 @@ namespace LanroRen
                 sideAxis.setCross(upAxis, forwardAxis);
             }
             
-            Havok.Graphics.hkgVector3CLR boundingBoxSize = new Havok.Graphics.hkgVector3CLR();
-            boundingBoxSize.set(10, 10, 10);
-
             Havok.Graphics.hkgVector3CLR bcenter = new Havok.Graphics.hkgVector3CLR();
             // On first placement the eye sits at 10 × (forward + up + side). With the defaults,
             // right-handed gives (10, -10, 10), looking at the origin. Later calls keep the
