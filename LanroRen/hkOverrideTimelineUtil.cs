@@ -66,8 +66,8 @@ namespace LanroRen
                 {
                     // Listeners get the time of the target frame before the frame counter moves,
                     // and stepping stops at DurationInFrames.
-                    float groundSpeedTime = m_frontEnd.PlaybackControl.FramesToSeconds(m_frontEnd.PlaybackControl.ElapsedTimeInFrames + 1);
-                    LocalTimeChanged(groundSpeedTime);
+                    float localTime = m_frontEnd.PlaybackControl.FramesToSeconds(m_frontEnd.PlaybackControl.ElapsedTimeInFrames + 1);
+                    LocalTimeChanged(localTime);
                     m_frontEnd.PlaybackControl.ElapsedTimeInFrames++;
                 }
             }
@@ -81,8 +81,8 @@ namespace LanroRen
                 hkPlaybackControl loc_playback = m_frontEnd.PlaybackControl;
                 if (loc_playback.ElapsedTimeInFrames > 0)
                 {
-                    float groundSpeedTime = m_frontEnd.PlaybackControl.FramesToSeconds(m_frontEnd.PlaybackControl.ElapsedTimeInFrames - 1);
-                    LocalTimeChanged(groundSpeedTime);
+                    float localTime = m_frontEnd.PlaybackControl.FramesToSeconds(m_frontEnd.PlaybackControl.ElapsedTimeInFrames - 1);
+                    LocalTimeChanged(localTime);
                     m_frontEnd.PlaybackControl.ElapsedTimeInFrames--;
                 }
             }

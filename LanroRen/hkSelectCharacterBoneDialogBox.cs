@@ -118,13 +118,13 @@ namespace LanroRen
         /// Counts ancestors until a parent index of -1 (a root). With parents {-1, 0, 1}, index 2
         /// gives depth 2. Every parent chain must end at -1.
         /// </summary>
-        int FindDepth(short[] bones, int index, int currentDepth)
+        int FindDepth(short[] parentIndices, int index, int currentDepth)
         {
-            if (bones[index] == -1)
+            if (parentIndices[index] == -1)
             {
                 return currentDepth;
             }
-            return FindDepth(bones, bones[index], currentDepth + 1);
+            return FindDepth(parentIndices, parentIndices[index], currentDepth + 1);
         }
 
         private void OnOkButtonClick(object sender, EventArgs e)

@@ -263,8 +263,8 @@ namespace LanroRen
                                                          "/../../../../../../Demo/Demos/Resources/Common/ShaderLib/");
             m_vdbClient.addShaderSearchPath(defaultShaderDir);
 
-            string currentDir = Path.GetFullPath(System.IO.Path.GetDirectoryName(Application.ExecutablePath) + "/../../Shaders/");
-            m_vdbClient.addShaderSearchPath(currentDir);
+            string shaderDir = Path.GetFullPath(System.IO.Path.GetDirectoryName(Application.ExecutablePath) + "/../../Shaders/");
+            m_vdbClient.addShaderSearchPath(shaderDir);
 			
 			m_behaviorClient = m_vdbClient.createBehaviorClient();
 

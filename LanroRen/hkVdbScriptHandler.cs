@@ -442,7 +442,7 @@ namespace LanroRen
                     if (match.Success)
                     {
                         // In this case we should be able to parse the information we need
-                        string folder = match.Groups[1].Value;
+                        string filePath = match.Groups[1].Value;
                         // Group 4 is the line number: group 1 is the whole path, 2 the drive or
                         // UNC prefix, 3 the drive letter with its colon.
                         string linenumber = match.Groups[4].Value;
@@ -450,7 +450,7 @@ namespace LanroRen
                         // Get the bits we need
                         if (int.TryParse(linenumber, out line))
                         {
-                            fileName = ScrubFileName(folder);
+                            fileName = ScrubFileName(filePath);
 
                             // This check is necessary since it is possible to build a Lua exception with uninitialized fields. Here is an example:
                             // d:/kore/3rdparty/lua/lua5.1.3/lapi.c:793: attempt to call field 'preUpdate' (a nil value)

@@ -445,8 +445,8 @@ namespace LanroRen
             cam.setFar((float)hkDataStore.Config.GetValue("Camera.FarClip"));
             cam.setNear((float)hkDataStore.Config.GetValue("Camera.NearClip"));
 
-            float chunkSize = (float)hkDataStore.Config.GetValue("Viewport.AmbientLevel");
-            frontEnd.SetupDefaultLighting(frontEnd.Grid.GridSize, upAxis, forwardAxis, chunkSize);
+            float ambientLevel = (float)hkDataStore.Config.GetValue("Viewport.AmbientLevel");
+            frontEnd.SetupDefaultLighting(frontEnd.Grid.GridSize, upAxis, forwardAxis, ambientLevel);
  
             float newShadowBounds = System.Convert.ToSingle(hkDataStore.Config.GetValue("Viewport.MinimumShadowDistance"));
             // ShadowBounds is an int, so the fraction is truncated: 5.7 becomes 5.

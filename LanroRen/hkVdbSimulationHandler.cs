@@ -50,9 +50,9 @@ namespace LanroRen
         /// </summary>
         private int m_numServerSteps;
 
-        public hkVdbSimulationHandler(hkVdbFrontEnd client)
+        public hkVdbSimulationHandler(hkVdbFrontEnd frontEnd)
         {
-            m_frontEnd = client;
+            m_frontEnd = frontEnd;
 
             // Both threads start here and loop until Dispose aborts them, so every handler must be
             // disposed or its threads keep running.
