@@ -1237,20 +1237,20 @@ namespace LanroRen
 
                 String selectedGeneratorName = (m_frontEnd.SelectedGeneratorName != "") ? " from " + m_frontEnd.SelectedGeneratorName : "";
 
-                String str = "Recording to cache" + selectedGeneratorName + ":";
+                String statusText = "Recording to cache" + selectedGeneratorName + ":";
                 if (m_timeDisplayUnits == hkTimeDisplayUnit.Frames)
                 {
-                    str = str + SecondsToFrames(m_elapsedTimeRecording) + " frames";
+                    statusText = statusText + SecondsToFrames(m_elapsedTimeRecording) + " frames";
                 }
                 else
                 {
-                    str = str + String.Format("{0:0.00}", m_elapsedTimeRecording) + " seconds";
+                    statusText = statusText + String.Format("{0:0.00}", m_elapsedTimeRecording) + " seconds";
                 }
 
                 // Leaves the label alone when the text would not change.
-                if (str != m_statusLabel.Text)
+                if (statusText != m_statusLabel.Text)
                 {
-                    m_statusLabel.Text = str;
+                    m_statusLabel.Text = statusText;
                 }
             }
         }
@@ -1800,12 +1800,12 @@ namespace LanroRen
             hkSpinnerControl spinner = sender as hkSpinnerControl;
             if (m_toolTip == null)
             {
-                String str = "Controls how fast animations and the cache play back, or the speed at which a simulation occurs." + "\r\n" + 
+                String message = "Controls how fast animations and the cache play back, or the speed at which a simulation occurs." + "\r\n" + 
                     "For example, a value of 1 is normal speed, 0.5 is one-half " +
                     " speed (slower), and a value of 3 is three times faster.";
 
                 m_toolTip = new ToolTip();
-                m_toolTip.Show(str, spinner, spinner.Width / 2, spinner.Height + 5);
+                m_toolTip.Show(message, spinner, spinner.Width / 2, spinner.Height + 5);
             }
         }
 

@@ -99,8 +99,8 @@ namespace LanroRen
             }
 
             short[] parentIndices = characterState.m_skeleton.m_parentIndices.GetArray();
-            Havok.hkaBone[] array = characterState.m_skeleton.m_bones.GetArray();
-            for (int i = 0; i < array.Length;i++ )
+            Havok.hkaBone[] bones = characterState.m_skeleton.m_bones.GetArray();
+            for (int i = 0; i < bones.Length;i++ )
             {
                 String indent = "";
                 int depth = FindDepth(parentIndices, i, 0);
@@ -110,7 +110,7 @@ namespace LanroRen
                 }
                 // For example, bone 7 at depth 2 is listed as "007:    " followed by its name.
                 string indexString = String.Format("{0:000}:  ", i);
-                m_boneListbox.Items.Add(indexString + indent + array[i].m_name);
+                m_boneListbox.Items.Add(indexString + indent + bones[i].m_name);
             }
         }
 

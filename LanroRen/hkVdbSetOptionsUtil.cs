@@ -383,20 +383,20 @@ namespace LanroRen
                 sideAxis.setCross(upAxis, forwardAxis);
             }
             
-            Havok.Graphics.hkgVector3CLR bcenter = new Havok.Graphics.hkgVector3CLR();
+            Havok.Graphics.hkgVector3CLR from = new Havok.Graphics.hkgVector3CLR();
             // On first placement the eye sits at 10 × (forward + up + side). With the defaults,
             // right-handed gives (10, -10, 10), looking at the origin. Later calls keep the
             // camera's current eye and target.
             if (firstTime)
             {
-                bcenter.add(forwardAxis);
-                bcenter.add(upAxis);
-                bcenter.add(sideAxis);
-                bcenter.mult(10);
+                from.add(forwardAxis);
+                from.add(upAxis);
+                from.add(sideAxis);
+                from.mult(10);
             }
             else
             {
-                bcenter = cam.getFrom();
+                from = cam.getFrom();
             }
 
             Havok.Graphics.hkgVector3CLR to = new Havok.Graphics.hkgVector3CLR();
@@ -419,7 +419,7 @@ namespace LanroRen
                     hkDataStore.Config.ValueExists("Camera.FromY") &&
                     hkDataStore.Config.ValueExists("Camera.FromZ"))
                 {
-                    bcenter.set((float)hkDataStore.Config["Camera.FromX"],
+                    from.set((float)hkDataStore.Config["Camera.FromX"],
                         (float)hkDataStore.Config["Camera.FromY"],
                         (float)hkDataStore.Config["Camera.FromZ"]);
                 }
@@ -438,7 +438,7 @@ namespace LanroRen
             // Up, from and to must all be set before computeModelView, because it builds the view
             // from them. FOV and clip planes are set afterwards.
             cam.setUp(upAxis);
-            cam.setFrom(bcenter);
+            cam.setFrom(from);
             cam.setTo(to);
             cam.computeModelView(false);
             cam.setFOV((float)hkDataStore.Config.GetValue("Camera.FieldOfView"));
