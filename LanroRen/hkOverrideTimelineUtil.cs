@@ -61,8 +61,8 @@ namespace LanroRen
         {
             if (Enabled)
             {
-                hkPlaybackControl loc_playback = m_frontEnd.PlaybackControl;
-                if (loc_playback.ElapsedTimeInFrames < loc_playback.DurationInFrames)
+                hkPlaybackControl playbackControl = m_frontEnd.PlaybackControl;
+                if (playbackControl.ElapsedTimeInFrames < playbackControl.DurationInFrames)
                 {
                     // Listeners get the time of the target frame before the frame counter moves,
                     // and stepping stops at DurationInFrames.
@@ -78,8 +78,8 @@ namespace LanroRen
 
             if (Enabled)
             {
-                hkPlaybackControl loc_playback = m_frontEnd.PlaybackControl;
-                if (loc_playback.ElapsedTimeInFrames > 0)
+                hkPlaybackControl playbackControl = m_frontEnd.PlaybackControl;
+                if (playbackControl.ElapsedTimeInFrames > 0)
                 {
                     float localTime = m_frontEnd.PlaybackControl.FramesToSeconds(m_frontEnd.PlaybackControl.ElapsedTimeInFrames - 1);
                     LocalTimeChanged(localTime);
@@ -132,20 +132,20 @@ namespace LanroRen
                     return;
                 }
 
-                hkPlaybackControl loc_playback = m_frontEnd.PlaybackControl;
+                hkPlaybackControl playbackControl = m_frontEnd.PlaybackControl;
 
                 bool looped = false;
                 // Runs through DurationInFrames inclusively and then wraps to 0; with 10 frames,
                 // frame 10 is shown and the next step wraps to 0 and fires PlaybackLooped.
-                if (loc_playback.ElapsedTimeInFrames + 1 > loc_playback.DurationInFrames)
+                if (playbackControl.ElapsedTimeInFrames + 1 > playbackControl.DurationInFrames)
                 {
                     looped = true;
                 }
 
-                loc_playback.ElapsedTimeInFrames++;
+                playbackControl.ElapsedTimeInFrames++;
                 if (looped)
                 {
-                    loc_playback.ElapsedTimeInFrames = 0;
+                    playbackControl.ElapsedTimeInFrames = 0;
                     PlaybackLooped();
                 }
             }
