@@ -127,7 +127,7 @@ namespace LanroRen
         /// </summary>
         public override void OnPreRender()
         {
-            float elapsedSeconds = (float)m_movementTimer.ElapsedMilliseconds / (float)1000.0f;
+            float elapsedSeconds = (float)m_movementTimer.ElapsedMilliseconds / 1000.0f;
             //Clamp scaled factor if frame rate stutters or hangs (e.g. on window move)
             float movementScale = elapsedSeconds > 0.1f ? 6.0f : elapsedSeconds * 60.0f;
             bool moveCamera = false;

@@ -454,7 +454,7 @@ namespace LanroRen
                                           5,1,3,    2,1,5,
                                           4,1,2,    4,3,1 };
 
-            int numTriangles = (int)(triangleIndices.Length / 3);
+            int numTriangles = triangleIndices.Length / 3;
 
             // some temps for when we're traversing the triangle list and need to compute normals
             hkgVector3CLR d1d0 = new hkgVector3CLR();
