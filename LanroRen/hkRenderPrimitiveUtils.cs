@@ -558,7 +558,7 @@ namespace LanroRen
 
             // indices into the reference point array.  this is a 3d shape constructed from 6 points.
             int[] refIndices = { 0, 2, 4, 0, 4, 5, 0, 5, 3, 0, 3, 2, 1, 2, 3, 1, 4, 2, 1, 5, 4, 1, 3, 5 };
-            int numIndices = 24;
+            int numIndices = refIndices.Length;
             hkgVector3CLR[] refPoints = new hkgVector3CLR[6];
 
             context.lockContext(); // lock 
@@ -707,7 +707,7 @@ namespace LanroRen
 
             // indices into the reference point array.  this is a 3d shape constructed from 6 points.
             int[] refIndices = { 0, 2, 4, 0, 4, 5, 0, 5, 3, 0, 3, 2, 1, 2, 3, 1, 4, 2, 1, 5, 4, 1, 3, 5 };
-            int numIndices = 24;
+            int numIndices = refIndices.Length;
             hkgVector3CLR[] refPoints = new hkgVector3CLR[6];
 
             context.lockContext(); // lock 
