@@ -214,23 +214,11 @@ namespace LanroRen
             min1[a] = m_gridSize[a] * 0.5f;
             min1[b] = m_gridSize[b] * -0.5f;
 
-            hkgVector3CLR min2 = new hkgVector3CLR();
-            min2.setZero();
-            min2[a] = m_gridSize[a] * -0.5f;
-            min2[b] = m_gridSize[b] * -0.5f;
-
             hkgVector3CLR min3 = new hkgVector3CLR();
             min3.setZero();
             min3[a] = m_gridSize[a] * 0.5f;
             min3[b] = m_gridSize[b] * 0.5f;
 
-            hkgVector3CLR min4 = new hkgVector3CLR();
-            min4.setZero();
-            min4[a] = m_gridSize[a] * 0.5f;
-            min4[b] = m_gridSize[b] * -0.5f;
-
-            hkgMatrix4CLR id = new hkgMatrix4CLR();
-            id.setIdentity();
             // numCells+1 lines per direction, because both edges are included. An index is major
             // when it is divisible by the interval, so index 0 is always major.
             for (int i = 0; i <= m_numCells; i++)
@@ -259,13 +247,10 @@ namespace LanroRen
                 m_mesh.addGeometry(geom);
                 geom.Dispose();
 
-                // Each pass steps the line origins by one cell. min2 and min4 are advanced but not
-                // used to build geometry.
+                // Each pass steps the line origins by one cell.
                 min1[b] += m_gridSize[b] / m_numCells;
-                min2[b] += m_gridSize[b] / m_numCells;
 
                 min3[a] -= m_gridSize[a] / m_numCells;
-                min4[a] -= m_gridSize[a] / m_numCells;
             }
 
             m_displayWorld.AddDisplayObject(m_mesh);
