@@ -240,14 +240,14 @@ namespace LanroRen
             }
 
             // Rotate the camera around its horizontal by the given amount
-            hkgMatrix4CLR orbitXform = hkgMatrix4CLR.buildRotation(viewVectorToSide, deltaY);
+            hkgMatrix4CLR pitchXform = hkgMatrix4CLR.buildRotation(viewVectorToSide, deltaY);
             // Pitch is applied before yaw, both to a copy of the offset from the look-at point, so
             // the target stays fixed and only the eye position moves.
-            viewVectorCopy.transform(orbitXform);
+            viewVectorCopy.transform(pitchXform);
 
             // Rotate the camera orbital position around the up direction by the given amount
-            hkgMatrix4CLR tiltXform = hkgMatrix4CLR.buildRotation(this.UpWorldSpace, deltaX);
-            viewVectorCopy.transform(tiltXform);
+            hkgMatrix4CLR yawXform = hkgMatrix4CLR.buildRotation(this.UpWorldSpace, deltaX);
+            viewVectorCopy.transform(yawXform);
 
             //Prevent the camera from pitching over the noise limit (towards upVector or to AntiUp vector)
             hkgVector3CLR clampedVector = new hkgVector3CLR();
