@@ -211,11 +211,11 @@ namespace LanroRen
                 return;
             }
 
-            hkgVector3CLR hck = new hkgVector3CLR();
+            hkgVector3CLR clearColorVector = new hkgVector3CLR();
             System.Drawing.Color clearColor = hkColors.ColorScheme.Viewport_BackgroundColor;
             // Byte channels are mapped to 0..1. For example, 128 becomes about 0.502.
-            hck.set(clearColor.R / 255f, clearColor.G / 255f, clearColor.B / 255f);
-            m_window.setClearColor(hck);
+            clearColorVector.set(clearColor.R / 255f, clearColor.G / 255f, clearColor.B / 255f);
+            m_window.setClearColor(clearColorVector);
         }
         
         /// <summary>
@@ -378,11 +378,11 @@ namespace LanroRen
 
             m_context.beginGroup(hkgDisplayContextCLR.ImmGroup.ImmOverlay);
 
-            hkgVector3CLR s = new hkgVector3CLR();
-            s.setSub(m_camera.getFrom(), position);
+            hkgVector3CLR markerToEye = new hkgVector3CLR();
+            markerToEye.setSub(m_camera.getFrom(), position);
             // The scale makes the frame about 32 pixels tall at the marker's distance from the
             // eye, whatever the zoom.
-            float scale = m_camera.computeIconVerticalDrawSize(s.len(), 32, viewport.getHeight());
+            float scale = m_camera.computeIconVerticalDrawSize(markerToEye.len(), 32, viewport.getHeight());
 
             hkRenderPrimitiveUtils.RenderFrame(m_context, transform, scale);
             m_context.endGroup(false);
