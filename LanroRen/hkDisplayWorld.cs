@@ -268,7 +268,7 @@ namespace LanroRen
 
         public void SetDisplayObjectTransparency(hkgDisplayObjectCLR obj, float alpha)
         {
-            hkgVector4CLR m_tempColor = new hkgVector4CLR();
+            hkgVector4CLR diffuseColor = new hkgVector4CLR();
             for (int i = 0; i < obj.getNumGeometry(); i++)
             {
                 hkgGeometryCLR geom = obj.getGeometry(i);
@@ -279,9 +279,9 @@ namespace LanroRen
                     if (material != null)
                     {
                         // Keeps the existing RGB of each material and replaces only the alpha.
-                        material.getDiffuseColor(ref m_tempColor);
-                        m_tempColor.W = alpha;
-                        material.setDiffuseColor(m_tempColor);
+                        material.getDiffuseColor(ref diffuseColor);
+                        diffuseColor.W = alpha;
+                        material.setDiffuseColor(diffuseColor);
                         material.Dispose();
                     }
                     materialFaceSet.Dispose();
