@@ -570,12 +570,12 @@ namespace LanroRen
             hkgGeometryCLR geom = new hkgGeometryCLR();
             geom.makeSingleFaceSet( context );
 
-            hkgMaterialFaceSetCLR m2 = geom.getMaterialFaceSet( 0 );
-            hkgFaceSetCLR faceSet2 = m2.getFaceSet( 0 );
+            hkgMaterialFaceSetCLR materialFaceSet = geom.getMaterialFaceSet( 0 );
+            hkgFaceSetCLR faceSet = materialFaceSet.getFaceSet( 0 );
 
             //set material and initialize 
             hkgMaterialCLR material = new hkgMaterialCLR();
-            m2.setMaterial( material );
+            materialFaceSet.setMaterial( material );
             material.Dispose();
             
             // do bone decoration
@@ -631,7 +631,7 @@ namespace LanroRen
             }
 
             //Fill up the DisplayObject in Havok
-            hkgVertexSetCLR vertexSet = faceSet2.getVertexSet();
+            hkgVertexSetCLR vertexSet = faceSet.getVertexSet();
             // Uses 24 separate vertices instead of 6 shared ones. Each face then carries its own
             // normal, which gives flat shading, and the primitive is drawn with no index buffer.
             vertexSet.setNumVerts( numIndices, hkgVertexSetCLR.VertexFormat.VF_P_N, hkgVertexSetCLR.BufferAccess.BA_DYNAMIC );
@@ -661,7 +661,7 @@ namespace LanroRen
             // add primitive
             hkgFaceSetPrimitiveCLR ptemp = new hkgFaceSetPrimitiveCLR( hkgFaceSetPrimitiveCLR.RenderType.RT_TRIANGLE_LIST );
             ptemp.setNoIndices( numIndices );
-            faceSet2.addPrimitive( ptemp );
+            faceSet.addPrimitive( ptemp );
 
             // The vertex set is unlocked only after the primitive is added. It has to stay locked
             // for the whole time vertex data is being written.
@@ -675,8 +675,8 @@ namespace LanroRen
 
             // do cleanup
             geom.Dispose();
-            m2.Dispose();
-            faceSet2.Dispose();
+            materialFaceSet.Dispose();
+            faceSet.Dispose();
             vertexSet.Dispose();
             ptemp.Dispose();
 
@@ -719,12 +719,12 @@ namespace LanroRen
             hkgGeometryCLR geom = new hkgGeometryCLR();
             geom.makeSingleFaceSet( context );
 
-            hkgMaterialFaceSetCLR m2 = geom.getMaterialFaceSet( 0 );
-            hkgFaceSetCLR faceSet2 = m2.getFaceSet( 0 );
+            hkgMaterialFaceSetCLR materialFaceSet = geom.getMaterialFaceSet( 0 );
+            hkgFaceSetCLR faceSet = materialFaceSet.getFaceSet( 0 );
 
             //set material and initialize 
             hkgMaterialCLR material = new hkgMaterialCLR();
-            m2.setMaterial( material );
+            materialFaceSet.setMaterial( material );
             material.Dispose();
 
             // do bone decoration
@@ -764,7 +764,7 @@ namespace LanroRen
             refPoints[5].add( out_ );
 
             //Fill up the DisplayObject in Havok
-            hkgVertexSetCLR vertexSet = faceSet2.getVertexSet();
+            hkgVertexSetCLR vertexSet = faceSet.getVertexSet();
             vertexSet.setNumVerts( numIndices, hkgVertexSetCLR.VertexFormat.VF_P_N, hkgVertexSetCLR.BufferAccess.BA_DYNAMIC );
             vertexSet.@lock( hkgVertexSetCLR.LockType.WRITEONLY | hkgVertexSetCLR.LockType.SOFTWARE_LOCK );
 
@@ -790,7 +790,7 @@ namespace LanroRen
             // add primitive
             hkgFaceSetPrimitiveCLR ptemp = new hkgFaceSetPrimitiveCLR( hkgFaceSetPrimitiveCLR.RenderType.RT_TRIANGLE_LIST );
             ptemp.setNoIndices( numIndices );
-            faceSet2.addPrimitive( ptemp );
+            faceSet.addPrimitive( ptemp );
 
             vertexSet.unlock();
 
@@ -800,8 +800,8 @@ namespace LanroRen
 
             // do cleanup
             geom.Dispose();
-            m2.Dispose();
-            faceSet2.Dispose();
+            materialFaceSet.Dispose();
+            faceSet.Dispose();
             vertexSet.Dispose();
             ptemp.Dispose();
 
