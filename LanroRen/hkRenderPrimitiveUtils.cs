@@ -624,10 +624,10 @@ namespace LanroRen
             // +dir from it, so the marker is centered on the bone's position.
             refPoints[1].set(center.X,center.Y,center.Z);
             refPoints[1].mult(2);
-            for (minorAxis=0;minorAxis<refPoints.Length;minorAxis++)
+            for (int i=0;i<refPoints.Length;i++)
             {
-                refPoints[minorAxis].sub( dir );
-                refPoints[minorAxis].add( bindWorldInv.getTranslation() );
+                refPoints[i].sub( dir );
+                refPoints[i].add( bindWorldInv.getTranslation() );
             }
 
             //Fill up the DisplayObject in Havok
