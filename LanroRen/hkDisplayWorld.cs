@@ -384,19 +384,18 @@ namespace LanroRen
                                 {
                                     using (hkgAabbCLR bounds = new hkgAabbCLR())
                                     {
-                                        hkgVector3CLR min = new hkgVector3CLR();
+                                        hkgVector3CLR max = new hkgVector3CLR();
                                         // Builds a cube of half-size m_shadowBounds around the
                                         // camera target. With the default 30 it is 60 units on
-                                        // each side. The min and max names are swapped here, but
-                                        // the AABB is built by addPoint, so it is still correct.
-                                        min.set(m_shadowBounds, m_shadowBounds, m_shadowBounds);
-                                        min.add(camera.getTo());
-                                        hkgVector3CLR max = new hkgVector3CLR();
-                                        max.set(-m_shadowBounds, -m_shadowBounds, -m_shadowBounds);
+                                        // each side.
+                                        max.set(m_shadowBounds, m_shadowBounds, m_shadowBounds);
                                         max.add(camera.getTo());
+                                        hkgVector3CLR min = new hkgVector3CLR();
+                                        min.set(-m_shadowBounds, -m_shadowBounds, -m_shadowBounds);
+                                        min.add(camera.getTo());
 
-                                        bounds.addPoint(min);
                                         bounds.addPoint(max);
+                                        bounds.addPoint(min);
 
                                         if (lightManager.getActiveSetSize() > 0)
                                         {
