@@ -5,7 +5,7 @@ using Havok.Graphics;
 namespace LanroRen
 {
     /// <summary>
-    /// Contains utility functions for use with the hkUserControlInputListener.
+    /// Contains utility functions for use with the hkUserInputControlListener.
     /// </summary>
     public class hkUserInputControlListenerUtils
     {
