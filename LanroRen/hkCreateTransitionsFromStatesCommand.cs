@@ -138,7 +138,7 @@ namespace LanroRen
                 foreach (hkState toState in toStates)
                 {
                     // Get event from user
-                    refFile.EnumItems(typeof(hkEvent), string.Empty, 1, 1);
+                    refFile.EnumItems(typeof(hkEvent), string.Empty, (int)hkPositionedBaseNode.Size.TINY, 1);
 
                     hkEvent userChosenEvent;
                     bool noEventTrigger = false;
