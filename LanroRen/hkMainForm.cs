@@ -56,6 +56,7 @@ namespace LanroRen
             m_logPane.Items.AddRange(hkDataStore.Log.Entries);
             Controls.Add(m_logPane);
 
+            // The tool strip's art is missing: blank images stand in for it.
             m_toolStrip = new ToolStrip();
             m_toolStrip.Name = "m_toolStrip";
             m_toolStrip.Items.Add(new hkCommandToolStripButton(new hkSaveAllCommand(), new Bitmap(16, 16), "Save All", null));
